@@ -1,0 +1,137 @@
+using Dz.PDF417Net.Encoding;
+using Dz.PaperLibrary;
+using Gma.QrCodeNet.Encoding;
+using System.Runtime.Serialization.Json;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Point = System.Windows.Point;
+
+namespace LabelEditor.BLL
+{
+    /// <summary>
+    /// Renders a designed label for this model on a white canvas at least PrintMaxWidth wide. The
+    /// offsets depend on the print direction and on whether the label is wider than the printer.
+    /// </summary>
+    public class PT51DCPrint : PTBaseDCPrint
+    {
+        public PT51DCPrint(string imagePath, PrintType type)
+                : base(imagePath, type)
+        {
+        }
+
+        public PT51DCPrint(PrintItemCache image, PrintType type)
+            : base(image, type)
+        {
+        }
+
+
+        /// <summary>
+        /// The caller's canvas is modified and becomes a Viewbox child, so it must not already have
+        /// a parent.
+        /// </summary>
+        public override BitmapSource CroppedBitmap(LablePropertyCache labelProperty, Canvas canvas)
+        {
+            canvas.Background = new SolidColorBrush(Colors.White);
+            Viewbox viewbox1 = new Viewbox();
+            viewbox1.StretchDirection = StretchDirection.Both;
+            // The designed canvas is stretched to exactly the viewbox size, without keeping its
+            // aspect ratio.
+            viewbox1.Stretch = Stretch.Fill;
+
+
+            Canvas canvas1 = new Canvas();
+            Viewbox viewbox = new Viewbox();
+            // Label size is multiplied by 8: 50 x 30 gives 400 x 240.
+            double na_height = labelProperty.LabelHeight * 8;
+            double na_width = labelProperty.LabelWidth * 8;
+            canvas1.Background = new SolidColorBrush(Colors.White);
+            // Direction 0 and Rotate180 use the unrotated layout; every other direction uses the
+            // rotated branch below.
+            if (labelProperty.PrintDirection == 0 || labelProperty.PrintDirection == PrintDirection.Rotate180)
+            {
+                // A label narrower than PrintMaxWidth still gets a canvas PrintMaxWidth wide.
+                canvas1.Width = PrintMaxWidth > na_width ? PrintMaxWidth : na_width;
+                canvas1.Height = na_height;
+                // Both sizes must stay non-negative, so the label must exceed spacew and spaceh.
+                viewbox1.Width = (na_width - spacew);
+                viewbox1.Height = na_height - spaceh;
+                viewbox1.Child = canvas;
+                if (labelProperty.PrintDirection == PrintDirection.Rotate180)
+                {
+                    if (na_width - PrintMaxWidth > 0)
+                    {
+                        // The label's right edge lands on na_width and its bottom edge on
+                        // na_height.
+                        viewbox1.SetValue(Canvas.LeftProperty, spacew);
+                        viewbox1.SetValue(Canvas.TopProperty, spaceh);
+                    }
+                    else
+                    {
+                        viewbox1.SetValue(Canvas.LeftProperty, spacew / 2);
+                        viewbox1.SetValue(Canvas.TopProperty, spaceh);
+                    }
+                }
+                else
+                {
+                    if (na_width - PrintMaxWidth > 0)
+                    {
+                        viewbox1.SetValue(Canvas.LeftProperty, 0d);
+                        viewbox1.SetValue(Canvas.TopProperty, 0d);
+                    }
+                    else
+                    {
+                        // Right-aligned on the printer-width canvas, leaving spacew/2: 576 - 384 -
+                        // 8 = 184 for width 576, label 400, spacew 16.
+                        viewbox1.SetValue(Canvas.LeftProperty, (canvas1.Width - viewbox1.Width - spacew / 2));
+                        // This evaluates to 0.
+                        viewbox1.SetValue(Canvas.TopProperty, (canvas1.Height - viewbox1.Height - spaceh));
+                    }
+                }
+            }
+            else
+            {
+                viewbox1.Width = (na_width - spacew);
+                viewbox1.Height = na_height - spaceh;
+                viewbox1.Child = canvas;
+                // For 90-degree turns the PrintMaxWidth floor applies to the height.
+                double vHeight = PrintMaxWidth > na_height ? PrintMaxWidth : na_height;
+                // Any direction other than RotateLeft90 goes to the else branch.
+                if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
+                {
+                    if (na_height - PrintMaxWidth > 0)
+                    {
+                        viewbox1.SetValue(Canvas.LeftProperty, spacew);
+                        viewbox1.SetValue(Canvas.TopProperty, 0d);
+                    }
+                    else
+                    {
+                        viewbox1.SetValue(Canvas.TopProperty, (vHeight - viewbox1.Height - spaceh / 2));
+                        viewbox1.SetValue(Canvas.LeftProperty, spacew);
+                    }
+                }
+                else
+                {
+                    if (na_height - PrintMaxWidth > 0)
+                    {
+                        viewbox1.SetValue(Canvas.LeftProperty, 0d);
+                        viewbox1.SetValue(Canvas.TopProperty, spaceh);
+                    }
+                    else
+                    {
+                        viewbox1.SetValue(Canvas.TopProperty, spaceh / 2);
+                        viewbox1.SetValue(Canvas.LeftProperty, 0d);
+                    }
+                }
+                canvas1.Width = na_width;
+                canvas1.Height = vHeight;
+            }
+            canvas1.Children.Add(viewbox1);
+            viewbox.Child = canvas1;
+            viewbox.Width = canvas1.Width;
+            // The outer viewbox equals canvas1 in size, so it adds no scaling.
+            viewbox.Height = canvas1.Height;
+            return DesignerCanvas.CreateBitmap(viewbox, -1, -1, false);
+        }
+    }
+}

@@ -1,0 +1,214 @@
+using CommonLibrary.Comm;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+
+namespace LabelEditor.BLL
+{
+    /// <summary>
+    /// Renders labels for this printer model at 8 dots per millimetre onto a 576-dot wide head,
+    /// choosing one of two layouts by firmware version.
+    /// </summary>
+    public class PT82DCPrint : PTBaseDCPrint
+    {
+        public PT82DCPrint(string imagePath, PrintType type)
+            : base(imagePath, type)
+        {
+            // Both constructors set the same head width, which the layout methods use as the
+            // minimum bitmap width and as the target width when rendering.
+            PrintMaxWidth = 576;
+        }
+
+        public PT82DCPrint(PrintItemCache image, PrintType type)
+            : base(image, type)
+        {
+            PrintMaxWidth = 576;
+        }
+
+        /// <summary>
+        /// Stored values above 10 are kept as set but reported as 10, so a higher density from the
+        /// designer never reaches the printer.
+        /// </summary>
+        public override Byte Density
+        {
+            get
+            {
+                if (this._Density > 10)
+                {
+                    return 10;
+                }
+                return base._Density;
+            }
+            set
+            {
+                base._Density = value;
+            }
+        }
+
+        public override BitmapSource CroppedBitmap(LablePropertyCache labelProperty, Canvas canvas)
+        {
+            bool flag = true;
+            // With an empty version string the older layout is used.
+            if (this._type.Version != "")
+            {
+                // The result of this replace is discarded, so letters stay in the version parsed
+                // below.
+                System.Text.RegularExpressions.Regex.Replace(this._type.Version, @"[a-zA-Z]", "");
+                // Underscores are removed before splitting on dots, so for example "3_01.411" and
+                // "3.01.411" both give the parts 3, 01 and 411.
+                string[] array = System.Text.RegularExpressions.Regex.Replace(this._type.Version, "_", "").Split('.');
+                // Trimming zeros turns "01" into "1" and "0" into an empty string, which then
+                // converts to the default 0. Any part above 3, 1 or 411 respectively selects the
+                // newer layout; fewer than three parts keeps the older one.
+                if (array.Length >= 3 && (Conversion.ToInt(array[0].Trim('0'), 0) > 3 || Conversion.ToInt(array[1].Trim('0'), 0) > 1 || Conversion.ToInt(array[2].Trim('0'), 0) > 411))
+                {
+                    flag = false;
+                }
+            }
+            if (flag)
+            {
+                return this.CroppedBitmap1(labelProperty, canvas);
+            }
+            return this.CroppedBitmap3(labelProperty, canvas);
+        }
+
+        /// <summary>
+        /// Newer-firmware layout: margins are split evenly on both sides when upright or upside
+        /// down.
+        /// </summary>
+        public BitmapSource CroppedBitmap3(LablePropertyCache labelProperty, Canvas canvas)
+        {
+            canvas.Background = new SolidColorBrush(Colors.White);
+            Viewbox viewbox = new Viewbox();
+            viewbox.StretchDirection = StretchDirection.Both;
+            viewbox.Stretch = Stretch.Fill;
+            Canvas canvas2 = new Canvas();
+            Viewbox viewbox2 = new Viewbox();
+            // Label millimetres times 8 gives dots, so a 72 mm wide label is 576 dots, exactly the
+            // head width.
+            double num = labelProperty.LabelHeight * 8.0;
+            double num2 = labelProperty.LabelWidth * 8.0;
+            canvas2.Background = new SolidColorBrush(Colors.White);
+            if (labelProperty.PrintDirection == PrintDirection.Rotate0 || labelProperty.PrintDirection == PrintDirection.Rotate180)
+            {
+                // The bitmap is never narrower than the head, so narrow labels are padded with
+                // white.
+                canvas2.Width = ((PrintMaxWidth > num2) ? PrintMaxWidth : num2);
+                canvas2.Height = num;
+                viewbox.Width = num2 - (double)this.spacew;
+                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Child = canvas;
+                if (labelProperty.PrintDirection == PrintDirection.Rotate180)
+                {
+                    // Upside down, the label is pushed against the right edge, leaving half the
+                    // horizontal margin there.
+                    viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width - (double)this.spacew / 2.0);
+                    viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh / 2.0);
+                }
+                else
+                {
+                    viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew / 2.0);
+                    viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh / 2.0);
+                }
+            }
+            else
+            {
+                viewbox.Width = num2 - (double)this.spacew;
+                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Child = canvas;
+                if (PrintMaxWidth > num2)
+                {
+                    _ = PrintMaxWidth;
+                }
+                // For sideways labels the label height runs across the head, so the bitmap height
+                // is at least the head width.
+                double num3 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
+                if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
+                {
+                    viewbox.SetValue(Canvas.TopProperty, 0.0);
+                    viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew);
+                }
+                else
+                {
+                    // Rotated right, the label sits at the bottom of the padded area.
+                    viewbox.SetValue(Canvas.TopProperty, num3 - viewbox.Height);
+                    viewbox.SetValue(Canvas.LeftProperty, 0.0);
+                }
+                canvas2.Width = num2;
+                canvas2.Height = num3;
+            }
+            canvas2.Children.Add(viewbox);
+            viewbox2.Child = canvas2;
+            viewbox2.Width = canvas2.Width;
+            viewbox2.Height = canvas2.Height;
+            // Renders at the head width, so wider labels are scaled down to fit.
+            return DesignerCanvas.CreateBitmap(viewbox2, PrintMaxWidth, -1.0, false);
+        }
+
+        /// <summary>
+        /// Older-firmware layout: same sizing as the newer one, but margins are not split in half.
+        /// </summary>
+        public BitmapSource CroppedBitmap1(LablePropertyCache labelProperty, Canvas canvas)
+        {
+            canvas.Background = new SolidColorBrush(Colors.White);
+            Viewbox viewbox = new Viewbox();
+            viewbox.StretchDirection = StretchDirection.Both;
+            viewbox.Stretch = Stretch.Fill;
+            Canvas canvas2 = new Canvas();
+            Viewbox viewbox2 = new Viewbox();
+            double num = labelProperty.LabelHeight * 8.0;
+            double num2 = labelProperty.LabelWidth * 8.0;
+            canvas2.Background = new SolidColorBrush(Colors.White);
+            if (labelProperty.PrintDirection == PrintDirection.Rotate0 || labelProperty.PrintDirection == PrintDirection.Rotate180)
+            {
+                canvas2.Width = ((PrintMaxWidth > num2) ? PrintMaxWidth : num2);
+                canvas2.Height = num;
+                viewbox.Width = num2 - (double)this.spacew;
+                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Child = canvas;
+                if (labelProperty.PrintDirection == PrintDirection.Rotate180)
+                {
+                    // Upside down, the full vertical margin goes on top and the label is flush
+                    // right.
+                    viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width);
+                    viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh);
+                }
+                else
+                {
+                    viewbox.SetValue(Canvas.LeftProperty, 0.0);
+                    viewbox.SetValue(Canvas.TopProperty, 0.0);
+                }
+            }
+            else
+            {
+                viewbox.Width = num2 - (double)this.spacew;
+                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Child = canvas;
+                if (PrintMaxWidth > num2)
+                {
+                    _ = PrintMaxWidth;
+                }
+                double num3 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
+                if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
+                {
+                    viewbox.SetValue(Canvas.TopProperty, 0.0);
+                    viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew);
+                }
+                else
+                {
+                    viewbox.SetValue(Canvas.TopProperty, num3 - viewbox.Height);
+                    viewbox.SetValue(Canvas.LeftProperty, 0.0);
+                }
+                canvas2.Width = num2;
+                canvas2.Height = num3;
+            }
+            canvas2.Children.Add(viewbox);
+            viewbox2.Child = canvas2;
+            viewbox2.Width = canvas2.Width;
+            viewbox2.Height = canvas2.Height;
+            return DesignerCanvas.CreateBitmap(viewbox2, PrintMaxWidth, -1.0, false);
+        }
+    }
+}

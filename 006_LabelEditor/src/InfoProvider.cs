@@ -1,0 +1,51 @@
+namespace LabelEditor
+{
+    public delegate int ItemComparer(DesignerItem item1, DesignerItem item2);
+
+    public delegate void NoteExpandedEvent(bool IsExpanded, BaseItem itemObj);
+
+    /// <summary>
+    /// Numeric values may be persisted, so keep the existing numbers.
+    /// </summary>
+    public enum ObjectType
+    {
+        Select = 0,
+        Barcode1D = 1,
+        Barcode2D = 2,
+        PDF417 = 3,
+        Text = 4,
+        Table = 5,
+        Image = 6,
+        Line = 7,
+        Rectangle = 8,
+        TableText = 9,
+        arch = 10,
+        leftArrow = 11,
+        rightArrow = 12,
+        Cylinder = 13
+    }
+
+    public interface ISpyInfoChange
+    {
+        void OnInfoChanged(InfoChangeType type);
+    }
+
+    public enum PrintDirection
+    {
+        Horizontal = 0,
+        RotateLeft90 = 1,
+        RotateRight90 = 2,
+        Rotate180 = 3
+    }
+
+    /// <summary>
+    /// Power-of-two values allow flag combinations.
+    /// </summary>
+    public enum SupportedStyle
+    {
+        None = 0,
+        Normal = 1,
+        Italic = 2,
+        Oblique = 4
+    }
+}

@@ -1,0 +1,521 @@
+using CommonLibrary;
+using CommonLibrary.ApiBLL;
+using CommonLibrary.Comm;
+using Beldator.Helpers;
+using LabelEditor;
+using LabelEditor.BLL;
+using LabelEditor.Objects;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Shapes;
+
+namespace LabelEditor
+{
+	/// <summary>
+	/// LabelTemplateSelectDialog.xaml 的交互逻辑
+	/// </summary>
+	public partial class LabelTemplateSelectDialog : Window
+	{
+		public string Filename = "";
+		/// <summary>
+		/// 选中的是否是官方模板
+		/// </summary>
+		public bool IsTemplate = true;
+
+        ListItemClass SelectedItem;
+        public LabelTemplateSelectDialog()
+		{
+			this.InitializeComponent();
+		}
+
+		private void Window_Loaded(object sender, RoutedEventArgs e)
+		{
+            InitTreeView();
+		}
+
+        private void TreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            xTemplateItemsList.ApplyTemplate();
+            TextBlock textBlockTitle = xTemplateItemsList.Template.FindName("xTemplateItemsList_Title", xTemplateItemsList) as TextBlock;
+
+			xTemplateItemsList.Items.Clear();
+            SelectedItem = null;
+            btnOK.IsEnabled = false;
+            if (treeView.SelectedItem != null)
+            {
+                if (treeView.SelectedItem is LocalFileItemNote)
+                {
+                    LocalFileItemNote note = (LocalFileItemNote)treeView.SelectedItem;
+                    textBlockTitle.Text = note.name;
+                    string filepath = note.path;
+                    string hashtableFilename = filepath + "\\thumbnailtemp.dat";
+                    Hashtable hashtable = IOHelper.GetHashTableByDat(hashtableFilename);
+                    var filelist = Directory.GetFileSystemEntries(filepath, "*.wdf");
+                    foreach (var file in filelist)
+                    {
+                        ListItemClass listItemClass = new ListItemClass();
+                        listItemClass.ImageFileName = ProjectFileToImage1(file, ref hashtable);
+                        listItemClass.Name = System.IO.Path.GetFileName(file);
+                        listItemClass.FilePath = file;
+                        xTemplateItemsList.Items.Add(listItemClass);
+                    }
+                    IOHelper.SaveHashTableByDat(hashtableFilename, hashtable);
+                }
+                else if (treeView.SelectedItem is publicCategoryNote)
+                {
+                    if (ApiHelp.MyLoginSession == "")
+                    {
+                        if (Owner != null)
+                            ((InterfaceMainWindow)Owner).functionPanel_SelectionChanged_Fun(LabelEditor.Objects.EnumFunctionItem.LoginRegister);
+                    }
+                    var apiLink = new ApiDictionary(ApiLink.getPublicTemplateTempletList(((publicCategoryNote)treeView.SelectedItem).classification_id));
+                    string code = "";
+                    if (!apiLink.GetCode(ref code))
+                    {
+                        System.Windows.MessageBox.Show(code);
+                        return;
+                    }
+                    object obj = apiLink.GetDataValue<ArrayList>("", null);
+                    foreach (var item in obj as ArrayList)
+                    {
+                        var imgItemArray = ApiDictionaryHelp.GetDicTionary(item);
+                        if (imgItemArray != null)
+                        {
+                            ListItemClass listItemClass = new ListItemClass();
+                            listItemClass.ImageFileName = ApiHelp.BASEURL + "/statics" + Conversion.ToString(imgItemArray["preview_image"], "");
+                            listItemClass.Name = imgItemArray["template_name"].ToString();
+                            xTemplateItemsList.Items.Add(listItemClass);
+                        }
+                    }
+
+                }
+               
+            }
+        }
+
+        private void xTemplateItemsList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            SelectedItem = (ListItemClass)xTemplateItemsList.SelectedItem;
+            btnOK.IsEnabled = true;
+        }
+
+		private void btnOK_Click(object sender, RoutedEventArgs e)
+		{
+            if (SelectedItem != null)
+            {
+                Filename = SelectedItem.FilePath;
+                IsTemplate = true;
+
+                this.EndDialog(true);
+            }
+            else
+            {
+                this.EndDialog(false);
+            }
+            
+		}
+
+		private void XTemplateItemsList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+		{
+            if (SelectedItem != null)
+            {
+                Filename = SelectedItem.FilePath;
+                IsTemplate = true;
+
+                this.EndDialog(true);
+            }
+
+		}
+
+		#region 显示文件夹
+
+
+        /// <summary>
+        /// 初始化树根元素
+        /// </summary>
+        private void InitTreeView()
+        {
+            Root_Load();
+        }
+
+        private publicCategory _publicCategory;
+        public publicCategory PublicCategory
+        {
+            get
+            {
+                if (_publicCategory == null)
+                {
+                    _publicCategory = new publicCategory();
+                    _publicCategory.child = new ObservableCollection<BaseItem>()
+                    {
+                        new LoadData()
+                    };
+                    _publicCategory.DoNoteEvent = publicCategoryExpandedEvent;
+                }
+                return _publicCategory;
+            }
+        }
+
+        private privateCategory _privateCategory;
+        public privateCategory PrivateCategory
+        {
+            get
+            {
+                if (_privateCategory == null)
+                {
+                    _privateCategory = new privateCategory();
+                    _privateCategory.child = new ObservableCollection<BaseItem>()
+                    {
+                        new LoadData()
+                    };
+                }
+                return _privateCategory;
+            }
+        }
+
+        private void Root_Load()
+        {
+            ObservableCollection<ParentItem> obj = new ObservableCollection<ParentItem>();
+            ObservableCollection<BaseItem> localNote = new ObservableCollection<BaseItem>();
+            var folder =  Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName +
+				(System.Globalization.CultureInfo.CurrentCulture.Name.Equals("en-US") ? "\\TemplateEN" : "\\Template");
+			foreach (string file in Directory.EnumerateDirectories(folder))
+            {
+                string filename = System.IO.Path.GetFileNameWithoutExtension(file);
+                localNote.Add(new LocalFileItemNote()
+                {
+                    name = filename,
+                    path = folder + "\\" + filename
+                });
+            }
+            obj.Add(new LocalFileNote()
+            {
+                child = localNote
+            });
+            obj.Add(PublicCategory);//公共模板
+            obj.Add(PrivateCategory);//私有模板
+
+            //设置更新
+            ObservableCollection<BaseItem> set = new ObservableCollection<BaseItem>()
+			{
+				new setupForUpdateNode()
+            };
+            obj.Add(new setupNode()
+            {
+                child = set,
+                IsExpanded = true
+            });
+
+            treeView.ItemsSource = obj;
+        }
+
+        public void publicCategoryNoteExpandedEvent(bool IsExpanded, BaseItem itemObj)
+        {
+
+            object pub = PublicCategory.jsonobj;
+            if (pub != null && pub is ArrayList)
+            {
+                publicCategoryNote note = (publicCategoryNote)itemObj;
+                int id = note.classification_id;
+                ArrayList list = (ArrayList)pub;
+                ArrayList childlist = publicCategoryNoteFindChildById(id, list);
+                if (childlist != null)
+                {
+                    ObservableCollection<BaseItem> child = new ObservableCollection<BaseItem>();
+                    for (int j = 0; j < childlist.Count; j++)
+                    {
+                        Dictionary<string, object> temp2 = ApiDictionaryHelp.GetDicTionary(childlist[j]);
+
+                        publicCategoryNote note2 = new publicCategoryNote()
+                        {
+                            name = Conversion.ToString(temp2["classification_name"], ""),
+                            classification_id = Conversion.ToInt(temp2["classification_id"], -1),
+                            parent_id = Conversion.ToInt(temp2["parent_id"], -1)
+                        };
+                        if (temp2["children"] != null && temp2["children"] is ArrayList && ((ArrayList)temp2["children"]).Count > 0)
+                        {
+                            note2.child = new ObservableCollection<BaseItem>()
+                            {
+                                new LoadData()
+                            };
+                            note2.DoNoteEvent = publicCategoryNoteExpandedEvent;
+                        }
+                        else
+                            note2.child = null;
+                        child.Add(note2);
+                    }
+                    note.child = child;
+                }
+            }
+        }
+
+        private ArrayList publicCategoryNoteFindChildById(int findid, ArrayList sublist)
+        {
+            if (sublist != null)
+            {
+                for (int i = 0; i < sublist.Count; i++)
+                {
+                    Dictionary<string, object> temp = ApiDictionaryHelp.GetDicTionary(sublist[i]);
+                    int id = Conversion.ToInt(temp["classification_id"], -1);
+                    if (temp["children"] != null && temp["children"] is ArrayList && ((ArrayList)temp["children"]).Count > 0)
+                    {
+                        if (id == findid)
+                        {
+                            return (ArrayList)temp["children"];
+                        }
+                        else
+                        {
+                            var child = publicCategoryNoteFindChildById(findid, (ArrayList)temp["children"]);
+                            if (child != null)
+                            {
+                                return child;
+                            }
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+
+        public void publicCategoryExpandedEvent(bool IsExpanded, BaseItem itemObj)
+        {
+            if (PublicCategory.jsonobj == null)
+            {
+
+                ApiDictionary obj = new ApiDictionary(ApiLink.getPublicCategory());
+                ArrayList temp = obj.GetDataValue<ArrayList>("", null);
+                ObservableCollection<BaseItem> child = new ObservableCollection<BaseItem>();
+                for (int i = 0; i < temp.Count; i++)
+                {
+                    Dictionary<string, object> temp2 = obj.GetDicTionary(temp[i]);
+
+                    publicCategoryNote note = new publicCategoryNote()
+                    {
+                        name = Conversion.ToString(temp2["classification_name"], ""),
+                        classification_id = Conversion.ToInt(temp2["classification_id"], -1),
+                        parent_id = Conversion.ToInt(temp2["parent_id"], -1)
+                    };
+                    if (temp2["children"] != null && temp2["children"] is ArrayList)
+                    {
+                        note.child = new ObservableCollection<BaseItem>()
+                        {
+                            new LoadData()
+                        };
+                        note.DoNoteEvent = publicCategoryNoteExpandedEvent;
+                    }
+                    else
+                        note.child = null;
+                    child.Add(note);
+                }
+                PublicCategory.child = child;
+                PublicCategory.jsonobj = temp;
+            }
+        }
+
+        #endregion
+
+        #region  图片生成
+        /// <summary>
+        /// 项目文件转换为图片
+        /// </summary>
+        /// <param name="fileName"></param>
+        /// <returns></returns>
+        public string ProjectFileToImage1(string fileName, ref Hashtable modifyha)
+        {
+            string mainfolder = System.IO.Path.GetDirectoryName(fileName);
+            string checkfile = mainfolder + "\\exis";
+            string filetoken = "";
+            if (!File.Exists(checkfile))
+            {
+                filetoken = Guid.NewGuid().ToString();
+                File.WriteAllText(checkfile, filetoken);
+            }
+            else
+            {
+                filetoken = File.ReadAllText(checkfile);
+                if (filetoken.Length <= 10)
+                {
+                    filetoken = Guid.NewGuid().ToString();
+                    File.WriteAllText(checkfile, filetoken);
+                }
+            }
+
+            string shortname = System.IO.Path.GetFileName(fileName);
+            string folder = System.Environment.CurrentDirectory + @"\temp" + "\\" + filetoken + "\\";
+            string tagfilename = shortname + ".jpg";
+
+            if (!Directory.Exists(folder))
+            {
+                Directory.CreateDirectory(folder);
+            }
+
+            if (modifyha != null && modifyha.Contains(shortname) && modifyha[shortname] is ArrayList)
+            {
+                ArrayList arr = (ArrayList)modifyha[shortname];
+                if (arr.Count == 2)
+                {
+                    DateTime cachedatetime = Conversion.ToDate(arr[1], DateTime.MinValue);
+                    tagfilename = arr[0].ToString();
+                    if (File.Exists(folder + tagfilename))
+                    {
+                        FileInfo fi = new FileInfo(fileName);
+                        DateTime mfdatetime = fi.LastWriteTime;
+                        if (cachedatetime >= mfdatetime)//如果文件修改时间不晚于缓存时间，则直接返回
+                        {
+                            return folder + tagfilename;
+                        }
+                    }
+                }
+            }
+
+            System.Windows.Controls.Canvas _card = new System.Windows.Controls.Canvas();
+            _card.Background = System.Windows.Media.Brushes.White;
+            using (var ci = new OverrideBusyCursor())
+            {
+                if (!System.IO.File.Exists(fileName))
+                    return null;
+
+                ArrayList objs = null;
+
+                LabelProperty lbprop = null;
+                DataManager datafile = null;
+                try
+                {
+                        using (System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(new System.IO.StreamReader(fileName)))
+                        {
+                            objs = System.Windows.Markup.XamlReader.Load(xmlReader) as ArrayList;
+                            if (objs == null || objs.Count <= 0)
+                                throw new InvalidDataException();
+                            foreach (var item in objs)
+                            {
+
+                                if (item is LabelProperty)
+                                {
+                                    if (lbprop != null)
+                                        throw new InvalidDataException();
+                                    lbprop = item as LabelProperty;
+                                }
+                                else if (item is DataManager)
+                                {
+                                    if (datafile != null)
+                                        throw new InvalidDataException();
+                                    datafile = item as DataManager;
+                                }
+                            }
+                        }
+                }
+                catch (System.Windows.Markup.XamlParseException ex)
+                {
+                    ci.Dispose();
+                    MyMessageBox.Show(this, string.Format((string)Application.Current.Resources["LoadFileParseError"], ex.LineNumber, ex.LinePosition), MessageBoxButton.OK, MessageBoxImage.Error);
+                    return null;
+                }
+                catch (Exception)
+                {
+                    ci.Dispose();
+                    MyMessageBox.Show(this, (string)Application.Current.Resources["LoadFileUnknownError"], MessageBoxButton.OK, MessageBoxImage.Error);
+                    return null;
+                }
+
+                _card.Width = lbprop.LabelWidth * 300.0 / 25.4;
+                _card.Height = lbprop.LabelHeight * 300.0 / 25.4;
+                _card.SnapsToDevicePixels = true;
+
+                foreach (object obj in objs)
+                {
+                    DesignerItem designerItem = obj as DesignerItem;
+                    if (designerItem != null && designerItem.Content is IItemContent)
+                    {
+                        Control content = designerItem.Content as Control;
+                        if (content != null)
+                        {
+                            content.BeginInit();
+                            if (content is ObjectTable)
+                            {
+                                ((ObjectTable)designerItem.Content).Measure(new System.Windows.Size(designerItem.Width, designerItem.Height));
+                                ((ObjectTable)designerItem.Content).Arrange(new System.Windows.Rect(0, 0, designerItem.Width, designerItem.Height));
+                                (designerItem.Content as ObjectTable).Refresh();
+                            }
+                            designerItem.IsSelected = false;
+
+                            _card.Children.Add(designerItem);
+                            content.EndInit();
+                            designerItem.UpdateLayout();
+                        }
+                    }
+                }
+
+                Viewbox vb = new Viewbox();
+                vb.StretchDirection = StretchDirection.Both;
+                vb.Stretch = Stretch.Fill;
+                vb.Width = 480;
+                vb.Height = 300;
+                vb.Child = _card;
+
+                var rtb = new RenderTargetBitmap((int)vb.Width, (int)vb.Height, 300, 300, System.Windows.Media.PixelFormats.Pbgra32);
+
+                vb.Measure(new Size((int)(vb.Width), (int)(vb.Height)));
+                vb.Arrange(new Rect(new Size((int)(vb.Width), (int)(vb.Height))));
+                rtb.Render(vb);
+
+
+                if (File.Exists(folder + tagfilename))
+                {
+                    try
+                    {
+                        File.Delete(folder + tagfilename);
+                    }
+                    catch
+                    {
+                        tagfilename = shortname + System.DateTime.Now.ToString("yyyyMMddHHmmssffff") + ".jpg";
+                    }
+                }
+
+                ImageUtils.SaveBitmap(rtb, folder + tagfilename, 10, false);
+                rtb = null;
+
+                if (modifyha == null)
+                    modifyha = new Hashtable();
+                ArrayList ctemp = new ArrayList();
+                ctemp.Add(tagfilename);
+                ctemp.Add(DateTime.Now);
+                if (modifyha.Contains(shortname))
+                {
+                    modifyha[shortname] = ctemp;
+                }
+                else
+                {
+                    modifyha.Add(shortname, ctemp);
+                }
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+                return folder + tagfilename;
+            }
+        }
+
+
+
+        #endregion
+
+
+
+        public class ListItemClass
+        {
+            public string ImageFileName{get;set;}
+            public string Name { get; set; }
+            public string FilePath { get; set; }
+        }
+    }
+}
