@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Reflection;
 using System.Resources;
@@ -110,6 +111,9 @@ namespace ApplicationUpdater
             string LanguageDll = Path.Combine(localPathBase, "Language.dll");
             File.Copy(Path.Combine(appBasePath, "Updater.exe"), updaterExe, true);
             File.Copy(Path.Combine(appBasePath, "Language.dll"),LanguageDll, true);
+            string appConfig = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            if (File.Exists(appConfig))
+                File.Copy(appConfig, updaterExe + ".config", true);
             ProcessStartInfo psi = new ProcessStartInfo(updaterExe);
             psi.UseShellExecute = true;
             psi.WorkingDirectory = updaterExe.Substring(0, updaterExe.LastIndexOf(Path.DirectorySeparatorChar));
@@ -121,6 +125,24 @@ namespace ApplicationUpdater
                 + " " + Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(updateInfo.AppVersion.ToString()));
             System.Diagnostics.Process.Start(psi);
         }
+        /// <summary>
+        /// Unpacks a version archive over the program's files in appBasePath, replacing the files it
+        /// holds and leaving the others.
+        /// </summary>
+        public static void ReplaceFiles(string archive, string appBasePath)
+        {
+            using (ZipArchive zip = ZipFile.OpenRead(archive))
+            {
+                foreach (ZipArchiveEntry entry in zip.Entries)
+                {
+                    string target = Path.Combine(appBasePath, entry.FullName);
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    if (entry.Name.Length > 0)
+                        entry.ExtractToFile(target, true);
+                }
+            }
+        }
+
         string _callExeName = null;
         public string CallExeName
         {
