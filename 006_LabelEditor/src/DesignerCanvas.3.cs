@@ -404,16 +404,16 @@ namespace LabelEditor
                     Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/ObjectRectangle.cur");
                     break;
                 case ObjectType.arch:
-                    Cursor = CreateResourceCursor("LabelEditorLibrary;component/Cursors/objectarched.cur");
+                    Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/objectarched.cur");
                     break;
                 case ObjectType.leftArrow:
-                    Cursor = CreateResourceCursor("LabelEditorLibrary;component/Cursors/objectleftarrow.cur");
+                    Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/objectleftarrow.cur");
                     break;
                 case ObjectType.rightArrow:
-                    Cursor = CreateResourceCursor("LabelEditorLibrary;component/Cursors/objectrightarrow.cur");
+                    Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/objectrightarrow.cur");
                     break;
                 case ObjectType.Cylinder:
-                    Cursor = CreateResourceCursor("LabelEditorLibrary;component/Cursors/objectCylinder.cur");
+                    Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/objectCylinder.cur");
                     break;
                 default:
                     Cursor = Cursors.Arrow;
