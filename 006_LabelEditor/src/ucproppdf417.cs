@@ -30,8 +30,8 @@ namespace LabelEditor
 
             // Each combo's selected Tag is read as the library enum, so the combos must carry
             // these enum types.
-            Item.CodeEncodeMode = this.cboCodeEncodeMode.GetSelectedTag<Dz.PDF417Net.Encoding.CodeEncodingMode>();
-            Item.ErrorCorrectLevel = this.cboErrorCorrectionLevel.GetSelectedTag<Dz.PDF417Net.Encoding.ErrorCorrectionLevel>();
+            Item.CodeEncodeMode = this.cboCodeEncodeMode.GetSelectedTag<Milelix.PDF417Net.Encoding.CodeEncodingMode>();
+            Item.ErrorCorrectLevel = this.cboErrorCorrectionLevel.GetSelectedTag<Milelix.PDF417Net.Encoding.ErrorCorrectionLevel>();
             return UcPPChangeType.General;
         }
 

@@ -1,6 +1,5 @@
 using CodeProtect_Alg;
 using CommonLibrary.Comm;
-using Milelix.PaperControlLibrary;
 using LabelEditor.Constants;
 using System;
 using System.Collections;

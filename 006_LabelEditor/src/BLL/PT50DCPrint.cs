@@ -1,5 +1,5 @@
-using Dz.PDF417Net.Encoding;
-using Dz.PaperLibrary;
+using Milelix.PDF417Net.Encoding;
+using Milelix.PaperLibrary;
 using Gma.QrCodeNet.Encoding;
 using System.Runtime.Serialization.Json;
 using System.Windows.Controls;

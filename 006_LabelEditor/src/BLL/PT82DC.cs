@@ -1,6 +1,5 @@
 using CommonLibrary.Comm;
-using Dz.PaperLibrary;
-using Dz.PaperLibrary.FuSheng;
+using Milelix.PaperLibrary;
 using Dz.PixelAlign.Win.PrintHelper;
 using Dz.PrintImgHelp;
 using System.Drawing.Imaging;

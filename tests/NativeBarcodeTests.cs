@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using Milelix.Barcode1D.Encoding;
+using Xunit;
+using ZXing;
+using ZXing.Common;
+using ZXing.OneD;
+
+namespace LabelDesigner.Tests
+{
+    public class NativeBarcodeTests
+    {
+        // Reads a pattern ('2' bar, '1' space, one a module) back with ZXing's reader.
+        private static string Read(string pattern, OneDReader reader)
+        {
+            BitArray row = new BitArray(pattern.Length + 40);
+            for (int i = 0; i < pattern.Length; i++)
+                if (pattern[i] == '2')
+                    row[i + 20] = true;
+            return reader.decodeRow(0, row, new Dictionary<DecodeHintType, object>()).Text;
+        }
+
+        [Fact]
+        public void Codabar_Code39_and_ITF25_patterns_read_back_with_their_check_characters()
+        {
+            string pattern, shown;
+            Assert.True(BCGEN1D.GenerateCodabar("A1234B", false, true, VerifyCharType.Mod43, CodabarLeadingChar.Auto, CodabarLeadingChar.Auto, out pattern, out shown));
+            Assert.Equal("A12345B", shown);
+            Assert.Equal("12345", Read(pattern, new CodaBarReader()));
+
+            Assert.True(BCGEN1D.GenerateCode39("HELLO-39", false, true, VerifyCharType.Mod43, out pattern, out shown));
+            Assert.Equal("*HELLO-39G*", shown);
+            Assert.Equal("HELLO-39G", Read(pattern, new Code39Reader()));
+
+            Assert.True(BCGEN1D.GenerateITF25("1234567", false, VerifyCharType.Mod10, out pattern, out shown));
+            Assert.Equal("12345670", shown);
+            Assert.Equal("12345670", Read(pattern, new ITFReader()));
+        }
+
+        [Fact]
+        public void Native_encoders_fail_on_invalid_text_unless_told_to_use_the_default()
+        {
+            string pattern, shown;
+            Assert.False(BCGEN1D.GenerateCode39("abc", false, false, VerifyCharType.None, out pattern, out shown));
+            Assert.Equal("", pattern);
+            Assert.False(BCGEN1D.GenerateITF25("12345", false, VerifyCharType.None, out pattern, out shown));
+            Assert.False(BCGEN1D.GenerateCode39(new string('A', BCGEN1D.MaxBarcodeLen), false, true, VerifyCharType.None, out pattern, out shown));
+            Assert.True(BCGEN1D.GenerateCode39("abc", true, false, VerifyCharType.None, out pattern, out shown));
+            Assert.True(BCGEN1D.isDefaultValue(shown));
+        }
+
+        [Fact]
+        public void GenerateAuto_tries_ITF25_then_Codabar_then_Code128()
+        {
+            string pattern, shown;
+            Assert.Equal(CodeEncodingType.ITF25, BCGEN1D.GenerateAuto("123456", out pattern, out shown));
+            Assert.Equal("123456", Read(pattern, new ITFReader()));
+            // even length: ITF25 is tried first and refuses the letters
+            Assert.Equal(CodeEncodingType.Codabar, BCGEN1D.GenerateAuto("A12B", out pattern, out shown));
+            Assert.Equal("12", Read(pattern, new CodaBarReader()));
+            // ITF25 and Codabar both refuse '#'
+            Assert.Equal(CodeEncodingType.Code128, BCGEN1D.GenerateAuto("A1#B", out pattern, out shown));
+            Assert.Equal("A1#B", Read(pattern, new Code128Reader()));
+        }
+    }
+}
