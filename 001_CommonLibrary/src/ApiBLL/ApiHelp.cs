@@ -1,6 +1,7 @@
 using CommonLibrary.Comm;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 
 
 namespace CommonLibrary.ApiBLL
@@ -12,7 +13,12 @@ namespace CommonLibrary.ApiBLL
     /// </summary>
     public class ApiHelp
     {
-        public static string BASEURL = "https://app1.docprint.example:8099";
+        /// <summary>
+        /// The cloud address. The appSettings key CloudBaseUrl in the program's .config file points
+        /// it elsewhere, e.g. at the stand-in server (stubs/cloud-server); without the key this
+        /// address is used.
+        /// </summary>
+        public static string BASEURL = ConfigurationManager.AppSettings["CloudBaseUrl"] ?? "https://app1.docprint.example:8099";
         /// <summary>
         /// Computed on each read, so a change to BASEURL takes effect on the next call.
         /// </summary>
@@ -96,7 +102,7 @@ namespace CommonLibrary.ApiBLL
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.ToString());
+                ShowError(ex);
             }
             return "";
         }
@@ -153,10 +159,19 @@ namespace CommonLibrary.ApiBLL
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.ToString());
+                ShowError(ex);
             }
             return "";
         }
         #endregion
+
+        /// <summary>
+        /// Kept out of the request methods so they load without WPF; the box is only needed once
+        /// a call fails.
+        /// </summary>
+        private static void ShowError(Exception ex)
+        {
+            System.Windows.MessageBox.Show(ex.ToString());
+        }
     }
 }

@@ -101,13 +101,13 @@ namespace CommonLibrary.Comm
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             // ContentLength must be set before GetRequestStream and must match the number of bytes
-            // written to the body.
+            // written to the body, so the body is written in UTF-8 too (without a byte order mark).
             request.ContentLength = System.Text.Encoding.UTF8.GetByteCount(data);
             request.UseDefaultCredentials = true;
             // Sends the body right after the headers instead of waiting for a 100-Continue reply.
             request.ServicePoint.Expect100Continue = false;
             Stream stream = request.GetRequestStream();
-            StreamWriter sw = new StreamWriter(stream, Encoding.GetEncoding("gb2312"));
+            StreamWriter sw = new StreamWriter(stream, new UTF8Encoding(false));
             sw.Write(data);
             sw.Flush();
             sw.Close();
@@ -162,6 +162,9 @@ namespace CommonLibrary.Comm
         public static String HttpPostData(String url, String fileNameKey, String filePath, Dictionary<string, string> PostParam, Dictionary<string, string> GetParam = null)
         {
             string retString = "";
+            // The signed query fields go on the URL, as in HttpPost; the router reads the method
+            // and the sign from them.
+            url = GetParamUrl(url, GetParam);
             // The boundary is the current tick count in hex. It only has to be absent from the
             // file bytes and the header text.
             String boundary = DateTime.Now.Ticks.ToString("x");

@@ -1,0 +1,116 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using CommonLibrary.ApiBLL;
+using CommonLibrary.Comm;
+using Xunit;
+
+namespace LabelDesigner.Tests
+{
+    /// <summary>
+    /// Starts the stand-in cloud server (stubs/cloud-server) on a free local port and points
+    /// ApiHelp.BASEURL at it.
+    /// </summary>
+    public sealed class CloudStandIn : IDisposable
+    {
+        private readonly Process server;
+        private readonly string uploads;
+
+        public CloudStandIn()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "LabelDesigner.sln"))) root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            string script = Path.Combine(root, "stubs", "cloud-server", "server.py");
+            uploads = Path.Combine(Path.GetTempPath(), "cloud-uploads-" + port);
+            server = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" --port {port} --uploads \"{uploads}\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            });
+            // Its request log is read and dropped, so a full pipe never stalls it.
+            server.BeginErrorReadLine();
+            // The server prints its address once it listens.
+            Assert.NotNull(server.StandardOutput.ReadLine());
+            ApiHelp.BASEURL = "http://127.0.0.1:" + port;
+        }
+
+        public void Dispose()
+        {
+            server.Kill();
+            server.WaitForExit();
+            if (Directory.Exists(uploads)) Directory.Delete(uploads, true);
+        }
+    }
+
+    public class CloudTests : IClassFixture<CloudStandIn>
+    {
+        [Fact]
+        public void Signing_in_browsing_the_templates_and_signing_out()
+        {
+            string desc = "";
+            var login = new ApiDictionary(ApiLink.userLogin("张三", "密码123"));
+            Assert.True(login.GetCode(ref desc));
+            Assert.Equal("张三", login.GetDataValue("user_name", ""));
+            string session = login.GetDataValue("session", "");
+            Assert.NotEqual("", session);
+            ApiHelp.MyLoginSession = session;
+
+            var categories = new ApiDictionary(ApiLink.getPublicCategory()).GetDataValue<ArrayList>("", null);
+            var shipping = ApiDictionaryHelp.GetDicTionary(categories[0]);
+            var parcels = ApiDictionaryHelp.GetDicTionary(((ArrayList)shipping["children"])[0]);
+            Assert.Equal(3, Conversion.ToInt(parcels["classification_id"], -1));
+
+            var list = new ApiDictionary(ApiLink.getPublicTemplateTempletList(3));
+            Assert.True(list.GetCode(ref desc));
+            ArrayList templates = list.GetDataValue<ArrayList>("", null);
+            Assert.Equal(2, templates.Count);
+            Assert.Equal("Address 60x40", ApiDictionaryHelp.GetDicTionary(templates[1])["template_name"]);
+
+            var one = new ApiDictionary(ApiLink.getPublicTemplateTempletItem("201"));
+            Assert.Equal("Price tag 40x30", one.GetDataValue("template_name", ""));
+
+            Assert.True(new ApiDictionary(ApiLink.userLoginOut()).GetCode(ref desc));
+            Assert.Equal("", ApiHelp.MyLoginSession);
+            // The server ended the session: a call still carrying it is refused.
+            ApiHelp.MyLoginSession = session;
+            Assert.False(new ApiDictionary(ApiLink.getPublicTemplateTempletList(3)).GetCode(ref desc));
+            Assert.Equal("未登录或登录过期", desc);
+            ApiHelp.MyLoginSession = "";
+        }
+
+        [Fact]
+        public void A_file_upload_goes_out_signed_as_multipart()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "upload-" + Guid.NewGuid().ToString("N") + ".bin");
+            byte[] content = new byte[10000];
+            new Random(1).NextBytes(content);
+            File.WriteAllBytes(file, content);
+            try
+            {
+                var post = new Dictionary<string, string>();
+                var get = new Dictionary<string, string>();
+                string session = new ApiDictionary(ApiLink.userLogin("13800000000", "123456")).GetDataValue("session", "");
+                var answer = new ApiDictionary(ApiHelp.PostPtApi("file.upload", "", ref post, ref get, file, "file", session));
+                string desc = "";
+                Assert.True(answer.GetCode(ref desc));
+                Assert.Equal(Path.GetFileName(file), answer.GetDataValue("file_name", ""));
+                string md5 = BitConverter.ToString(MD5.Create().ComputeHash(content)).Replace("-", "").ToLower();
+                Assert.Equal(md5, answer.GetDataValue("md5", ""));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+    }
+}
