@@ -22,7 +22,31 @@ namespace LabelEditor
         arch = 10,
         leftArrow = 11,
         rightArrow = 12,
-        Cylinder = 13
+        Cylinder = 13,
+
+        // Kinds the main window and MainFrm name that no item class draws.
+        TextArea = 14,
+        NcrParaNote = 15,
+        Oval = 16,
+        ArrowLine = 17,
+        BidirectionalArrowLine = 18,
+        DoubleLineArrowLine = 19,
+        DateObject = 20,
+        TimeObject = 21,
+        DBTextObject = 22,
+        DBBarcodeObject = 23,
+        DBDateObject = 24,
+
+        // Other names of the kinds above.
+        Pointer = Select,
+        CodeRect = Barcode1D,
+        BarCodeObject = Barcode1D,
+        DBBarcode2DObject = Barcode2D,
+        TextObject = Text,
+        TableObject = Table,
+        ImageObject = Image,
+        LineObject = Line,
+        RectObject = Rectangle
     }
 
     public interface ISpyInfoChange

@@ -57,7 +57,9 @@ namespace LabelEditor
             this.xTemplateItemsList.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(XTemplateItemsList_MouseDoubleClick);
 
             // Each subfolder becomes one group. The extension-stripping call drops anything after
-            // the last dot in a folder name.
+            // the last dot in a folder name. Without the folder the dialog shows no groups.
+            if (!Directory.Exists(folderPath))
+                return;
             foreach (string newFile in Directory.EnumerateDirectories(folderPath))
             {
                 this.xTemplateGroupList.Items.Add(Path.GetFileNameWithoutExtension(newFile));

@@ -8,7 +8,7 @@ using LabelEditor.com;
 using LabelEditor.Objects;
 using LabelEditorApp.frm;
 using LabelEditorApp.panels;
-using printers.PT3100P;
+using static printers.PT3100P;
 using System;
 using System.ComponentModel;
 using System.Globalization;
@@ -26,7 +26,6 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 
 using LabelEditorApp.Properties;
-using Microsoft.Windows.Controls;
 
 namespace LabelEditorApp
 {
@@ -443,9 +442,36 @@ namespace LabelEditorApp
                 case EnumFunctionItem.NcrParaNoteTool:
                     MyDesigner.CurrentObject = ObjectType.NcrParaNote;
                     break;
-                case EnumFunctionItem.SaveAs:
-                    MyDesigner.OpenFile();
+                case EnumFunctionItem.QRCode:
+                    MyDesigner.CurrentObject = ObjectType.Barcode2D;
                     break;
+                case EnumFunctionItem.PDF417:
+                    MyDesigner.CurrentObject = ObjectType.PDF417;
+                    break;
+                case EnumFunctionItem.arch:
+                    MyDesigner.CurrentObject = ObjectType.arch;
+                    break;
+                case EnumFunctionItem.leftArrow:
+                    MyDesigner.CurrentObject = ObjectType.leftArrow;
+                    break;
+                case EnumFunctionItem.rightArrow:
+                    MyDesigner.CurrentObject = ObjectType.rightArrow;
+                    break;
+                case EnumFunctionItem.Cylinder:
+                    MyDesigner.CurrentObject = ObjectType.Cylinder;
+                    break;
+                case EnumFunctionItem.Template:
+                    // The template browser; the picked template opens as a new, unnamed label.
+                    if (MyDesigner.QuerySaveFile())
+                    {
+                        LabelTemplateSelectDialog templateDialog = new LabelTemplateSelectDialog();
+                        if (templateDialog.ShowDialog(this) && !string.IsNullOrEmpty(templateDialog.Filename) && MyDesigner.OnOpenFile(templateDialog.Filename))
+                        {
+                            DesignerCanvas.theLabelFile = string.Empty;
+                        }
+                    }
+                    break;
+                case EnumFunctionItem.SaveAs:
                 case EnumFunctionItem.SaveSame:
                     MyDesigner.DoSaveAsFile();
                     break;
@@ -508,7 +534,7 @@ namespace LabelEditorApp
                         MyDesigner.CloneItems(DesignerCanvas.XamlContentToItems(text), null);
                     }
                     break;
-                case EnumFunctionItem.Redo:
+                case EnumFunctionItem.Undo:
                     if (MyDesigner.InPlaceEdit)
                     {
                         MyDesigner.inPlaceTextBox.Undo();
@@ -516,7 +542,7 @@ namespace LabelEditorApp
                     }
                     MyDesigner.Undo();
                     break;
-                case EnumFunctionItem.Undo:
+                case EnumFunctionItem.Redo:
                     if (MyDesigner.InPlaceEdit)
                     {
                         MyDesigner.inPlaceTextBox.Redo();
@@ -1150,6 +1176,24 @@ namespace LabelEditorApp
                     break;
                 case ObjectType.DoubleLineArrowLine:
                     editControlPanel.Select(EnumFunctionItem.DoubleLineArrowTool);
+                    break;
+                case ObjectType.Barcode2D:
+                    editControlPanel.Select(EnumFunctionItem.QRCode);
+                    break;
+                case ObjectType.PDF417:
+                    editControlPanel.Select(EnumFunctionItem.PDF417);
+                    break;
+                case ObjectType.arch:
+                    editControlPanel.Select(EnumFunctionItem.arch);
+                    break;
+                case ObjectType.leftArrow:
+                    editControlPanel.Select(EnumFunctionItem.leftArrow);
+                    break;
+                case ObjectType.rightArrow:
+                    editControlPanel.Select(EnumFunctionItem.rightArrow);
+                    break;
+                case ObjectType.Cylinder:
+                    editControlPanel.Select(EnumFunctionItem.Cylinder);
                     break;
                 default:
                     editControlPanel.Select(EnumFunctionItem.MoveTool);

@@ -88,7 +88,7 @@ namespace LabelEditorApp.frm
                 // style, 24-hour clock.
                 ApiHelp.MyLoginTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 
-                ((MainWindow)this.Owner).functionPanel_SelectionChanged_Fun(LabelEditor.Objects.EnumFunctionItem.b39);
+                ((MainWindow)this.Owner).functionPanel_SelectionChanged_Fun(LabelEditor.Objects.EnumFunctionItem.LoginSuccess);
                 // The window is hidden, not closed, so it can be shown again after
                 // InitialiseFrmForShow.
                 this.Hide();
