@@ -2,10 +2,6 @@ using System;
 
 namespace LabelEditor
 {
-    /*
-     declare the delegate type
-     */
-    public delegate void NoteExpandedEvent(Boolean expand,object obj);
     //set noteitem
     /*
     primary note

@@ -297,6 +297,12 @@ namespace LabelEditor
         public static DataManager theDataManager = new DataManager();
         protected static string baseFileName { get { return theLabelFile; } }
 
+        static DataManager()
+        {
+            // Database fields of items read the row of whichever data manager is current.
+            DataProperty.ExternalDataValue = delegate(string fieldName, ref string value) { return theDataManager.GetExternalDataValue(fieldName, ref value); };
+        }
+
         public void UpdateActualDataFile(string oldBaseFile, string newBaseFile)
         {
             // Paths are compared without regard to case, matching file names on Windows.

@@ -20,7 +20,6 @@ using System.IO;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Markup;
 using System.Printing;
-using System.Text.RegularExpressions;
 using System.Windows.Controls.Primitives;
 using printers;
 

@@ -828,6 +828,10 @@ namespace LabelEditor
             Disable = 0,
             NotStart = 1,
             Logging = 2,
+            /// <summary>
+            /// Logging into a change set that StopLogUndoInfo closes, not the dispatcher.
+            /// </summary>
+            LoggingManually = 3,
         }
 
         public void ShowExternalDataProperty()

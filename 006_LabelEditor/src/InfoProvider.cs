@@ -35,7 +35,20 @@ namespace LabelEditor
         Horizontal = 0,
         RotateLeft90 = 1,
         RotateRight90 = 2,
-        Rotate180 = 3
+        Rotate180 = 3,
+
+        /// <summary>
+        /// Other names of the upright direction used by the printer drivers and the PT-3100P tape bar.
+        /// </summary>
+        Rotate0 = Horizontal,
+        None = Horizontal,
+        Forward = Horizontal,
+        正常 = Horizontal,
+        HORIZONTAL = Horizontal,
+        /// <summary>
+        /// Tape running across the head: the label length lies along Y, as for either quarter turn.
+        /// </summary>
+        VERTICAL = RotateRight90
     }
 
     /// <summary>

@@ -159,6 +159,8 @@ namespace LabelEditor.Objects
         GrayColor,
         BlackWhite,
         Dither,
+
+        Black = BlackWhite,
     }
     /// <summary>
     /// 跟随所有者变化的部分,特制带允许的所有者允许拖拽的区域

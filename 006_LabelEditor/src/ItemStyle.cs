@@ -21,6 +21,11 @@ namespace LabelEditor
         Gap,
         Black,
         Unset = 255,
+
+        /// <summary>
+        /// Continuous paper has no gap.
+        /// </summary>
+        Continuous = None,
     }
     public enum ExternalDataType
     {
@@ -61,6 +66,13 @@ namespace LabelEditor
         SystemData = 0x0200,
         DocumentData = 0x0400,
         SequenceData = 0x8000,
+
+        /// <summary>
+        /// Other names of the same flags.
+        /// </summary>
+        System = SystemData,
+        Document = DocumentData,
+        TimeHHMMSS = TimeSS,
 
         All = 0xFFFF
     }

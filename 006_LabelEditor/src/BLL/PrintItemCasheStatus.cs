@@ -26,5 +26,11 @@ namespace LabelEditor.BLL
         /// 放弃
         /// </summary>
         GiveUp,
+
+        /// <summary>
+        /// The item has its printer command, as WaitExecutePrint: PrintController skips items at
+        /// or past it.
+        /// </summary>
+        Initialised = WaitExecutePrint,
     }
 }
