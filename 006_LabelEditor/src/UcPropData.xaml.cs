@@ -202,6 +202,20 @@ namespace LabelEditor
                 cboFieldName.IsEnabled = true;
         }
 
+        /// <summary>
+        /// Lists the document or the system variables the way FillFieldNames lists fields, and
+        /// selects the one the current property names.
+        /// </summary>
+        protected void FillVariableNames(DataType dataType)
+        {
+            cboVariableName.Items.Clear();
+            foreach (string name in SystemInfo.GetVariables(dataType).Keys)
+            {
+                cboVariableName.Items.Add(fieldItemNone.Clone<ComboBoxItem>(name, name));
+            }
+            cboVariableName.SelectString(m_CurrProperty.FieldName);
+        }
+
         #endregion
 
         #region ====== ISpyInfoChange ======
@@ -361,6 +375,7 @@ namespace LabelEditor
                         break;
                     case DataType.Document:
                     case DataType.System:
+                        FillVariableNames(dataType);
                         infoFlagForClock |= (dataType == DataType.System) ? InfoChangeType.System : InfoChangeType.Document;
                         txtShownData.IsReadOnly = true;
                         cboVariableName.Focus();
