@@ -149,8 +149,8 @@ namespace LabelEditor
 
         /// <summary>
         /// Computes ShownValue from the data type: the field's value in the current row, the date
-        /// and time in their formats (joined by a space), the prefix and the clipboard text, or
-        /// DataValue.
+        /// and time in their formats (joined by a space), the prefix and the clipboard text, the
+        /// document or system variable, or DataValue.
         /// </summary>
         public void UpdateShownData()
         {
@@ -168,6 +168,10 @@ namespace LabelEditor
                 case DataType.Clipboard:
                     value = ClipboardPrefix + ReadClipboardText();
                     break;
+                case DataType.Document:
+                case DataType.System:
+                    value = ReadVariable() ?? DataValue;
+                    break;
                 default:
                     value = DataValue;
                     break;
@@ -182,6 +186,19 @@ namespace LabelEditor
             if (date.Length > 0 && clock.Length > 0)
                 return date + " " + clock;
             return date + clock;
+        }
+
+        /// <summary>
+        /// The document or system variable FieldName names, or null when there is none. Kept
+        /// apart like ReadClipboardText.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected string ReadVariable()
+        {
+            string value;
+            if (FieldName != null && Beldator.Helpers.SystemInfo.GetVariables(DataType).TryGetValue(FieldName, out value))
+                return value;
+            return null;
         }
 
         /// <summary>
