@@ -41,7 +41,7 @@ namespace LabelEditor
         /// A change of data type reuses the current-row callback, so CurrentValues is rebuilt, or
         /// emptied when the type becomes None.
         /// </summary>
-        public static readonly DependencyProperty ExternalDataTypeProperty = DependencyProperty.Register("ExternalDataType", typeof(ExternalDataType), typeof(DataManager), new UIPropertyMetadata(ExternalDataType.None, OnCurrentRowChanged));
+        public static readonly DependencyProperty ExternalDataTypeProperty = DependencyProperty.Register("ExternalDataType", typeof(ExternalDataType), typeof(DataManager), new PropertyMetadata(ExternalDataType.None, OnCurrentRowChanged));
 
         [Description("外部数据连接字符串，对于文件类型，是文件的路径名称。")]
         public SuperFileName ConnectionString
@@ -51,7 +51,7 @@ namespace LabelEditor
             // empty clears back to SuperFileName.Empty.
             set { if (value != null && value.CompareTo(ConnectionString) == 0) return; if (value == null || value.IsEmpty) ClearValue(ConnectionStringProperty); else SetValue(ConnectionStringProperty, value); }
         }
-        public static readonly DependencyProperty ConnectionStringProperty = DependencyProperty.Register("ConnectionString", typeof(SuperFileName), typeof(DataManager), new UIPropertyMetadata(SuperFileName.Empty));
+        public static readonly DependencyProperty ConnectionStringProperty = DependencyProperty.Register("ConnectionString", typeof(SuperFileName), typeof(DataManager), new PropertyMetadata(SuperFileName.Empty));
         
         public void SetSuperFileNameForOpenBag(string BagPath)
         {
@@ -67,7 +67,7 @@ namespace LabelEditor
             // An equal description is ignored, so the field-name map is not rebuilt.
             set { if (value != null && value.CompareTo(DataTableDesc) == 0) return; if (value == null) ClearValue(DataTableDescProperty); else SetValue(DataTableDescProperty, value); }
         }
-        public static readonly DependencyProperty DataTableDescProperty = DependencyProperty.Register("DataTableDesc", typeof(TableDesc), typeof(DataManager), new UIPropertyMetadata(null, OnDataTableDescChanged));
+        public static readonly DependencyProperty DataTableDescProperty = DependencyProperty.Register("DataTableDesc", typeof(TableDesc), typeof(DataManager), new PropertyMetadata(null, OnDataTableDescChanged));
         protected static void OnDataTableDescChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             (d as DataManager).OnDataTableDescChanged(e.OldValue as TableDesc, e.NewValue as TableDesc);
@@ -121,7 +121,7 @@ namespace LabelEditor
             // Zero or a negative count clears back to the default of 0.
             set { if (value <= 0) ClearValue(DataTotalRowsProperty); else SetValue(DataTotalRowsProperty, value); }
         }
-        public static readonly DependencyProperty DataTotalRowsProperty = DependencyProperty.Register("DataTotalRows", typeof(int), typeof(DataManager), new UIPropertyMetadata(0));
+        public static readonly DependencyProperty DataTotalRowsProperty = DependencyProperty.Register("DataTotalRows", typeof(int), typeof(DataManager), new PropertyMetadata(0));
 
         [Description("当前数据行的行号，0 表示第一行，>= DataRows 表示已经到数据行尾，没有数据了。")]
         public int CurrentRow
@@ -131,7 +131,7 @@ namespace LabelEditor
             // a negative value.
             set { if (value <= 0) ClearValue(CurrentRowProperty); else SetValue(CurrentRowProperty, value); }
         }
-        public static readonly DependencyProperty CurrentRowProperty = DependencyProperty.Register("CurrentRow", typeof(int), typeof(DataManager), new UIPropertyMetadata(0, OnCurrentRowChanged));
+        public static readonly DependencyProperty CurrentRowProperty = DependencyProperty.Register("CurrentRow", typeof(int), typeof(DataManager), new PropertyMetadata(0, OnCurrentRowChanged));
         protected static void OnCurrentRowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             (d as DataManager).UpdateCurrentRowValues();
@@ -223,7 +223,7 @@ namespace LabelEditor
                 SetValue(CurrentValuesProperty, value);
             }
         }
-        public static readonly DependencyProperty CurrentValuesProperty = DependencyProperty.Register("CurrentValues", typeof(ArrayList), typeof(DataManager), new UIPropertyMetadata(null, OnCurrentValuesChanged));
+        public static readonly DependencyProperty CurrentValuesProperty = DependencyProperty.Register("CurrentValues", typeof(ArrayList), typeof(DataManager), new PropertyMetadata(null, OnCurrentValuesChanged));
         protected static void OnCurrentValuesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             SystemInfo.NotifyChange(InfoChangeType.DatabaseData);
@@ -270,7 +270,7 @@ namespace LabelEditor
         /// This is registered with PropertyChangedObject as the owner type, as are CacheStartRow
         /// below.
         /// </summary>
-        protected static readonly DependencyProperty CacheTableProperty = DependencyProperty.Register("CacheTable", typeof(DataTable), typeof(PropertyChangedObject), new UIPropertyMetadata(null, OnCurrentRowChanged));
+        protected static readonly DependencyProperty CacheTableProperty = DependencyProperty.Register("CacheTable", typeof(DataTable), typeof(PropertyChangedObject), new PropertyMetadata(null, OnCurrentRowChanged));
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int CacheStartRow
@@ -279,7 +279,7 @@ namespace LabelEditor
             // Zero or a negative value clears back to the default of 0.
             protected set { if (value <= 0) ClearValue(CacheStartRowProperty); else SetValue(CacheStartRowProperty, value); }
         }
-        protected static readonly DependencyProperty CacheStartRowProperty = DependencyProperty.Register("CacheStartRow", typeof(int), typeof(PropertyChangedObject), new UIPropertyMetadata(0));
+        protected static readonly DependencyProperty CacheStartRowProperty = DependencyProperty.Register("CacheStartRow", typeof(int), typeof(PropertyChangedObject), new PropertyMetadata(0));
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int CacheCount
@@ -634,6 +634,12 @@ namespace LabelEditor
         {
             CommonLibrary.Comm.ExcelHelper xlhelper = new CommonLibrary.Comm.ExcelHelper();
             xlhelper.tableName = tableName.Name;
+            // The start is pulled back so a full window ends at the last row, using the total
+            // passed in before it is replaced below. For example, total 1000 and maxRows 300 clamp
+            // a start of 900 to 700.
+            if (startRow > totalRows - maxRows)
+                startRow = Math.Max(0, totalRows - maxRows);
+
             DataTable dt = xlhelper.ImportExcel(connectionString, 0, startRow, maxRows, true);
             // The helper may settle on a different sheet name, so the chosen name is written back
             // to the caller's TableName.
@@ -645,12 +651,6 @@ namespace LabelEditor
                     dataTables.Add(new TableName(TableType.Table, s));
                 }
             }
-
-            // The start is pulled back so a full window ends at the last row, using the total
-            // passed in before it is replaced below. For example, total 1000 and maxRows 300 clamp
-            // a start of 900 to 700.
-            if (startRow > totalRows - maxRows)
-                startRow = Math.Max(0, totalRows - maxRows);
 
             if (sourceTypeDesc != null)
             {
