@@ -95,6 +95,7 @@ static int read_records(const char *path, char ****records, int **counts)
     char **fields = NULL, *buf = NULL;
     size_t len = 0, cap = 0;
     *records = NULL; *counts = NULL;
+    if (fgetc(f) != 0xEF || fgetc(f) != 0xBB || fgetc(f) != 0xBF) rewind(f);   /* a UTF-8 mark */
     for (;;)
     {
         c = fgetc(f);
@@ -159,7 +160,7 @@ static void read_schema(const char *dir, const char *table, int *header, char **
     int in = 0;
     while (fgets(line, sizeof line, f))
     {
-        char *s = trim(line), *eq;
+        char *s = trim(strncmp(line, "\xEF\xBB\xBF", 3) == 0 ? line + 3 : line), *eq;   /* a UTF-8 mark */
         if (*s == '[')
         {
             char *e = strchr(s, ']');
