@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Input;
 using System.Windows.Threading;
 
@@ -6,11 +7,12 @@ namespace Beldator.Helpers
 {
     /// <summary>
     /// Shows the wait cursor over the whole application until Dispose, then the cursor it
-    /// replaced.
+    /// replaced. Where WPF is not there (Mono, under the tests) there is no cursor to show and
+    /// it does nothing.
     /// </summary>
     public class OverrideBusyCursor : IDisposable
     {
-        private readonly Cursor previous;
+        private readonly object previous;
         private bool disposed;
 
         public OverrideBusyCursor()
@@ -24,8 +26,8 @@ namespace Beldator.Helpers
         /// </summary>
         public OverrideBusyCursor(bool untilIdle)
         {
-            previous = Mouse.OverrideCursor;
-            Mouse.OverrideCursor = Cursors.Wait;
+            try { previous = Override(true, null); }
+            catch (FileNotFoundException) { disposed = true; return; }
             if (untilIdle)
                 Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(Dispose));
         }
@@ -35,7 +37,18 @@ namespace Beldator.Helpers
             if (disposed)
                 return;
             disposed = true;
-            Mouse.OverrideCursor = previous;
+            Override(false, previous);
+        }
+
+        /// <summary>
+        /// Sets the wait cursor, or the cursor given, and returns the one it replaces. The WPF
+        /// types stay in here, so a missing WPF fails this call and not the class.
+        /// </summary>
+        private static object Override(bool wait, object cursor)
+        {
+            object replaced = Mouse.OverrideCursor;
+            Mouse.OverrideCursor = wait ? Cursors.Wait : (Cursor)cursor;
+            return replaced;
         }
     }
 }
