@@ -41,6 +41,14 @@ namespace LabelEditor
             textb.Dispatcher.Invoke(new Action(() => { textb.Text = string.Format(txt, step); }));//更新UI线程
         }
 
+        /// <summary>
+        /// Shows a remaining count, or a text whose {0} is the current step.
+        /// </summary>
+        public void StepNum(string txt)
+        {
+            StepNum(txt, step);
+        }
+
         public void StepNum1(string txt)
         {
             // This writes textb directly, so it must be called on the UI thread, unlike the

@@ -8,7 +8,7 @@ using LabelEditor.com;
 using LabelEditor.Objects;
 using LabelEditorApp.frm;
 using LabelEditorApp.panels;
-using printers.PT3100P;
+using static printers.PT3100P;
 using System;
 using System.ComponentModel;
 using System.Globalization;

@@ -12,6 +12,21 @@ using System.Windows.Media.Imaging;
 
 namespace LabelEditor.BLL
 {
+    public class T3210 : PrintType
+    {
+        public override String Name
+        {
+            get { return "T3210"; }
+        }
+        /// <summary>
+        /// The 2080-dot head of T3210Print at 8 dots per mm.
+        /// </summary>
+        public override int PrintMaxWidthMM
+        {
+            get { return 260; }
+        }
+    }
+
     /// <summary>
     /// 功能描述    ：T3210Print 
     /// </summary>

@@ -8,6 +8,25 @@ using System.Windows.Media.Imaging;
 namespace LabelEditor.BLL
 {
     /// <summary>
+    /// PT-80DC
+    /// </summary>
+    public class PT80DC : PtDcBase
+    {
+        public PT80DC()
+        {
+            LeftDefaultDistance = 16;
+            TopDefaultDistance = 16;
+        }
+
+        public override string GetName { get { return "PT-80DC"; } }
+        /// <summary>
+        /// The same 576-dot head and width range as PT-82DC, with ESC commands.
+        /// </summary>
+        public override int PrintMaxWidthMM { get { return 80; } }
+        public override int PrintMinWidthMM { get { return 20; } }
+    }
+
+    /// <summary>
     /// Renders labels for this printer model at 8 dots per millimetre with a 576-dot head, using a
     /// single layout regardless of firmware.
     /// </summary>

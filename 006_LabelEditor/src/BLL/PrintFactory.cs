@@ -116,6 +116,10 @@ namespace LabelEditor.BLL
                     else if (_Type is PT112DC)
                     {
                         ptdc = new PT112DCPrint("", _Type);
+                    }
+                    else if (_Type is PT3100P_1)
+                    {
+                        ptdc = new PT3100PPrint("", _Type);
                     }else
                     {
                         ptdc = new PTBaseDCPrint("", _Type);

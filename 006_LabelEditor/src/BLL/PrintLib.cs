@@ -169,6 +169,11 @@ namespace LabelEditor.BLL
             {
                 _PrintType = new PT112DC();
             }
+            else if (name.ToLower() == "pt-3100p" || name.ToLower().StartsWith("pt3100p"))
+            {
+                // The designer lists an attached one as "PT3100P (<device path>)".
+                _PrintType = new PT3100P_1();
+            }
             else if (IsT3200(vpath))
             {
                 _PrintType = new T3200();

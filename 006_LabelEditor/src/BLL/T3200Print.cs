@@ -13,6 +13,18 @@ using System.Windows;
 using System.IO;
 
 namespace LabelEditor.BLL {
+    public class T3200 : PrintType {
+        public override String Name {
+            get { return "T3200"; }
+        }
+        /// <summary>
+        /// The 2080-dot head of T3200Print at 8 dots per mm.
+        /// </summary>
+        public override int PrintMaxWidthMM {
+            get { return 260; }
+        }
+    }
+
     /// <summary>
     /// Turns label images into this printer's raster command stream: rows of 1-bit pixels, repeated
     /// rows folded, each row run-length coded.
