@@ -23,10 +23,10 @@ namespace LabelEditor
         }
 
         /// <summary>
-        /// Where the packs are found: the setting ContentUpdateUrl of the program's config file,
-        /// else the vendor's update site.
+        /// Where the packs are found: the update site, as for the program's own updates (the
+        /// setting UpdateUrl of the program's config file).
         /// </summary>
-        public static string UpdateUrl = ConfigurationManager.AppSettings["ContentUpdateUrl"] ?? "http://app.example/EditorUpdate1";
+        public static string UpdateUrl = ConfigurationManager.AppSettings["UpdateUrl"] ?? "http://app.example/EditorUpdate1";
 
         private UpdateTypeEnum updateType;
         private WebClient client;
