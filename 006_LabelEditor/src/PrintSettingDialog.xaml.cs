@@ -51,8 +51,8 @@ namespace LabelEditor
                 numStartRec.MaxValue = dataManager.DataTotalRows;
                 numStartRec.Value = dataManager.CurrentRow + 1;
             }
-            // As in the label properties, 255 or none is the printer's default (index 0) and the
-            // values from 0 on are the indexes from 1 on.
+            // None (or the label's 255) is the printer's default, index 0; the values from 0 on
+            // are the indexes from 1 on, as in the label properties.
             cboPrintDarkness.SelectedIndex = ToIndex(printerSetting.PrintDarkness, cboPrintDarkness.Items.Count);
             cboPrintSpeed.SelectedIndex = ToIndex(printerSetting.PrintSpeed, cboPrintSpeed.Items.Count);
             chkMirror.IsChecked = printerSetting.MirrowEn;
@@ -69,8 +69,8 @@ namespace LabelEditor
         {
             MyPrinterSetting printerSetting = JobSetting.PrinterSetting;
             printerSetting.PrinterName = cboPrinter.SelectedPrinter;
-            printerSetting.PrintDarkness = cboPrintDarkness.SelectedIndex <= 0 ? 255 : cboPrintDarkness.SelectedIndex - 1;
-            printerSetting.PrintSpeed = cboPrintSpeed.SelectedIndex <= 0 ? 255 : cboPrintSpeed.SelectedIndex - 1;
+            printerSetting.PrintDarkness = cboPrintDarkness.SelectedIndex <= 0 ? (int?)null : cboPrintDarkness.SelectedIndex - 1;
+            printerSetting.PrintSpeed = cboPrintSpeed.SelectedIndex <= 0 ? (int?)null : cboPrintSpeed.SelectedIndex - 1;
             printerSetting.MirrowEn = chkMirror.IsChecked == true;
             printerSetting.AutoCutEn = chkAutoCut.IsChecked == true;
             JobSetting.JobCopies = (int)numCopies.Value;
