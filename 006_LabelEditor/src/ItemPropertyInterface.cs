@@ -70,6 +70,42 @@ namespace LabelEditor.Objects
         bool FontBlackWhiteColor { get; set; }
     }
     /// <summary>
+    /// 字体可以改变(Control.FontFamily)
+    /// </summary>
+    public interface IFontFamily
+    {
+    }
+    /// <summary>
+    /// 字体大小可以改变(Control.FontSize)
+    /// </summary>
+    public interface IFontSize
+    {
+    }
+    /// <summary>
+    /// 水平段落可以改变(Control.HorizontalContentAlignment)
+    /// </summary>
+    public interface IHorizontalContentAlignment
+    {
+    }
+    /// <summary>
+    /// 垂直段落可以改变(Control.VerticalContentAlignment)
+    /// </summary>
+    public interface IVerticalContentAlignment
+    {
+    }
+    /// <summary>
+    /// 宽度由内容决定,不参与"同宽"
+    /// </summary>
+    public interface INChangeWidth
+    {
+    }
+    /// <summary>
+    /// 高度由内容决定,不参与"同高"
+    /// </summary>
+    public interface INChangeHeight
+    {
+    }
+    /// <summary>
     /// 进一步处理属性变化
     /// </summary>
     public interface IItemProperty

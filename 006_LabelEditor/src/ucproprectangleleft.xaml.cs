@@ -15,19 +15,9 @@ namespace LabelEditor
 	using System.Windows.Media.Effects;
 	using System.Windows.Media.TextFormatting;
 
-	public class ucproprectangleleft : UcPropertyPage, IComponentConnector
+	public partial class ucproprectangleleft : UcPropertyPage
 	{
 		protected ObjecleftArrow Item;
-
-		internal MyTextBox txtLineWidth;
-
-		internal CheckBox chkInternalFill;
-
-		internal CheckBox chkReverseWhite;
-
-		internal System.Windows.Controls.Grid gridRoundWidth;
-
-		private bool _contentLoaded;
 
 		public ucproprectangleleft()
 		{
@@ -72,65 +62,6 @@ namespace LabelEditor
 				return;
 			}
 			base.ContentIsChanged = true;
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri resourceLocator = new Uri("/LabelEditorLibrary;component/panels/ucproprectangleleft.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-				case 1:
-				{
-					this.txtLineWidth = (MyTextBox)target;
-					return;
-				}
-				case 2:
-				{
-					this.chkInternalFill = (CheckBox)target;
-					this.chkInternalFill.Checked += new RoutedEventHandler(this.chkInternalFill_Checked);
-					this.chkInternalFill.Unchecked += new RoutedEventHandler(this.chkInternalFill_Checked);
-					return;
-				}
-				case 3:
-				{
-					this.chkReverseWhite = (CheckBox)target;
-					this.chkReverseWhite.Checked += new RoutedEventHandler(this.chkReverseWhite_Checked);
-					this.chkReverseWhite.Unchecked += new RoutedEventHandler(this.chkReverseWhite_Checked);
-					return;
-				}
-				case 4:
-				{
-					this.gridRoundWidth = (System.Windows.Controls.Grid)target;
-					return;
-				}
-				default:
-				{
-					this._contentLoaded = true;
-					return;
-				}
-			}
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal Delegate _CreateDelegate(Type delegateType, string handler)
-		{
-			return Delegate.CreateDelegate(delegateType, this, handler);
 		}
 
 		private void text_TextChanged(object sender, TextChangedEventArgs e)

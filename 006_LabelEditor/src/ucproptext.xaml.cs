@@ -16,29 +16,9 @@ namespace LabelEditor
 	using System.Windows.Media.Effects;
 	using System.Windows.Media.TextFormatting;
 
-	public class UcPropText : UcPropertyPage, IComponentConnector
+	public partial class UcPropText : UcPropertyPage
 	{
 		protected FullTextBlock Item;
-
-		internal System.Windows.Controls.RadioButton lineModeSingleLine;
-
-		internal System.Windows.Controls.RadioButton lineModeMultiLine;
-
-		internal System.Windows.Controls.RadioButton lineModeCouplet;
-
-		internal NumericUpDown widthZoom;
-
-		internal MyTextBox txtCharSpace;
-
-		internal System.Windows.Controls.ComboBox cboLineSpaceMode;
-
-		internal MyTextBox txtLineSpaceLength;
-
-		internal System.Windows.Controls.Label lblLineSpaceLength;
-
-		internal CheckBox chkReverseWhite;
-
-		private bool _contentLoaded;
 
 		public UcPropText()
 		{
@@ -118,92 +98,6 @@ namespace LabelEditor
 				return;
 			}
 			base.ContentIsChanged = true;
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri resourceLocator = new Uri("/LabelEditorLibrary;component/panels/ucproptext.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-				case 1:
-				{
-					this.lineModeSingleLine = (System.Windows.Controls.RadioButton)target;
-					this.lineModeSingleLine.Checked += new RoutedEventHandler(this.radio_Checked);
-					return;
-				}
-				case 2:
-				{
-					this.lineModeMultiLine = (System.Windows.Controls.RadioButton)target;
-					this.lineModeMultiLine.Checked += new RoutedEventHandler(this.radio_Checked);
-					return;
-				}
-				case 3:
-				{
-					this.lineModeCouplet = (System.Windows.Controls.RadioButton)target;
-					this.lineModeCouplet.Checked += new RoutedEventHandler(this.radio_Checked);
-					return;
-				}
-				case 4:
-				{
-					this.widthZoom = (NumericUpDown)target;
-					return;
-				}
-				case 5:
-				{
-					this.txtCharSpace = (MyTextBox)target;
-					return;
-				}
-				case 6:
-				{
-					this.cboLineSpaceMode = (System.Windows.Controls.ComboBox)target;
-					this.cboLineSpaceMode.SelectionChanged += new SelectionChangedEventHandler(this.cboLineSpaceMode_SelectionChanged);
-					return;
-				}
-				case 7:
-				{
-					this.txtLineSpaceLength = (MyTextBox)target;
-					return;
-				}
-				case 8:
-				{
-					this.lblLineSpaceLength = (System.Windows.Controls.Label)target;
-					return;
-				}
-				case 9:
-				{
-					this.chkReverseWhite = (CheckBox)target;
-					this.chkReverseWhite.Checked += new RoutedEventHandler(this.chkReverseWhite_Checked);
-					this.chkReverseWhite.Unchecked += new RoutedEventHandler(this.chkReverseWhite_Checked);
-					return;
-				}
-				default:
-				{
-					this._contentLoaded = true;
-					return;
-				}
-			}
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal Delegate _CreateDelegate(Type delegateType, string handler)
-		{
-			return Delegate.CreateDelegate(delegateType, this, handler);
 		}
 
 		private void radio_Checked(object sender, RoutedEventArgs e)

@@ -67,4 +67,30 @@ namespace LabelEditor.Objects
         _400Percent,
         Full,
     }
+
+    /// <summary>
+    /// The function picked in a panel; raised as the OriginalSource of a SelectionChanged event.
+    /// </summary>
+    public class ClickEventParam
+    {
+        public ClickEventParam(EnumFunctionItem item)
+        {
+            Item = item;
+        }
+
+        public EnumFunctionItem Item { get; private set; }
+    }
+
+    /// <summary>
+    /// The zoom picked in ZoomControl; raised as the OriginalSource of its ValueChanged event.
+    /// </summary>
+    public class ClickEventParamZoom
+    {
+        public ClickEventParamZoom(EnumZoomItem item)
+        {
+            Item = item;
+        }
+
+        public EnumZoomItem Item { get; private set; }
+    }
 }

@@ -22,11 +22,9 @@ namespace LabelEditor.Objects
                 IconFile = @"/LabelEditorLibrary;component/Images/ObjectLine.png"
             };
 
-            // The style key and the Foreground metadata are registered for ObjectLine rather than
-            // for this class.
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(ObjectLine),
-                        new FrameworkPropertyMetadata(typeof(ObjectLine)));
-            ForegroundProperty.OverrideMetadata(typeof(ObjectLine),
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ObjectsLines),
+                        new FrameworkPropertyMetadata(typeof(ObjectsLines)));
+            ForegroundProperty.OverrideMetadata(typeof(ObjectsLines),
                         new FrameworkPropertyMetadata(Brushes.Black, PixelAlignControl.OnVisualValueChanged));
         }
 
