@@ -91,6 +91,8 @@ namespace LabelEditor.Objects
             {
                 case CodeEncodingType.Code39:
                     return BCGEN1D.GenerateCode39(text, false, BCGEN1D.Code39_ShowStartStopChar, BCGEN1D.Code39_VerifyCharType, out pattern, out shown);
+                case CodeEncodingType.Code93:
+                    return BCGEN1D.GenerateCode93(text, out pattern, out shown);
                 case CodeEncodingType.Code128:
                     return BCGEN1D.GenerateCode128(text, false, BCGEN1D.Code128_CodeSet, out pattern, out shown);
                 case CodeEncodingType.ITF25:

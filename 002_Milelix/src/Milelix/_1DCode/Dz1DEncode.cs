@@ -78,7 +78,11 @@ namespace Milelix.Barcode1D.Encoding
         /// <summary>
         /// 编码为UPCE条码
         /// </summary>
-        UPCE
+        UPCE,
+        /// <summary>
+        /// 编码为Code 93条码
+        /// </summary>
+        Code93
     }
 
     /// <summary>

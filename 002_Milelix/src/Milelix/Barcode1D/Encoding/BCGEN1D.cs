@@ -179,6 +179,32 @@ namespace Milelix.Barcode1D.Encoding
             return false;
         }
 
+        /// <summary>
+        /// Encodes with the ZXing Code93Writer; the shown text is the input unchanged.
+        /// </summary>
+        public static bool GenerateCode93(string csText, out string encodingResult, out string shownText)
+        {
+            try
+            {
+                StringBuilder pattern = new StringBuilder();
+                foreach (bool bar in new Code93Writer().encode(csText))
+                {
+                    pattern.Append(bar ? '2' : '1');
+                }
+                encodingResult = pattern.ToString();
+                shownText = csText;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine("### [" + ex.Source + "] Exception: " + ex.Message);
+                shownText = ex.Message;
+            }
+
+            encodingResult = "";
+            return false;
+        }
+
         public static bool GenerateCode39(string csText, bool invalidToDefault, bool showStartStopChar, VerifyCharType verifyCharType, out string encodingResult, out string shownText)
         {
             int result;
