@@ -61,5 +61,14 @@ namespace LabelDesigner.Tests
             Assert.Equal(CodeEncodingType.Code128, BCGEN1D.GenerateAuto("A1#B", out pattern, out shown));
             Assert.Equal("A1#B", Read(pattern, new Code128Reader()));
         }
+
+        [Fact]
+        public void Code93_pattern_reads_back_with_the_text_it_shows()
+        {
+            string pattern, shown;
+            Assert.True(BCGEN1D.GenerateCode93("CODE-93", out pattern, out shown));
+            Assert.Equal("CODE-93", shown);
+            Assert.Equal("CODE-93", Read(pattern, new Code93Reader()));
+        }
     }
 }
