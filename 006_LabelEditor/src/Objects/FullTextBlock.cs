@@ -211,7 +211,7 @@ namespace LabelEditor.Objects
             return new Size(LineMode == TextLineMode.Auto ? width : Math.Max(size.Width, painter.LinePitch / 2), size.Height);
         }
 
-        internal TextPainter CreatePainter()
+        private TextPainter CreatePainter()
         {
             double factor = 1, extra = 0;
             switch (LineSpaceMode)
