@@ -321,7 +321,7 @@ namespace LabelEditor
             }
             finally
             {
-                labelScaler.Lock();
+                labelScaler.Unlock();
             }
         }
 
