@@ -885,8 +885,8 @@ namespace LabelEditor
         }
 
         /// <summary>
-        /// Ends the move or resize: logs each changed position and size from where it started,
-        /// or puts the items back when it was canceled.
+        /// Ends the move or resize: logs each position and size that differs from where it
+        /// started, or puts the items back when it was canceled.
         /// </summary>
         public void StopLogItemDragging(bool canceled)
         {
@@ -896,13 +896,14 @@ namespace LabelEditor
                 object[] oldValues = { rect.X, rect.Y, rect.Width, rect.Height };
                 for (int i = 0; i < draggingProperties.Length; i++)
                 {
-                    if ((pair.Value.ChangedFlags & (1 << i)) == 0)
+                    object newValue = pair.Key.GetValue(draggingProperties[i]);
+                    if (ValuesEqual(oldValues[i], newValue))
                         continue;
                     // A value put back is only marked again, as the item is still being dragged.
                     if (canceled)
                         pair.Key.SetValue(draggingProperties[i], oldValues[i]);
                     else
-                        LogUndoChange(new LogUndoPropChange(pair.Key, draggingProperties[i], oldValues[i], pair.Key.GetValue(draggingProperties[i])));
+                        LogUndoChange(new LogUndoPropChange(pair.Key, draggingProperties[i], oldValues[i], newValue));
                 }
             }
             logUndoDraggingItems.Clear();
