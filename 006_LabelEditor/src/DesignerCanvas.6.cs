@@ -56,7 +56,6 @@ namespace LabelEditor
             updateHighlightTimer = new DispatcherTimer(DispatcherPriority.Background, Dispatcher);
             updateHighlightTimer.Tick += delegate { updateHighlightTimer.Stop(); UpdateHighlight(); };
             Focusable = true;
-            FocusVisualStyle = null;
 
             BindCommand(ApplicationCommands.New, New_Executed, Dummy_Enabled);
             BindCommand(ApplicationCommands.Open, Open_Executed, Dummy_Enabled);
@@ -411,10 +410,22 @@ namespace LabelEditor
             DataProperty data = GetItemData(item);
             data.UpdateInfoType();
             data.UpdateShownData();
-            Size? preferSize = null;
-            content.ApplyShownData(data.ShownValue, ref preferSize);
-            if (updateSize && preferSize.HasValue)
-                UpdateItemSize_NR(item, preferSize.Value.Width, preferSize.Value.Height);
+            // What is shown, and the size it takes, follow from the data, whose changes are the
+            // ones logged; a clock or a data row refreshing them is no edit.
+            LogUndoStage stage = logUndoStage;
+            if (stage != LogUndoStage.NotStart)
+                logUndoStage = LogUndoStage.Disable;
+            try
+            {
+                Size? preferSize = null;
+                content.ApplyShownData(data.ShownValue, ref preferSize);
+                if (updateSize && preferSize.HasValue)
+                    UpdateItemSize_NR(item, preferSize.Value.Width, preferSize.Value.Height);
+            }
+            finally
+            {
+                logUndoStage = stage;
+            }
         }
 
         /// <summary>
@@ -654,7 +665,6 @@ namespace LabelEditor
                 dy = pos.Value.Y - dy;
             }
             StopInPlaceEdit(true);
-            StartLogUndoInfo();
             List<DesignerItem> added = new List<DesignerItem>();
             foreach (DesignerItem item in items)
             {
@@ -674,7 +684,6 @@ namespace LabelEditor
             if (IsLocked || SelectedCount == 0)
                 return;
             StopInPlaceEdit(false);
-            StartLogUndoInfo();
             foreach (DesignerItem item in selectedItems.ToArray())
             {
                 if (item.IsLocked)
@@ -730,7 +739,6 @@ namespace LabelEditor
             SetSizeBase(item, rect.Width > 4 ? Math.Max(minSize.Width, rect.Width) : preferSize.Width, rect.Height > 4 ? Math.Max(minSize.Height, rect.Height) : preferSize.Height);
 
             StopInPlaceEdit(true);
-            StartLogUndoInfo();
             InsertItem(Children.Count, item);
             item_Created(item);
             ApplyItemData(item, !sized);
@@ -773,27 +781,25 @@ namespace LabelEditor
         }
 
         /// <summary>
-        /// Adds a change to the open undo step; with none open, one is opened that closes when
-        /// the program is idle. Nothing is logged while logging is off.
+        /// Adds a change to the open undo step; the first change opens one, which closes when the
+        /// program is next idle, so each user action becomes one step. Nothing is logged before a
+        /// label is loaded (NotStart) or while logging is off (Disable).
         /// </summary>
         protected void LogUndoChange(LogUndoItem change)
         {
-            if (logUndoStage == LogUndoStage.NotStart)
-            {
-                logUndoStage = LogUndoStage.Logging;
-                logUndoCurrChanges = new ArrayList();
-                Dispatcher.BeginInvoke(new Action(StopLogUndoInfo), DispatcherPriority.ApplicationIdle);
-            }
             if (logUndoStage != LogUndoStage.Logging && logUndoStage != LogUndoStage.LoggingManually)
                 return;
             if (logUndoCurrChanges == null)
+            {
                 logUndoCurrChanges = new ArrayList();
+                Dispatcher.BeginInvoke(new Action(StopLogUndoInfo), DispatcherPriority.ApplicationIdle);
+            }
             logUndoCurrChanges.Add(change);
         }
 
         /// <summary>
         /// Closes the open undo step: it replaces the undone steps after the edit position, and
-        /// the oldest step goes when the chain is full. Logging starts again.
+        /// the oldest step goes when the chain is full. Logging that was turned off starts again.
         /// </summary>
         protected void StopLogUndoInfo()
         {
@@ -816,11 +822,12 @@ namespace LabelEditor
                 CommandManager.InvalidateRequerySuggested();
             }
             logUndoCurrChanges = null;
-            logUndoStage = LogUndoStage.NotStart;
+            if (logUndoStage != LogUndoStage.NotStart)
+                logUndoStage = LogUndoStage.Logging;
         }
 
         /// <summary>
-        /// Empties the undo chain; the label as it is counts as saved.
+        /// Empties the undo chain and starts logging; the label as it is counts as saved.
         /// </summary>
         protected void ResetLogUndoInfo()
         {
@@ -829,7 +836,7 @@ namespace LabelEditor
             logUndoCurrEditIndex = 0;
             logUndoCurrSavedIndex = 0;
             logUndoDraggingItems.Clear();
-            logUndoStage = LogUndoStage.NotStart;
+            logUndoStage = LogUndoStage.Logging;
         }
 
         /// <summary>
@@ -873,7 +880,6 @@ namespace LabelEditor
         /// </summary>
         public void StartLogItemDragging()
         {
-            StartLogUndoInfo(false);
             logUndoDraggingItems.Clear();
             foreach (DesignerItem item in selectedItems)
             {

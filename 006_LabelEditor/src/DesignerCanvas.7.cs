@@ -286,7 +286,6 @@ namespace LabelEditor
             if (!dialog.ShowDialog(this))
                 return;
 
-            StartLogUndoInfo();
             Dictionary<DependencyProperty, object> newValues = GetLocalValues(labelProperty);
             foreach (DependencyProperty property in oldValues.Keys)
             {
