@@ -257,11 +257,19 @@ namespace LabelEditor
                 if (item.Content is ISaveAsUpdateBag)
                     bagParts.Add(item.Content as ISaveAsUpdateBag);
             }
-            foreach (ISaveAsUpdateBag part in bagParts)
+            try
             {
-                part.saveAsBag(savePath, OpenFileCacheTempPath);
-                if (part is IOpenAsBag)
-                    (part as IOpenAsBag).SetSuperFileNameForOpenBag(savePath);
+                foreach (ISaveAsUpdateBag part in bagParts)
+                {
+                    part.saveAsBag(savePath, OpenFileCacheTempPath);
+                    if (part is IOpenAsBag)
+                        (part as IOpenAsBag).SetSuperFileNameForOpenBag(savePath);
+                }
+            }
+            catch (Exception ex)
+            {
+                MyMessageBox.Show(this, String.Format((string)Application.Current.Resources["SaveFileError"], ex.Message), MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
             OpenFileCacheTempPath = savePath;
             InitialiseOpenCacheTempPath = savePath;
