@@ -320,7 +320,7 @@ namespace LabelEditor
             }
             finally
             {
-                labelScaler.Lock();
+                labelScaler.Unlock();
             }
         }
 
