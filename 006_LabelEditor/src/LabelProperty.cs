@@ -24,6 +24,7 @@ namespace LabelEditor
         public static readonly DependencyProperty MirrowEnProperty = DependencyProperty.Register("MirrowEn", typeof(bool), typeof(LabelProperty), new PropertyMetadata(false));
         public static readonly DependencyProperty BackgroundFileProperty = DependencyProperty.Register("BackgroundFile", typeof(SuperFileName), typeof(LabelProperty), new PropertyMetadata(SuperFileName.Empty));
         public static readonly DependencyProperty IsLockedProperty = DependencyProperty.Register("IsLocked", typeof(bool), typeof(LabelProperty), new PropertyMetadata(false));
+        public static readonly DependencyProperty TapeTypeProperty = DependencyProperty.Register("TapeType", typeof(printers.PT3100P.TapeSizeEnum), typeof(LabelProperty), new PropertyMetadata(printers.PT3100P.TapeSizeEnum.EMPTY));
         public static readonly DependencyProperty IsScalingElementsProperty = DependencyProperty.Register("IsScalingElements", typeof(bool), typeof(LabelProperty), new PropertyMetadata(false));
 
         /// <summary>
@@ -101,6 +102,15 @@ namespace LabelEditor
         {
             get { return (string)GetValue(PrinterNameProperty); }
             set { SetValue(PrinterNameProperty, value); }
+        }
+
+        /// <summary>
+        /// The PT-3100P tape the label is laid out for.
+        /// </summary>
+        public printers.PT3100P.TapeSizeEnum TapeType
+        {
+            get { return (printers.PT3100P.TapeSizeEnum)GetValue(TapeTypeProperty); }
+            set { SetValue(TapeTypeProperty, value); }
         }
 
         public bool AutoCutEn

@@ -13,7 +13,6 @@ namespace LabelEditor
     using Beldator.Utilities;
     using Beldator.Helpers;
     using LabelEditor.Objects;
-    using LabelEditor.ClientService;
     using System.Windows.Media.Imaging;
     using CommonLibrary.Comm;
     using CommonLibrary;

@@ -1,6 +1,4 @@
-using CodeProtect_Alg;
 using CommonLibrary.Comm;
-using LabelEditor.Constants;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,16 +8,9 @@ using System.Drawing.Printing;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
-using LabelEditor.Serial.SerialCommand;
 using System.Runtime.InteropServices;
-using FingerPrintWpf;
-using CommonLibrary.SocketComm;
 using System.Windows;
 using System.IO.Ports;
-using CommonLibrary.Comm.PrintComm.Ethernet;
-using CommonLibrary.Comm.PrintDriver;
-using Milelix.TcpClientControl;
-using TcpClientControl;
 
 namespace LabelEditor.BLL
 {

@@ -1,4 +1,3 @@
-using LabelEditor.UserControlExtend;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,5 @@
 using CommonLibrary.Comm;
 using Milelix.PaperLibrary;
-using Dz.PixelAlign.Win.PrintHelper;
-using Dz.PrintImgHelp;
 using System.Drawing.Imaging;
 using System.Printing;
 using System.Windows.Controls;

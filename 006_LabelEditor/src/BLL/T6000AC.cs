@@ -1,4 +1,3 @@
-using CommonLibrary.Comm.PrintDriver;
 using System;
 using System.Collections.Generic;
 
