@@ -193,19 +193,26 @@ namespace LabelEditor.Objects
 
         #region IItemData: the data of the first selected cell
 
+        /// <summary>
+        /// Stands for the data while no cell is selected; it shows nowhere.
+        /// </summary>
+        private DataProperty tableData = new DataProperty();
+
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public DataProperty ItemData
         {
             get
             {
                 ObjectTableCell cell = GetFirstSelectedCell();
-                return cell != null ? cell.ItemData : null;
+                return cell != null ? cell.ItemData : tableData;
             }
             set
             {
                 ObjectTableCell cell = GetFirstSelectedCell();
                 if (cell != null)
                     cell.ItemData = value;
+                else
+                    tableData = value;
             }
         }
 
