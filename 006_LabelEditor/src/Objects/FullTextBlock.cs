@@ -14,7 +14,7 @@ namespace LabelEditor.Objects
     /// one line, on the lines of the text, wrapped to its width (Auto) or one character a line
     /// (Couplet). Its height follows the text, so "same height" leaves it alone.
     /// </summary>
-    public class FullTextBlock : PixelAlignControl, IItemContent, IItemData, IObjectSize, IFontFamily, IFontSize2, IFontStyle,
+    public class FullTextBlock : PixelAlignControl, IItemContent, IItemData, IItemProperty, IObjectSize, IFontFamily, IFontSize2, IFontStyle,
         IHorizontalContentAlignment, IVerticalContentAlignment, INChangeHeight
     {
         static ItemTypeDesc _itemTypeDesc = new ItemTypeDesc()
@@ -201,13 +201,27 @@ namespace LabelEditor.Objects
         }
 
         /// <summary>
-        /// The size the text takes; wrapped text (Auto) keeps the item's width.
+        /// After its page: the height the text takes, and at least the width it takes.
         /// </summary>
+        public UcPPChangeType OnProperty(ref Size preferSize)
+        {
+            Size size = FitSize(preferSize.Width);
+            preferSize = new Size(Math.Max(preferSize.Width, size.Width), size.Height);
+            return UcPPChangeType.OwnerCalc;
+        }
+
         protected Size FitSize()
         {
+            return FitSize(double.IsNaN(Width) ? ActualWidth : Width);
+        }
+
+        /// <summary>
+        /// The size the text takes; wrapped text (Auto) keeps the width given.
+        /// </summary>
+        protected Size FitSize(double width)
+        {
             TextPainter painter = CreatePainter();
-            double width = LineMode == TextLineMode.Auto ? (double.IsNaN(Width) ? ActualWidth : Width) : double.PositiveInfinity;
-            Size size = painter.Measure(Text, width);
+            Size size = painter.Measure(Text, LineMode == TextLineMode.Auto ? width : double.PositiveInfinity);
             return new Size(LineMode == TextLineMode.Auto ? width : Math.Max(size.Width, painter.LinePitch / 2), size.Height);
         }
 
