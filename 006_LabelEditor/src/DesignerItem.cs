@@ -10,7 +10,7 @@ namespace LabelEditor
     /// properties. Its template (Themes/DesignerItem.xaml) shows the resize chrome while selected,
     /// with this item as the chrome's DataContext.
     /// </summary>
-    public class DesignerItem : ContentControl
+    public class DesignerItem : ContentControl, LabelEditor.Objects.IPropertyChanged
     {
         public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(DesignerItem), new FrameworkPropertyMetadata(false));
         public static readonly DependencyProperty IsLockedProperty = DependencyProperty.Register("IsLocked", typeof(bool), typeof(DesignerItem), new FrameworkPropertyMetadata(false));
@@ -80,6 +80,19 @@ namespace LabelEditor
         private static void OnRotateAngleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             (d as DesignerItem).ApplyRotation();
+        }
+
+        /// <summary>
+        /// Every dependency property change, as the contents report theirs; the canvas logs them
+        /// for undo.
+        /// </summary>
+        public event LabelEditor.Objects.PropertyChangedHandler PropertyChanged;
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (PropertyChanged != null)
+                PropertyChanged(this, e);
         }
 
         protected override void OnContentChanged(object oldContent, object newContent)
