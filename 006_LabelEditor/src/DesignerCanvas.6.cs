@@ -386,7 +386,7 @@ namespace LabelEditor
 
         /// <summary>
         /// The data of an item that shows data; one is made for content that has none yet. Null
-        /// for other content.
+        /// for other content, and for a table with no cell selected.
         /// </summary>
         public DataProperty GetItemData(DesignerItem item)
         {
@@ -408,6 +408,8 @@ namespace LabelEditor
             if (content == null)
                 return;
             DataProperty data = GetItemData(item);
+            if (data == null)
+                return;
             data.UpdateInfoType();
             data.UpdateShownData();
             // What is shown, and the size it takes, follow from the data, whose changes are the
