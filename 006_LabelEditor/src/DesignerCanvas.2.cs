@@ -109,6 +109,8 @@ namespace LabelEditor
                 try
                 {
                     jobSetting.PrinterSetting.ChangePrintParameters(false);
+                    // The progress window belongs to this window, so it stays above it.
+                    jobSetting.PtPrintFactory.ParentWindow = Window.GetWindow(this);
                     double thecurrentdpiX = jobSetting.PtPrintFactory.GetAsbPtPrint(false).getDpiX(this);
                     double thecurrentdpiY = jobSetting.PtPrintFactory.GetAsbPtPrint(false).getDpiY(this);
 

@@ -58,6 +58,19 @@ namespace LabelEditor
             chkMirror.IsChecked = printerSetting.MirrowEn;
             chkAutoCut.IsChecked = printerSetting.AutoCutEn;
             chkSaveInfo.IsChecked = JobSetting.SaveInfoAfterPrint;
+            cboPrinter.SelectionChanged += cboPrinter_SelectionChanged;
+        }
+
+        /// <summary>
+        /// Another printer chosen: the darkness and speed of its model are shown. JobSetting takes
+        /// them only on Print.
+        /// </summary>
+        private void cboPrinter_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            MyPrinterSetting chosen = new MyPrinterSetting(labelProperty) { PrinterName = cboPrinter.SelectedPrinter };
+            chosen.ChangePrintParameters(true);
+            cboPrintDarkness.SelectedIndex = ToIndex(chosen.PrintDarkness, cboPrintDarkness.Items.Count);
+            cboPrintSpeed.SelectedIndex = ToIndex(chosen.PrintSpeed, cboPrintSpeed.Items.Count);
         }
 
         private static int ToIndex(int? value, int count)

@@ -146,11 +146,12 @@ namespace LabelEditor.BLL
                     RemoveTask(currentTaskId);
 
                     // After each job, the handler thread is aborted if still alive and recreated
-                    // for the next one.
+                    // for the next one, also when it finished before that job was queued.
                     if (PVThread != null && PVThread.IsAlive)
                     {
                         PVThread.Abort();
                     }
+                    printController.isfinishTasks = false;
                     if (pThread != null && pThread.IsAlive)
                     {
                         pThread.Abort();
