@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using Beldator.Utilities;
+using LabelEditor;
 using Milelix.PaperLibrary;
 using Xunit;
 
@@ -10,7 +12,8 @@ namespace LabelDesigner.Tests
         [Fact]
         public void Shipped_stocks_load_with_their_background_pictures()
         {
-            // as PapersInfo.PaperLibrary and DesignerCanvas.RefreshLabelTypeBackgroundImage join it
+            // as PapersInfo.PaperLibrary joins it, and each stock's picture as the label-properties
+            // dialog and DesignerCanvas.RefreshLabelTypeBackgroundImage take it
             Papers papers = Papers.Load(PaperSync.GetLibraryFile());
             Assert.False(new PaperSync().SyncLocal(ref papers, false, "none.ini"));
             papers = PaperFilter.Filter(papers, "none.ini");
@@ -18,15 +21,13 @@ namespace LabelDesigner.Tests
             Assert.Equal(new[] { "Labels/40x30", "Labels/60x40", "Tags/30x50" }, types);
             foreach (string type in types)
             {
-                string fileName = PaperSync.GetPaperPath() + Group.GetPathName(type) + ".kpp";
-                EepromFile.PaperInfo info;
-                Assert.True(EepromFile.LoadPaperInfo(fileName, out info));
-                Assert.Equal("png", info.imageFileExt);
-                string target = Path.GetTempFileName();
-                Assert.True(EepromFile.LoadPaperImage(fileName, target));
-                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(target).Take(4));
-                File.Delete(target);
+                using (TempFile picture = PapersInfo.LoadPaperImage(type))
+                {
+                    Assert.EndsWith(".png", picture.Name);
+                    Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(picture.Name).Take(4));
+                }
             }
+            Assert.Null(PapersInfo.LoadPaperImage(null));
         }
 
         [Fact]

@@ -331,27 +331,7 @@ namespace LabelEditor
                 labelDefinedImageFile.Dispose();
                 labelDefinedImageFile = null;
             }
-            string name = Group.GetPathName(labelProperty.LabelType);
-            if (string.IsNullOrEmpty(name))
-                return;
-            string fileName = PaperSync.GetPaperPath() + name + ".kpp";
-            EepromFile.PaperInfo pp = new EepromFile.PaperInfo();
-            if (EepromFile.LoadPaperInfo(fileName, out pp))
-            {
-                if (!string.IsNullOrEmpty(pp.imageFileExt))
-                {
-                    TempFile tempFile = new TempFile();
-                    if (EepromFile.LoadPaperImage(fileName, tempFile.Name))
-                    {
-                        string s = tempFile.Name;
-                        tempFile.Name += "." + pp.imageFileExt;
-                        FileName.MoveFile(s, tempFile.Name);
-                        labelDefinedImageFile = tempFile;
-                    }
-                    else
-                        tempFile.Dispose();
-                }
-            }
+            labelDefinedImageFile = PapersInfo.LoadPaperImage(labelProperty.LabelType);
         }
 
         protected static Cursor CreateResourceCursor(string fileName)

@@ -174,7 +174,7 @@ namespace LabelEditor
 
                 if (xLogoListView.xGroupList.Items.Count > 0)
                 {
-                    xLogoListView.xGroupList.SelectedItem = 0;
+                    xLogoListView.xGroupList.SelectedIndex = 0;
                 }
 
                 // 绑定 Symbol
@@ -182,7 +182,7 @@ namespace LabelEditor
                 xSymbolListView.xGroupList.Items.Clear();
                 xSymbolListView.xItemsList.Items.Clear();
                 // Unlike Logo, Symbol and Decoration load the images of every group folder into
-                // one list at startup.
+                // one list at startup; selecting the first group below then shows that group's.
                 foreach (string folder in Directory.EnumerateDirectories(folderPath + "\\Symbol"))
                 {
                     xSymbolListView.xGroupList.Items.Add(Path.GetFileNameWithoutExtension(folder));
@@ -199,7 +199,7 @@ namespace LabelEditor
 
                 if (xSymbolListView.xGroupList.Items.Count > 0)
                 {
-                    xSymbolListView.xGroupList.SelectedItem = 0;
+                    xSymbolListView.xGroupList.SelectedIndex = 0;
                 }
 
                 // 绑定 Decoration
@@ -222,7 +222,7 @@ namespace LabelEditor
 
                 if (xDecorationListView.xGroupList.Items.Count > 0)
                 {
-                    xDecorationListView.xGroupList.SelectedItem = 0;
+                    xDecorationListView.xGroupList.SelectedIndex = 0;
                 }
             }
             catch { }

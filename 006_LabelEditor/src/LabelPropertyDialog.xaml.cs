@@ -170,14 +170,73 @@ namespace LabelEditor
 
         #region BUILD_LABEL_SIZE_LIST
 
+        /// <summary>
+        /// Lists "User defined", then each group of the paper library with its stocks, and selects
+        /// the stock of selectedType (user defined when the library no longer holds it).
+        /// </summary>
         protected void BuildLabelList(string selectedType)
         {
+            this.internalChange = true;
+            this.cboLabelType.Items.Clear();
+            this.labelUserDefined = new ComboBoxItem() { Content = "User defined" };
+            this.cboLabelType.Items.Add(this.labelUserDefined);
+            foreach (Milelix.PaperLibrary.Group group in PapersInfo.PaperLibrary.Groups)
+            {
+                this.BuildLabelList(group, 0);
+            }
 
+            this.labelItemPaper = this.cboLabelType.Items.OfType<ComboBoxItem>().FirstOrDefault(
+                item => item.IsEnabled && item.Tag != null && item.Tag.Equals(selectedType));
+            this.cboLabelType.SelectedItem = this.labelItemPaper ?? this.labelUserDefined;
+            this.internalChange = false;
         }
 
+        /// <summary>
+        /// A group is a heading that cannot be picked; a stock's Tag is its label type, the path of
+        /// its groups and its name joined by '/'. Nested groups read their parent's path from
+        /// labelItemGroup.
+        /// </summary>
         protected void BuildLabelList(Milelix.PaperLibrary.Group group, int level)
         {
-          
+            string path = (level == 0 ? "" : this.labelItemGroup.Tag + "/") + group.Name;
+            ComboBoxItem groupItem = new ComboBoxItem() { Content = group.Name, Tag = path, IsEnabled = false, Margin = new Thickness(level * 12, 0, 0, 0) };
+            this.cboLabelType.Items.Add(groupItem);
+            foreach (string paper in group.Papers)
+            {
+                this.cboLabelType.Items.Add(new ComboBoxItem() { Content = paper, Tag = path + "/" + paper, Margin = new Thickness(level * 12 + 12, 0, 0, 0) });
+            }
+
+            foreach (Milelix.PaperLibrary.Group child in group.Groups)
+            {
+                this.labelItemGroup = groupItem;
+                this.BuildLabelList(child, level + 1);
+            }
+        }
+
+        /// <summary>
+        /// A stock brings its background picture, and the label size follows the picture as it does
+        /// for a chosen image file; "User defined" drops the stock's picture.
+        /// </summary>
+        private void cboLabelType_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (this.internalChange)
+            {
+                return;
+            }
+
+            this.labelItemPaper = this.cboLabelType.SelectedItem == this.labelUserDefined ? null : this.cboLabelType.SelectedItem as ComboBoxItem;
+            if (this.labelDefinedImageFile != null)
+            {
+                this.labelDefinedImageFile.Dispose();
+            }
+
+            this.labelDefinedImageFile = this.labelItemPaper == null ? null : PapersInfo.LoadPaperImage((string)this.labelItemPaper.Tag);
+            this.preUsedDefinedImageFile = null;
+            this.preview_SelectionChanged(sender, e);
+            if (this.labelDefinedImageFile != null)
+            {
+                this.previewChanged = 2;
+            }
         }
 
         #endregion
@@ -596,7 +655,7 @@ namespace LabelEditor
                     return;
                 }
 
-                this.labelProperty.LabelType = null;
+                this.labelProperty.LabelType = this.labelItemPaper == null ? null : (string)this.labelItemPaper.Tag;
 
                 this.labelProperty.LabelWidth = this.txtLabelWidth.GetLength();
                 this.labelProperty.LabelHeight = this.txtLabelHeight.GetLength();

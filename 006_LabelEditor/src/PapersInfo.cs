@@ -35,5 +35,35 @@ namespace LabelEditor
             Papers oPapers = PaperLibrary;
             return new PaperSync().SyncLocal(ref s_PaperLibrary, force,IniFile);
         }
+
+        /// <summary>
+        /// The background picture of the stock labelType names ("group/name"), copied to a temporary
+        /// file that carries the picture's extension; null for no stock or a stock without a picture.
+        /// </summary>
+        public static TempFile LoadPaperImage(string labelType)
+        {
+            string name = Group.GetPathName(labelType);
+            if (string.IsNullOrEmpty(name))
+                return null;
+            string fileName = PaperSync.GetPaperPath() + name + ".kpp";
+            EepromFile.PaperInfo pp = new EepromFile.PaperInfo();
+            if (EepromFile.LoadPaperInfo(fileName, out pp))
+            {
+                if (!string.IsNullOrEmpty(pp.imageFileExt))
+                {
+                    TempFile tempFile = new TempFile();
+                    if (EepromFile.LoadPaperImage(fileName, tempFile.Name))
+                    {
+                        string s = tempFile.Name;
+                        tempFile.Name += "." + pp.imageFileExt;
+                        FileName.MoveFile(s, tempFile.Name);
+                        return tempFile;
+                    }
+                    else
+                        tempFile.Dispose();
+                }
+            }
+            return null;
+        }
     }
 }
