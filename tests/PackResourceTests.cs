@@ -15,11 +15,16 @@ namespace LabelDesigner.Tests
         [Fact]
         public void Every_cursor_image_and_dictionary_the_editor_loads_is_in_its_assembly()
         {
-            var names = new HashSet<string>();
-            Assembly lib = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LabelEditorLibrary.dll"));
-            using (var reader = new ResourceReader(lib.GetManifestResourceStream("LabelEditorLibrary.g.resources")))
-                foreach (DictionaryEntry entry in reader)
-                    names.Add((string)entry.Key);
+            Func<string, HashSet<string>> resources = name =>
+            {
+                var keys = new HashSet<string>();
+                Assembly asm = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name + ".dll"));
+                using (var reader = new ResourceReader(asm.GetManifestResourceStream(name + ".g.resources")))
+                    foreach (DictionaryEntry entry in reader)
+                        keys.Add((string)entry.Key);
+                return keys;
+            };
+            var names = resources("LabelEditorLibrary");
 
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "LabelDesigner.sln")))
@@ -36,6 +41,8 @@ namespace LabelDesigner.Tests
             }
             Assert.Contains("themes/generic.baml", names);
             Assert.Contains("resources/style/zh-cn.baml", names);
+            // BarcodeControl's DefaultStyleKey is looked up in its own assembly's theme dictionary.
+            Assert.Contains("themes/generic.baml", resources("Milelix.PixelAlignControl"));
         }
     }
 }
