@@ -106,13 +106,13 @@ namespace LabelEditor
                     this.radioGrayColor.IsChecked = true;
                     break;
                 case ImageColorMode.Dither:
-                    this.radioDither.IsChecked = true;
                     this.DitherUValue.Value = this.Item.ItemDitherConstValue;
                     this.DitherNValue.Value = this.Item.ItemDitherTimesValue;
+                    this.radioDither.IsChecked = true;
                     break;
                 default:
-                    this.radioBlackWhite.IsChecked = true;
                     this.blackwhiteValue.Value = this.Item.ItemBlackWhiteValue;
+                    this.radioBlackWhite.IsChecked = true;
                     break;
             }
             this.chkReverseWhite.IsChecked = this.Item.ReverseWhite;

@@ -163,7 +163,7 @@ namespace LabelEditor
 				{
 					if (e.newValue <= 9990)
 					{
-						e.newValue = e.newValue / 10 * 10;
+						e.newValue = (int)e.newValue / 10 * 10;
 					}
 					break;
 				}
@@ -171,7 +171,7 @@ namespace LabelEditor
 				{
 					if (e.newValue >= 10)
 					{
-						e.newValue = (e.newValue + 9) / 10 * 10;
+						e.newValue = ((int)e.newValue + 9) / 10 * 10;
 					}
 					break;
 				}
