@@ -71,6 +71,28 @@ namespace LabelDesigner.Tests
         }
 
         [Fact]
+        public void Saving_a_package_again_copies_the_data_file_named_from_the_opened_package()
+        {
+            string opened = Path.Combine(Path.GetTempPath(), "bag-" + Guid.NewGuid().ToString("N"));
+            string saved = opened + "-saved";
+            Directory.CreateDirectory(opened);
+            File.WriteAllText(Path.Combine(opened, "items.csv"), "Code\n1\n");
+            try
+            {
+                // As a package names its data file, relative to the folder it was opened from.
+                var dataManager = new DataManager();
+                dataManager.ConnectionString = new SuperFileName { AbsoluteName = "\\items.csv", RelativeName = "\\items.csv" };
+                dataManager.saveAsBag(saved, opened);
+                Assert.True(File.Exists(Path.Combine(saved, "items.csv")));
+            }
+            finally
+            {
+                Directory.Delete(opened, true);
+                if (Directory.Exists(saved)) Directory.Delete(saved, true);
+            }
+        }
+
+        [Fact]
         public void A_text_source_reads_as_text_through_the_schema_ini_written_for_it()
         {
             string dir = Path.Combine(Path.GetTempPath(), "text-" + Guid.NewGuid().ToString("N"));

@@ -110,8 +110,10 @@ namespace LabelEditor
 
         private void btnRemove_Click(object sender, RoutedEventArgs e)
         {
-            dataManager.ClearCache();
+            // The type goes first: while the cache is still there, its change empties the current
+            // values, so the items show their field marks again.
             dataManager.ExternalDataType = ExternalDataType.None;
+            dataManager.ClearCache();
             dataManager.ConnectionString = null;
             dataManager.DataTableDesc = null;
             dataManager.DataTotalRows = 0;

@@ -100,11 +100,17 @@ namespace LabelEditor
 
         /// <summary>
         /// The path of file from folder, with ".." where needed; empty when file is on another
-        /// drive.
+        /// drive, or is no path (an ODBC connection string, which may hold "DBQ=C:\...").
         /// </summary>
         protected static string GetRelativeName(string folder, string file)
         {
-            string fullFile = Path.GetFullPath(Path.Combine(folder, file));
+            string fullFile;
+            try
+            {
+                fullFile = Path.GetFullPath(Path.Combine(folder, file));
+            }
+            catch (ArgumentException) { return string.Empty; }
+            catch (NotSupportedException) { return string.Empty; }
             Uri folderUri = new Uri(folder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
             Uri relative = folderUri.MakeRelativeUri(new Uri(fullFile));
             if (relative.IsAbsoluteUri)

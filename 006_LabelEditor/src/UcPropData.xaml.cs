@@ -495,6 +495,9 @@ namespace LabelEditor
             txtShownData.Text = m_CurrProperty.ShownValue;
 
             this.ContentIsChanged = true; // ComboBox SelectionChanged event can fire when preview key down or down event of keyboard keys, so be sure to apply it, thanks for teacher to point out this bug.
+            // The shown data is read-only here, so its TextChanged does not tell the owner that a
+            // field is now chosen.
+            _iForUcpopData.SetUcpopDataChange(this);
         }
 
         private void cboVariableName_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -511,6 +514,7 @@ namespace LabelEditor
                 txtShownData.Text = m_CurrProperty.ShownValue;
 
                 this.ContentIsChanged = true; // ComboBox SelectionChanged event can fire when preview key down or down event of keyboard keys, so be sure to apply it, thanks for teacher to point out this bug.
+                _iForUcpopData.SetUcpopDataChange(this);
             }
         }
 

@@ -10,13 +10,21 @@ namespace Beldator.Utilities
     public static class FileName
     {
         /// <summary>
-        /// file itself when it is rooted, else file taken relative to the folder basePath.
+        /// file itself when it is rooted, else file taken relative to the folder basePath. A name
+        /// with one leading backslash ("\data.xlsx", as a saved package names its files) is taken
+        /// relative to basePath too; a name that is no path (an ODBC connection string) is file.
         /// </summary>
         public static string GetAbsoluteFileName(string basePath, string file)
         {
-            if (string.IsNullOrEmpty(basePath) || Path.IsPathRooted(file))
+            bool bagName = file.StartsWith("\\") && !file.StartsWith("\\\\");
+            if (string.IsNullOrEmpty(basePath) || Path.IsPathRooted(file) && !bagName)
                 return file;
-            return Path.GetFullPath(Path.Combine(basePath, file));
+            try
+            {
+                return Path.GetFullPath(Path.Combine(basePath, bagName ? file.Substring(1) : file));
+            }
+            catch (ArgumentException) { return file; }
+            catch (NotSupportedException) { return file; }
         }
 
         /// <summary>
