@@ -190,6 +190,7 @@ namespace LabelEditor
             ObservableCollection<BaseItem> localNote = new ObservableCollection<BaseItem>();
             var folder =  Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName +
 				(System.Globalization.CultureInfo.CurrentCulture.Name.Equals("en-US") ? "\\TemplateEN" : "\\Template");
+			if (Directory.Exists(folder))
 			foreach (string file in Directory.EnumerateDirectories(folder))
             {
                 string filename = System.IO.Path.GetFileNameWithoutExtension(file);

@@ -60,7 +60,8 @@ namespace LabelEditorApp
         /// </summary>
         public void ExitMainProgram()
         {
-            System.Windows.Application.Current.Shutdown();
+            // Closing the window, not Shutdown, so a Cancel in the save prompt (Closing) keeps it open.
+            this.Close();
         }
         public void MainCommandBinding()
         {
@@ -93,6 +94,8 @@ namespace LabelEditorApp
             this.myMoveBt.SetValue(Canvas.LeftProperty,point.X - this.myMoveBt.Width/2);
             this.myMoveBt.SetValue(Canvas.TopProperty, point.Y - this.myMoveBt.Height / 2);
             this.myMoveBt.Visibility = System.Windows.Visibility.Visible; 
+            // The press starts the pan only; the designer does not select, move or draw with it.
+            e.Handled = true;
         }
         /// <summary>
         /// 处理鼠标释放
@@ -650,8 +653,9 @@ namespace LabelEditorApp
                 // Focus moves to the scroll viewer so its KeyDown and KeyUp handlers receive the
                 // Space release. The selection is cleared when pan mode starts.
                 this.MyScrollView.Focus();
-                this.MyScrollView.MouseDown += new MouseButtonEventHandler(this.ScrollViewer_MouseDown);
-                this.MyScrollView.MouseUp += new MouseButtonEventHandler(this.ScrollViewer_MouseUp);
+                // Preview: the designer and the scroll viewer itself handle the left press.
+                this.MyScrollView.PreviewMouseDown += new MouseButtonEventHandler(this.ScrollViewer_MouseDown);
+                this.MyScrollView.PreviewMouseUp += new MouseButtonEventHandler(this.ScrollViewer_MouseUp);
 
                 Cursor cur = MyApplication.LoadCursor("/LabelEditorLibrary;component/Images/20190806/ScrollViewerHand_1.cur");
                 this.MyScrollView.Cursor = cur;
@@ -663,8 +667,9 @@ namespace LabelEditorApp
 
                 // Turning pan mode off also hides the hand button in case a pan is still in
                 // progress. Null cursors let both controls fall back to their default cursor.
-                this.MyScrollView.MouseDown -= new MouseButtonEventHandler(this.ScrollViewer_MouseDown);
-                this.MyScrollView.MouseUp -= new MouseButtonEventHandler(this.ScrollViewer_MouseUp);
+                this.MyScrollView.PreviewMouseDown -= new MouseButtonEventHandler(this.ScrollViewer_MouseDown);
+                this.MyScrollView.PreviewMouseUp -= new MouseButtonEventHandler(this.ScrollViewer_MouseUp);
+                this.MyScrollView.MouseMove -= new MouseEventHandler(this.ScrollViewer_MouseMove);
                 this.MyScrollView.Cursor = null;
                 this.MyDesigner.Cursor = null;
                 this.myMoveBt.Visibility = System.Windows.Visibility.Hidden;

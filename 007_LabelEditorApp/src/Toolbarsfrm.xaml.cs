@@ -37,6 +37,9 @@ namespace LabelEditorApp
         /// </summary>
         public void ToolBarsFrmSelectionChanged(DesignerCanvas designer, EnumFunctionItem item)
         {
+            // As for the menus: a tool picked ends pan mode.
+            if (designer.ScrollViewerMove)
+                mainWindow.MyScrollViewScrollViewerMove(false);
             mainWindow.functionPanel_SelectionChanged_Fun(item);
             designer.Focus();
         }
