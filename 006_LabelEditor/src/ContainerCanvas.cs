@@ -92,7 +92,30 @@ namespace LabelEditor
         {
             DesignerCanvas designer = Designer;
             if (designer != null && e.OriginalSource == ScrollViewer)
+            {
                 designer.Viewport = new Size(e.ViewportWidth, e.ViewportHeight);
+                if (designer != zoomedDesigner)
+                {
+                    zoomedDesigner = designer;
+                    designer.ZoomRateChanged += delegate { FitScrollContent(designer); };
+                    designer.SizeChanged += delegate { FitScrollContent(designer); };
+                    FitScrollContent(designer);
+                }
+            }
+        }
+
+        private DesignerCanvas zoomedDesigner;
+
+        /// <summary>
+        /// The designer is zoomed by its RenderTransform, which layout does not see: the Canvas it
+        /// sits in takes the zoomed label's size, so the scroll viewer scrolls over all of it.
+        /// </summary>
+        private static void FitScrollContent(DesignerCanvas designer)
+        {
+            Panel panel = designer.Parent as Panel;
+            Rect bounds = designer.RenderTransform.TransformBounds(new Rect(0, 0, designer.ActualWidth, designer.ActualHeight));
+            panel.Width = bounds.Right;
+            panel.Height = bounds.Bottom;
         }
 
         /// <summary>

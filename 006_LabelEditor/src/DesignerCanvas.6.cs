@@ -543,10 +543,12 @@ namespace LabelEditor
 
         /// <summary>
         /// Moves and sizes an item as a resize handle asks; content that follows its owner's
-        /// size sees the change first.
+        /// size sees the change first. A locked label or item keeps its place and size.
         /// </summary>
         public void ChangePosition(DesignerItem item, ItemPositionChangeInfo changeInfo)
         {
+            if (IsLocked || item.IsLocked)
+                return;
             IOwnerCalcSize ownerCalc = item.Content as IOwnerCalcSize;
             if (ownerCalc != null)
                 ownerCalc.ChangePosition(changeInfo);

@@ -113,7 +113,7 @@ namespace LabelEditor
             try
             {
                 using (new OverrideBusyCursor())
-                using (XmlReader xmlr = XmlReader.Create(new StreamReader(fileName)))
+                using (XmlReader xmlr = XmlReader.Create(new StreamReader(fileName), new XmlReaderSettings { CloseInput = true }))
                 {
                     ArrayList itemList = XamlReader.Load(xmlr) as ArrayList;
                     if (itemList == null || itemList.Count <= 0)
@@ -469,7 +469,7 @@ namespace LabelEditor
 
         /// <summary>
         /// With a drawing tool a press starts the box of a new item; with the pointer it selects
-        /// (Ctrl or Shift adds or removes) and starts moving the selection, or on the empty label
+        /// (Ctrl adds or removes) and starts moving the selection, or on the empty label
         /// starts a rubber band. A double click edits a text item in place.
         /// </summary>
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
@@ -481,7 +481,8 @@ namespace LabelEditor
             Focus();
             Point pos = e.GetPosition(this);
             DesignerItem item = GetOwnerItem(e.OriginalSource as DependencyObject);
-            bool toggle = (Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Shift)) != 0;
+            // Ctrl adds or removes; Shift stays the table's, which selects a block of cells with it.
+            bool toggle = (Keyboard.Modifiers & ModifierKeys.Control) != 0;
             if (CurrentObject != ObjectType.Select)
             {
                 if (!IsLocked)

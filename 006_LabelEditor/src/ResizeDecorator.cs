@@ -31,6 +31,9 @@ using System; using System.Collections.Generic; using System.Text; using System.
         public ResizeDecorator()
         {
             Unloaded += new System.Windows.RoutedEventHandler(ResizeDecorator_Unloaded);
+            // An item selected while off the canvas (undo of a delete, redo of a create) gets its
+            // adorner once it is back in the tree.
+            Loaded += delegate { ShowAdorner(); };
         }
         private static void ShowDecoratorProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -97,7 +100,9 @@ using System; using System.Collections.Generic; using System.Text; using System.
             {
                 return;
             }
-            AdornerLayer layer = AdornerLayer.GetAdornerLayer(this);
+            // Unloaded comes once the item has left the tree, where no layer is found from it; the
+            // adorner's own parent is its layer.
+            AdornerLayer layer = VisualTreeHelper.GetParent(adorner) as AdornerLayer;
             if (layer != null)
             {
                 layer.Remove(adorner);
