@@ -412,10 +412,11 @@ namespace LabelEditor
                 return;
             data.UpdateInfoType();
             data.UpdateShownData();
-            // What is shown, and the size it takes, follow from the data, whose changes are the
-            // ones logged; a clock or a data row refreshing them is no edit.
+            // What is shown, and the size it takes, follow from the data; a clock or a data row
+            // refreshing them (no undo step open) is no edit, while the size an edit gives the
+            // item joins that edit's step, so that undo puts it back.
             LogUndoStage stage = logUndoStage;
-            if (stage != LogUndoStage.NotStart)
+            if (stage != LogUndoStage.NotStart && logUndoCurrChanges == null)
                 logUndoStage = LogUndoStage.Disable;
             try
             {

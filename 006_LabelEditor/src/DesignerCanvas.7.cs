@@ -352,7 +352,15 @@ namespace LabelEditor
                 return;
             StopInPlaceEdit(true);
             ItemPropertyDialog dialog = new ItemPropertyDialog(item);
-            if (dialog.ShowDialog(this))
+            // A table cell is not hooked as the canvas's items are: its changes are logged while
+            // its dialog is open.
+            bool isCell = !Children.Contains(item);
+            if (isCell)
+                SetPropertyChangedHook(item, true);
+            bool accepted = dialog.ShowDialog(this);
+            if (isCell)
+                SetPropertyChangedHook(item, false);
+            if (accepted)
             {
                 Size? preferSize = dialog.PreferSize;
                 IItemProperty itemProperty = item.Content as IItemProperty;
