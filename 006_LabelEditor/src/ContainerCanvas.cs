@@ -124,6 +124,10 @@ namespace LabelEditor
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
+            // A press that pans the view (Space held) marks nothing.
+            DesignerCanvas designer = Designer;
+            if (designer != null && designer.ScrollViewerMove)
+                return;
             markStart = e.GetPosition(this);
             SelectionItemMarkEn = CaptureMouse();
             e.Handled = true;

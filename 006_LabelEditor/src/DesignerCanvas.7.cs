@@ -483,7 +483,8 @@ namespace LabelEditor
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
-            if (e.Handled)
+            // While the view is panned (Space held) the press goes on to the scroll viewer.
+            if (e.Handled || ScrollViewerMove)
                 return;
             StopInPlaceEdit(true);
             Focus();

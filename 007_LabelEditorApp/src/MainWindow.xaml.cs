@@ -647,8 +647,9 @@ namespace LabelEditorApp
         {
             if (MoveBol)
             {
-                // Focus moves to the scroll viewer so its KeyDown and KeyUp handlers receive the
-                // Space release. The selection is cleared when pan mode starts.
+                // The scroll viewer takes no focus (MainWindow.xaml); the Space release reaches its
+                // KeyUp handler from the focused designer. The selection is cleared when pan mode
+                // starts.
                 this.MyScrollView.Focus();
                 this.MyScrollView.MouseDown += new MouseButtonEventHandler(this.ScrollViewer_MouseDown);
                 this.MyScrollView.MouseUp += new MouseButtonEventHandler(this.ScrollViewer_MouseUp);
