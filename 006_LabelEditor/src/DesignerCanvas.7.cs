@@ -113,7 +113,7 @@ namespace LabelEditor
             try
             {
                 using (new OverrideBusyCursor())
-                using (XmlReader xmlr = XmlReader.Create(new StreamReader(fileName)))
+                using (XmlReader xmlr = XmlReader.Create(new StreamReader(fileName), new XmlReaderSettings { CloseInput = true }))
                 {
                     ArrayList itemList = XamlReader.Load(xmlr) as ArrayList;
                     if (itemList == null || itemList.Count <= 0)
@@ -352,7 +352,15 @@ namespace LabelEditor
                 return;
             StopInPlaceEdit(true);
             ItemPropertyDialog dialog = new ItemPropertyDialog(item);
-            if (dialog.ShowDialog(this))
+            // A table cell is not hooked as the canvas's items are: its changes are logged while
+            // its dialog is open.
+            bool isCell = !Children.Contains(item);
+            if (isCell)
+                SetPropertyChangedHook(item, true);
+            bool accepted = dialog.ShowDialog(this);
+            if (isCell)
+                SetPropertyChangedHook(item, false);
+            if (accepted)
             {
                 Size? preferSize = dialog.PreferSize;
                 IItemProperty itemProperty = item.Content as IItemProperty;
@@ -469,19 +477,21 @@ namespace LabelEditor
 
         /// <summary>
         /// With a drawing tool a press starts the box of a new item; with the pointer it selects
-        /// (Ctrl or Shift adds or removes) and starts moving the selection, or on the empty label
+        /// (Ctrl adds or removes) and starts moving the selection, or on the empty label
         /// starts a rubber band. A double click edits a text item in place.
         /// </summary>
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
-            if (e.Handled)
+            // While the view is panned (Space held) the press goes on to the scroll viewer.
+            if (e.Handled || ScrollViewerMove)
                 return;
             StopInPlaceEdit(true);
             Focus();
             Point pos = e.GetPosition(this);
             DesignerItem item = GetOwnerItem(e.OriginalSource as DependencyObject);
-            bool toggle = (Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Shift)) != 0;
+            // Ctrl adds or removes; Shift stays the table's, which selects a block of cells with it.
+            bool toggle = (Keyboard.Modifiers & ModifierKeys.Control) != 0;
             if (CurrentObject != ObjectType.Select)
             {
                 if (!IsLocked)

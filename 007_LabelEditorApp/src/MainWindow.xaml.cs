@@ -650,8 +650,9 @@ namespace LabelEditorApp
         {
             if (MoveBol)
             {
-                // Focus moves to the scroll viewer so its KeyDown and KeyUp handlers receive the
-                // Space release. The selection is cleared when pan mode starts.
+                // The scroll viewer takes no focus (MainWindow.xaml); the Space release reaches its
+                // KeyUp handler from the focused designer. The selection is cleared when pan mode
+                // starts.
                 this.MyScrollView.Focus();
                 // Preview: the designer and the scroll viewer itself handle the left press.
                 this.MyScrollView.PreviewMouseDown += new MouseButtonEventHandler(this.ScrollViewer_MouseDown);
