@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -99,6 +100,7 @@ namespace LabelEditor
                     zoomedDesigner = designer;
                     designer.ZoomRateChanged += delegate { FitScrollContent(designer); };
                     designer.SizeChanged += delegate { FitScrollContent(designer); };
+                    designer.CenterViewRequest += delegate { CenterView(designer); };
                     FitScrollContent(designer);
                 }
             }
@@ -116,6 +118,16 @@ namespace LabelEditor
             Rect bounds = designer.RenderTransform.TransformBounds(new Rect(0, 0, designer.ActualWidth, designer.ActualHeight));
             panel.Width = bounds.Right;
             panel.Height = bounds.Bottom;
+        }
+
+        /// <summary>
+        /// After a zoom step the middle of the label is scrolled to the middle of the view.
+        /// </summary>
+        private void CenterView(DesignerCanvas designer)
+        {
+            Panel panel = designer.Parent as Panel;
+            ScrollViewer.ScrollToHorizontalOffset(Math.Max(0, (panel.Width - designer.Viewport.Width) / 2));
+            ScrollViewer.ScrollToVerticalOffset(Math.Max(0, (panel.Height - designer.Viewport.Height) / 2));
         }
 
         /// <summary>

@@ -807,6 +807,12 @@ namespace LabelEditor
                 }
                 return item;
             }
+            else if (undoItem is LogUndoTableCells)
+            {
+                LogUndoTableCells ci = undoItem as LogUndoTableCells;
+                (ci.Item.Content as ObjectTable).SetCellLayout(undo ? ci.OldCells : ci.NewCells);
+                return ci.Item;
+            }
             else if (undoItem is LogUndoPropChange)
             {
                 LogUndoPropChange ci = undoItem as LogUndoPropChange;

@@ -434,6 +434,8 @@ namespace LabelEditor
 
         private void DesignerCanvas_Unloaded(object sender, RoutedEventArgs e)
         {
+            // A closed canvas (the preview's) no longer follows the clock and the data.
+            SystemInfo.SetSpyInfoChangeType(this, InfoChangeType.None);
             if (labelDefinedImageFile != null)
             {
                 labelDefinedImageFile.Dispose();
@@ -699,6 +701,8 @@ namespace LabelEditor
         private void EditLock_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             labelProperty.IsLocked = !labelProperty.IsLocked;
+            // The lock is saved with the label, so it is an edit like the label properties.
+            LogUndoChange(new LogUndoPropChange(labelProperty, LabelProperty.IsLockedProperty, !labelProperty.IsLocked, labelProperty.IsLocked));
         }
         private void EditLock_Enabled(object sender, CanExecuteRoutedEventArgs e)
         {

@@ -845,7 +845,7 @@ namespace LabelEditor
                 // 检验为表格
                 if (item.Content is ObjectTable)
                 {
-                    (item.Content as ObjectTable).MergeSelectedCells();
+                    ChangeTableCells(item, table => table.MergeSelectedCells());
                 }
             }
         }
@@ -874,7 +874,7 @@ namespace LabelEditor
                 // 检验为表格
                 if (item.Content is ObjectTable)
                 {
-                    (item.Content as ObjectTable).SplitSelectedCell();
+                    ChangeTableCells(item, table => table.SplitSelectedCell());
                 }
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -921,6 +922,36 @@ namespace LabelEditor
             StopLogUndoInfo();
             if (AutoLengthEn)
                 AutoLengthRefresh();
+        }
+
+        /// <summary>
+        /// A merge or split of a table's cells: its cells and spans before and after.
+        /// </summary>
+        protected class LogUndoTableCells : LogUndoItem
+        {
+            public DesignerItem Item { get; protected set; }
+            public Tuple<ObjectTableCell, int, int>[] OldCells { get; protected set; }
+            public Tuple<ObjectTableCell, int, int>[] NewCells { get; protected set; }
+
+            public LogUndoTableCells(DesignerItem item, Tuple<ObjectTableCell, int, int>[] oldCells, Tuple<ObjectTableCell, int, int>[] newCells)
+            {
+                Item = item;
+                OldCells = oldCells;
+                NewCells = newCells;
+            }
+        }
+
+        /// <summary>
+        /// Merges or splits cells of a table item; a change is an undo step.
+        /// </summary>
+        private void ChangeTableCells(DesignerItem item, Action<LabelEditor.Objects.ObjectTable> change)
+        {
+            LabelEditor.Objects.ObjectTable table = item.Content as LabelEditor.Objects.ObjectTable;
+            Tuple<ObjectTableCell, int, int>[] oldCells = table.GetCellLayout();
+            change(table);
+            Tuple<ObjectTableCell, int, int>[] newCells = table.GetCellLayout();
+            if (!oldCells.SequenceEqual(newCells))
+                LogUndoChange(new LogUndoTableCells(item, oldCells, newCells));
         }
 
         #endregion

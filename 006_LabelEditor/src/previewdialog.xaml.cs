@@ -23,6 +23,9 @@ namespace LabelEditor
             _Items = designerCanvas.GetPrintItems();
             
             MyDesigner.LoadItems(designerCanvas.GetPrintItems(), designerCanvas.labelProperty);
+            // The label is fitted once the window has laid out: before that its scroll area has
+            // no size, and the fit LoadItems makes gives the smallest zoom.
+            ContentRendered += delegate { xZoom.Value = EnumZoomItem.Full; };
             if (PreviewCanvas.theDataManager.CurrentValues != null)
             {
                 // CurrentRow is zero-based and is shown one-based over the cached row count, so

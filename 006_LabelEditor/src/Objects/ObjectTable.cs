@@ -333,6 +333,29 @@ namespace LabelEditor.Objects
             Refresh();
         }
 
+        /// <summary>
+        /// The cells with their row and column spans, as a merge or split leaves them.
+        /// </summary>
+        public Tuple<ObjectTableCell, int, int>[] GetCellLayout()
+        {
+            return cellList.Select(c => Tuple.Create(c, c.RowSpan, c.ColumnSpan)).ToArray();
+        }
+
+        /// <summary>
+        /// Puts back cells and spans GetCellLayout gave (undo of a merge or split).
+        /// </summary>
+        public void SetCellLayout(Tuple<ObjectTableCell, int, int>[] layout)
+        {
+            cellList.Clear();
+            foreach (Tuple<ObjectTableCell, int, int> cell in layout)
+            {
+                cell.Item1.RowSpan = cell.Item2;
+                cell.Item1.ColumnSpan = cell.Item3;
+                cellList.Add(cell.Item1);
+            }
+            Refresh();
+        }
+
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
