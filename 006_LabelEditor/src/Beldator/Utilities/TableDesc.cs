@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using LabelEditor;
 
 namespace Beldator.Utilities
@@ -10,6 +11,10 @@ namespace Beldator.Utilities
     public class TableDesc : IComparable<TableDesc>
     {
         public TableName Name { get; set; }
+        /// <summary>
+        /// Read-only, so XamlWriter saves its items in the label file only when told to.
+        /// </summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public ArrayList Fields { get; } = new ArrayList();
         public int FieldCount { get { return Fields.Count; } }
 
