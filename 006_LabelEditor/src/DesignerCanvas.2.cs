@@ -705,10 +705,9 @@ namespace LabelEditor
                 ApplyItemData(item, false); //Apply After selection, then Infotype checkbox is correct visible.
             }
             UpdateInfoTypes();
-            if (needSelectDictionary.Count > 0)
-            {
-                SelectSelected(needSelectDictionary.Keys, true);
-            }
+            // Without items to select the selection stays, and is shown again without the items
+            // that left the canvas (its context menu too).
+            SelectSelected(needSelectDictionary.Keys, needSelectDictionary.Count > 0);
             return true;
         }
 
@@ -756,10 +755,7 @@ namespace LabelEditor
                 ApplyItemData(item, false); //Apply After selection, then Infotype checkbox is correct visible.
             }
             UpdateInfoTypes();
-            if (needSelectDictionary.Count > 0)
-            {
-                SelectSelected(needSelectDictionary.Keys, true);
-            }
+            SelectSelected(needSelectDictionary.Keys, needSelectDictionary.Count > 0);
             return true;
         }
 

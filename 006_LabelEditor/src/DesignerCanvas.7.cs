@@ -25,6 +25,9 @@ namespace LabelEditor
         public bool QuerySaveFile()
         {
             StopInPlaceEdit(true);
+            // The step still open (the in-place text just taken) counts before the label is
+            // judged or saved.
+            StopLogUndoInfo();
             if (!ContentIsChanged)
                 return true;
             switch (MyMessageBox.Show(this, (string)Application.Current.Resources["QuerySaveFile"], MessageBoxButton.YesNoCancel, MessageBoxImage.Question))
@@ -206,6 +209,7 @@ namespace LabelEditor
             if (string.IsNullOrEmpty(fileName))
                 return DoSaveAsFile();
             StopInPlaceEdit(true);
+            StopLogUndoInfo();
             ArrayList list = new ArrayList();
             list.Add(labelProperty);
             list.Add(theDataManager);
