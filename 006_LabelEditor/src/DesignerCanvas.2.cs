@@ -287,10 +287,12 @@ namespace LabelEditor
                         {
                             IsCache = iscache,
                             CanvasWidth = this.Width,
-                            CanvasHeight = this.Height
+                            CanvasHeight = this.Height,
+                            PixelAlignScaler = ps
                         };
-                        // The row is read after the advance above, so for multi-page or save jobs
-                        // the cache records the row of the next page, not the one just rendered.
+                        // The row is read after the advance above: once this page is sent, the
+                        // designer moves to it (MovedataM), so the last page leaves it on the next
+                        // record to print when saving, else on the last one printed.
                         int dataRow = (theDataManager != null && theDataManager.CacheCount > 0) ? theDataManager.CurrentRow : -1;
                         itemCache.cavnvasKey = canvasKey;
                         itemCache.canvas = this;

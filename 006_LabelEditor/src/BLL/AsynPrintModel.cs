@@ -30,6 +30,11 @@ namespace LabelEditor.BLL
         public double CanvasWidth
         { get; set; }
         public double CanvasHeight { get; set; }
+        /// <summary>
+        /// The printer's dpi the page was laid out at; the XAML does not keep it, so CanvasT gives
+        /// it to the controls again.
+        /// </summary>
+        public Milelix.PixelAlignControl.PixelAlignScaler PixelAlignScaler { get; set; }
         public Canvas CanvasT
         {
             // Built lazily from _canvasXaml on first access. Items are added between BeginInit and
@@ -58,6 +63,7 @@ namespace LabelEditor.BLL
                         if (control != null)
                         {
                             control.BeginInit();
+                            ((Milelix.PixelAlignControl.PixelAlignControl)control).PixelAlignScaler = PixelAlignScaler;
                             if (control is LabelEditor.Objects.ObjectTable)
                             {
                                 ((LabelEditor.Objects.ObjectTable)item.Content).Refresh();
@@ -158,7 +164,7 @@ namespace LabelEditor.BLL
                     this.CacheFiles = cacheFiles;
                     _absFilePath = true;
 
-                    printItemCasheStatus = PrintItemCasheStatus.Initialise;
+                    SetCacheFilesSaved();
                     return;
                 }
 

@@ -130,7 +130,10 @@ namespace LabelEditor.BLL
                     Thread pThread = new Thread(() =>
                     {
                         IsSetBackGo();
-                        task.PrintImageBody(this);
+                        // Its progress window closes with the job, so a job left unprinted (a page
+                        // not made, a send refused) is told here.
+                        if (!task.PrintImageBody(this))
+                            Application.Current.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show((string)Application.Current.Resources["PrintError"])));
                         task = null;
                     });
                     pThread.Name = "PrintImageBodyThread";

@@ -29,14 +29,14 @@ namespace LabelEditor.BLL {
                 if (canvas != null && canvas != null && DesignerCanvas.canvasKey == cavnvasKey) {
                     var dataM = DesignerCanvas.theDataManager;
 
-                    if (dataN - 1 >= 0 && dataKey != null && dataKey == dataM.dataKey && canvas != null) {
+                    if (dataN >= 0 && dataKey != null && dataKey == dataM.dataKey && canvas != null) {
                         // MoveTo runs on the canvas dispatcher, and the key and count are checked
                         // again there because they can change between this thread's check and the
                         // invoke.
                         canvas.Dispatcher.Invoke(new Action(() =>
                         {
-                            if (dataM != null && dataKey == dataM.dataKey && dataM.CacheCount > 0 && dataN - 1 >= 0) {
-                                dataM.MoveTo(dataN - 1);
+                            if (dataM != null && dataKey == dataM.dataKey && dataM.CacheCount > 0 && dataN >= 0) {
+                                dataM.MoveTo(dataN);
                             }
                         }));
                     }
@@ -295,7 +295,7 @@ namespace LabelEditor.BLL {
                     i++;
                 }
                 CacheFiles = CacheFilesArry;
-                printItemCasheStatus = PrintItemCasheStatus.Initialise;
+                SetCacheFilesSaved();
             } catch (Exception ex) {
                 printItemCasheStatus = PrintItemCasheStatus.Error;
                 CleanCache();
@@ -306,6 +306,18 @@ namespace LabelEditor.BLL {
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
                 GC.Collect();
+            }
+        }
+
+        /// <summary>
+        /// Marks the saved cache files ready, or deletes them when the job was given up (cleaned)
+        /// while they were made, as nothing reads them then.
+        /// </summary>
+        protected void SetCacheFilesSaved() {
+            if (printItemCasheStatus >= PrintItemCasheStatus.CompletePrint) {
+                CleanCache();
+            } else {
+                printItemCasheStatus = PrintItemCasheStatus.Initialise;
             }
         }
 
