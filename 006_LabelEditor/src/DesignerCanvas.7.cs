@@ -215,7 +215,6 @@ namespace LabelEditor
                 using (new OverrideBusyCursor())
                 {
                     string fullName = Path.GetFullPath(fileName);
-                    theDataManager.UpdateActualDataFile(theLabelFile, fullName);
                     using (XmlWriter xw = XmlWriter.Create(fullName, new XmlWriterSettings { Indent = true, NewLineOnAttributes = true }))
                     {
                         XamlWriter.Save(list, xw);
@@ -259,6 +258,8 @@ namespace LabelEditor
             }
             try
             {
+                // The data file found from the old label, before it is copied and named "\name".
+                theDataManager.UpdateActualDataFile(theLabelFile, Path.GetFullPath(saveDlg.FileName));
                 foreach (ISaveAsUpdateBag part in bagParts)
                 {
                     part.saveAsBag(savePath, OpenFileCacheTempPath);

@@ -385,6 +385,9 @@ namespace LabelEditor
 
                             //取消控件选中
                             designerItem.IsSelected = false;
+                            // A template's package files ("\name") are in its folder.
+                            if (theControl is IOpenAsBag)
+                                ((IOpenAsBag)theControl).SetSuperFileNameForOpenBag(dir);
 
                             //加入Canvas
                             canvas.Children.Add(designerItem);

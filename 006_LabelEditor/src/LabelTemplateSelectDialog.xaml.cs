@@ -449,6 +449,9 @@ namespace LabelEditor
                                 (designerItem.Content as ObjectTable).Refresh();
                             }
                             designerItem.IsSelected = false;
+                            // A template's package files ("\name") are in its folder.
+                            if (content is IOpenAsBag)
+                                ((IOpenAsBag)content).SetSuperFileNameForOpenBag(mainfolder);
 
                             _card.Children.Add(designerItem);
                             content.EndInit();

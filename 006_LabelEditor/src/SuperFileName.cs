@@ -47,7 +47,8 @@ namespace LabelEditor
 
         /// <summary>
         /// The file to open: the package copy, else the file relative to the label's folder when
-        /// it exists, else the name as given, else the relative one. Empty for an empty name.
+        /// it exists (a package name as well, for a copy that has no BagPath), else the name as
+        /// given, else the relative one. Empty for an empty name.
         /// </summary>
         public string GetActualName(string baseFile)
         {
@@ -55,7 +56,7 @@ namespace LabelEditor
                 return string.Empty;
             if (!string.IsNullOrEmpty(BagPath) && !string.IsNullOrEmpty(AbsoluteName) && AbsoluteName[0] == '\\')
                 return BagPath.TrimEnd('\\') + AbsoluteName;
-            string relativeFile = string.IsNullOrEmpty(RelativeName) ? string.Empty : Path.GetFullPath(Path.Combine(GetBaseFolder(baseFile), RelativeName));
+            string relativeFile = string.IsNullOrEmpty(RelativeName) ? string.Empty : Beldator.Utilities.FileName.GetAbsoluteFileName(GetBaseFolder(baseFile), RelativeName);
             if (relativeFile.Length > 0 && File.Exists(relativeFile))
                 return relativeFile;
             if (!string.IsNullOrEmpty(AbsoluteName))

@@ -74,7 +74,9 @@ namespace LabelEditor
                 Item.ItemDitherTimesValue = (Int32)Math.Floor(this.DitherNValue.Value);
             }
             Item.ReverseWhite = this.chkReverseWhite.IsChecked.Value;
-            Item.FileName = new SuperFileName(baseFileName, this.FileName);
+            // The same picture keeps its name (a package's "\name" stays found when the package moves).
+            if (Item.FileName == null || this.FileName != Item.FileName.GetActualName(baseFileName))
+                Item.FileName = new SuperFileName(baseFileName, this.FileName);
             // Radios are tested in the order Dither, gray, true colour; the black-white radio
             // falls through to Black.
             Item.ColorMode = this.radioDither.IsChecked.Value ? ImageColorMode.Dither : (this.radioGrayColor.IsChecked.Value ? ImageColorMode.GrayColor : (this.radioTrueColor.IsChecked.Value ? ImageColorMode.TrueColor : ImageColorMode.Black));

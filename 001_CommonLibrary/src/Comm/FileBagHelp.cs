@@ -10,14 +10,17 @@ namespace CommonLibrary.Comm
         /// <summary>
         /// Copies file into savePath, replacing a file of the same name, and returns its name
         /// relative to the bag, with a leading backslash ("\logo.png"), as the openers join it to
-        /// the bag folder. A missing file is not copied and gives "".
+        /// the bag folder. A missing file is not copied and gives ""; a file already in savePath
+        /// stays as it is.
         /// </summary>
         public static string CopyFile(string savePath, string file)
         {
             if (!File.Exists(file)) return "";
             string name = Path.GetFileName(file);
+            string target = Path.Combine(savePath, name);
             Directory.CreateDirectory(savePath);
-            File.Copy(file, Path.Combine(savePath, name), true);
+            if (!string.Equals(Path.GetFullPath(file), Path.GetFullPath(target), System.StringComparison.OrdinalIgnoreCase))
+                File.Copy(file, target, true);
             return "\\" + name;
         }
     }

@@ -56,6 +56,9 @@ namespace LabelEditor.Objects
 
                 }
               fileName=fileName.Trim();
+                // A name that no longer holds (the label moved with its files) is the file shown.
+                if (!File.Exists(fileName))
+                    fileName = FileName.GetActualName(baseFileName);
                 if (fileName !="")
                 {
                     string newFileNmae = CommonLibrary.Comm.FileBagHelp.CopyFile(SavePath, fileName);
