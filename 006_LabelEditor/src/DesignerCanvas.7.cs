@@ -54,17 +54,7 @@ namespace LabelEditor
             }
             if (!QuerySaveFile())
                 return;
-            LabelTemplateDialog dialog;
-            try
-            {
-                dialog = new LabelTemplateDialog();
-            }
-            catch (DirectoryNotFoundException)
-            {
-                // No template folder beside the program: an empty label.
-                OnNormalNewFile(true);
-                return;
-            }
+            LabelTemplateDialog dialog = new LabelTemplateDialog();
             if (dialog.ShowDialog(this) && !string.IsNullOrEmpty(dialog.Filename))
                 OpenLabel(dialog.Filename, dialog.IsTemplate);
         }
