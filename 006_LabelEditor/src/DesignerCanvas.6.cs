@@ -189,13 +189,7 @@ namespace LabelEditor
         /// </summary>
         public ArrayList GetAllItems()
         {
-            ArrayList items = new ArrayList();
-            foreach (UIElement element in Children)
-            {
-                if (element is DesignerItem)
-                    items.Add(element);
-            }
-            return items;
+            return new ArrayList(Children.OfType<DesignerItem>().ToList());
         }
 
         /// <summary>
@@ -269,19 +263,8 @@ namespace LabelEditor
         /// </summary>
         protected static List<DesignerItem> GetZOrderItems(Canvas canvas)
         {
-            List<DesignerItem> items = new List<DesignerItem>();
-            foreach (UIElement element in canvas.Children)
-            {
-                if (element is DesignerItem)
-                    items.Add(element as DesignerItem);
-            }
-            List<DesignerItem> order = new List<DesignerItem>(items);
-            items.Sort(delegate(DesignerItem item1, DesignerItem item2)
-            {
-                int result = Panel.GetZIndex(item1).CompareTo(Panel.GetZIndex(item2));
-                return result != 0 ? result : order.IndexOf(item1).CompareTo(order.IndexOf(item2));
-            });
-            return items;
+            // OrderBy is stable: items of one ZIndex keep their order in Children.
+            return canvas.Children.OfType<DesignerItem>().OrderBy(Panel.GetZIndex).ToList();
         }
 
         public void SelectItem(DesignerItem item)
