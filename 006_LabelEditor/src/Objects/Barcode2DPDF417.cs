@@ -11,7 +11,7 @@ namespace LabelEditor.Objects
     /// symbol over the item. Its width follows the symbol's columns, so "same width" leaves it
     /// alone.
     /// </summary>
-    public class Barcode2DPDF417 : BarcodeItem, IHorizontalContentAlignment, IVerticalContentAlignment, INChangeWidth
+    public class Barcode2DPDF417 : Barcode2DItem, IHorizontalContentAlignment, IVerticalContentAlignment, INChangeWidth
     {
         static ItemTypeDesc _itemTypeDesc = new ItemTypeDesc()
         { TypeName = (string)Application.Current.Resources["ObjectPDF417Name"], IconFile = "/LabelEditorLibrary;component/Images/ObjectPDF417.png" };
@@ -21,10 +21,8 @@ namespace LabelEditor.Objects
         public static readonly DependencyProperty ErrorCorrectLevelProperty = DependencyProperty.Register("ErrorCorrectLevel", typeof(ErrorCorrectionLevel), typeof(Barcode2DPDF417),
             new UIPropertyMetadata(ErrorCorrectionLevel.Auto, OnBarcodeValueChanged));
 
-        private BitMatrix matrix;
-
         public Barcode2DPDF417()
-            : base("123456789")
+            : base("123456789", false)
         {
         }
 
@@ -50,24 +48,9 @@ namespace LabelEditor.Objects
             set { SetValue(ErrorCorrectLevelProperty, value); }
         }
 
-        public override bool Valid
+        protected override BitMatrix Encode()
         {
-            get { return matrix != null; }
-        }
-
-        public override void UpdateBarcodeCache()
-        {
-            matrix = null;
-            if (string.IsNullOrEmpty(Text))
-                return;
-            try
-            {
-                matrix = PDF417Encoder.Encode(Text, CodeEncodeMode, ErrorCorrectLevel, 0);
-            }
-            catch (Exception)
-            {
-                // Not encodable in this mode, or too long: drawn as the error text.
-            }
+            return PDF417Encoder.Encode(Text, CodeEncodeMode, ErrorCorrectLevel, 0);
         }
 
         /// <summary>
@@ -79,15 +62,6 @@ namespace LabelEditor.Objects
             PixelAlignHelper pixelHelper = GetPixelAlignHelper();
             minSize = new Size(pixelHelper.PixelToWidth(columns), pixelHelper.PixelToHeight(rows));
             preferSize = new Size(columns * 0.9448818897637795, rows * 0.9448818897637795);
-        }
-
-        protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
-        {
-            base.OnRender(drawingContext);
-            if (Valid)
-                DrawMatrix(drawingContext, matrix, false);
-            else
-                DrawError(drawingContext);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace LabelEditor.Objects
     /// QR code item: encodes its text with ErrorCorrectLevel and a QuietZoneModule margin and
     /// draws it square, so "same width" and "same height" leave it alone.
     /// </summary>
-    public class Barcode2DQrCode : BarcodeItem, IHorizontalContentAlignment, IVerticalContentAlignment, INChangeWidth, INChangeHeight
+    public class Barcode2DQrCode : Barcode2DItem, IHorizontalContentAlignment, IVerticalContentAlignment, INChangeWidth, INChangeHeight
     {
         static ItemTypeDesc _itemTypeDesc = new ItemTypeDesc()
         { TypeName = (string)Application.Current.Resources["ObjectQrCodeName"], IconFile = "/LabelEditorLibrary;component/Images/ObjectBarcode2D.png" };
@@ -21,10 +21,8 @@ namespace LabelEditor.Objects
         public static readonly DependencyProperty QuietZoneModuleProperty = DependencyProperty.Register("QuietZoneModule", typeof(QuietZoneModules), typeof(Barcode2DQrCode),
             new UIPropertyMetadata(QuietZoneModules.Two, OnBarcodeValueChanged));
 
-        private BitMatrix matrix;
-
         public Barcode2DQrCode()
-            : base("123456789")
+            : base("123456789", true)
         {
         }
 
@@ -50,24 +48,9 @@ namespace LabelEditor.Objects
             set { SetValue(QuietZoneModuleProperty, value); }
         }
 
-        public override bool Valid
+        protected override BitMatrix Encode()
         {
-            get { return matrix != null; }
-        }
-
-        public override void UpdateBarcodeCache()
-        {
-            matrix = null;
-            if (string.IsNullOrEmpty(Text))
-                return;
-            try
-            {
-                matrix = QrEncoder.Encode(Text, ErrorCorrectLevel, QuietZoneModule);
-            }
-            catch (Exception)
-            {
-                // Too long for the level: drawn as the error text.
-            }
+            return QrEncoder.Encode(Text, ErrorCorrectLevel, QuietZoneModule);
         }
 
         /// <summary>
@@ -79,15 +62,6 @@ namespace LabelEditor.Objects
             PixelAlignHelper pixelHelper = GetPixelAlignHelper();
             minSize = new Size(pixelHelper.PixelToWidth(modules), pixelHelper.PixelToHeight(modules));
             preferSize = new Size(modules * 1.889763779527559, modules * 1.889763779527559);
-        }
-
-        protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
-        {
-            base.OnRender(drawingContext);
-            if (Valid)
-                DrawMatrix(drawingContext, matrix, true);
-            else
-                DrawError(drawingContext);
         }
     }
 }

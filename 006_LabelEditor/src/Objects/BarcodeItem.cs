@@ -116,4 +116,54 @@ namespace LabelEditor.Objects
                 PropertyChanged(this, e);
         }
     }
+
+    /// <summary>
+    /// A barcode item drawn from a module matrix (QR code, PDF417), encoded again when its text or
+    /// an encoding setting changes; a text its encoder refuses is drawn as the error text.
+    /// </summary>
+    public abstract class Barcode2DItem : BarcodeItem
+    {
+        protected BitMatrix matrix;
+        private readonly bool squareModules;
+
+        protected Barcode2DItem(string text, bool squareModules)
+            : base(text)
+        {
+            this.squareModules = squareModules;
+        }
+
+        /// <summary>
+        /// The module matrix of Text; throws when the text can't be encoded.
+        /// </summary>
+        protected abstract BitMatrix Encode();
+
+        public override bool Valid
+        {
+            get { return matrix != null; }
+        }
+
+        public override void UpdateBarcodeCache()
+        {
+            matrix = null;
+            if (string.IsNullOrEmpty(Text))
+                return;
+            try
+            {
+                matrix = Encode();
+            }
+            catch (Exception)
+            {
+                // Not encodable with these settings, or too long: drawn as the error text.
+            }
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            base.OnRender(drawingContext);
+            if (Valid)
+                DrawMatrix(drawingContext, matrix, squareModules);
+            else
+                DrawError(drawingContext);
+        }
+    }
 }
