@@ -616,14 +616,3 @@ namespace LabelEditor
 
     }
 }
-
-namespace LabelEditor.Objects
-{
-    /// <summary>
-    /// 使Ppupdata能使用属性页面的控制
-    /// </summary>
-    public interface IForUcpopData
-    {
-        void SetUcpopDataChange(UcPropData ucPropData);
-    }
-}

@@ -12,6 +12,12 @@ using Rectangle = System.Drawing.Rectangle;
 
 namespace LabelEditor.Objects
 {
+    public class ItemTypeDesc
+    {
+        public string TypeName;
+        public string IconFile;
+    }
+
     /// <summary>
     /// Image element; fileBitmap is the loaded picture and shownBitmap its converted form for the
     /// current colour mode, rebuilt by UpdateVisualCacheBase.
