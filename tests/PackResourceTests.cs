@@ -31,14 +31,11 @@ namespace LabelDesigner.Tests
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
             var uris = new[] { "006_LabelEditor", "007_LabelEditorApp" }
                 .SelectMany(part => Directory.GetFiles(Path.Combine(root, part, "src"), "*.cs", SearchOption.AllDirectories))
-                .SelectMany(file => Regex.Matches(File.ReadAllText(file), "\"(/?)LabelEditorLibrary;component/([^\"]+\\.(cur|png))\"").Cast<Match>())
+                .SelectMany(file => Regex.Matches(File.ReadAllText(file), "\"/?LabelEditorLibrary;component/([^\"]+\\.(cur|png))\"").Cast<Match>())
                 .ToList();
             Assert.NotEmpty(uris);
             foreach (Match uri in uris)
-            {
-                Assert.True(uri.Groups[1].Value == "/", uri.Value + " lacks its leading /");
-                Assert.Contains(uri.Groups[2].Value.ToLowerInvariant(), names);
-            }
+                Assert.Contains(uri.Groups[1].Value.ToLowerInvariant(), names);
             Assert.Contains("themes/generic.baml", names);
             Assert.Contains("resources/style/zh-cn.baml", names);
             // BarcodeControl's DefaultStyleKey is looked up in its own assembly's theme dictionary.

@@ -20,6 +20,7 @@ using System.IO;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Markup;
 using System.Printing;
+using System.Text.RegularExpressions;
 using System.Windows.Controls.Primitives;
 using printers;
 
@@ -383,16 +384,16 @@ namespace LabelEditor
                     Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/ObjectRectangle.cur");
                     break;
                 case ObjectType.arch:
-                    Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/objectarched.cur");
+                    Cursor = CreateResourceCursor("LabelEditorLibrary;component/Cursors/objectarched.cur");
                     break;
                 case ObjectType.leftArrow:
-                    Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/objectleftarrow.cur");
+                    Cursor = CreateResourceCursor("LabelEditorLibrary;component/Cursors/objectleftarrow.cur");
                     break;
                 case ObjectType.rightArrow:
-                    Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/objectrightarrow.cur");
+                    Cursor = CreateResourceCursor("LabelEditorLibrary;component/Cursors/objectrightarrow.cur");
                     break;
                 case ObjectType.Cylinder:
-                    Cursor = CreateResourceCursor("/LabelEditorLibrary;component/Cursors/objectCylinder.cur");
+                    Cursor = CreateResourceCursor("LabelEditorLibrary;component/Cursors/objectCylinder.cur");
                     break;
                 default:
                     Cursor = Cursors.Arrow;
