@@ -88,11 +88,6 @@ namespace LabelEditor
             return OpenLabel(fileName, false);
         }
 
-        public void OpenFile()
-        {
-            OnOpenFile();
-        }
-
         /// <summary>
         /// Reads a label file: the XAML of an ArrayList of one LabelProperty, one DataManager and
         /// the DesignerItems. Its "\name" files are looked for in its folder. A template becomes

@@ -7,8 +7,8 @@ namespace Beldator.Helpers
 {
     /// <summary>
     /// Shows the wait cursor over the whole application until Dispose, then the cursor it
-    /// replaced. Where WPF is not there (Mono, under the tests) there is no cursor to show and
-    /// it does nothing.
+    /// replaced. Where the WPF assemblies are missing there is no cursor to show and it does
+    /// nothing.
     /// </summary>
     public class OverrideBusyCursor : IDisposable
     {
