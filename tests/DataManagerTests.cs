@@ -38,15 +38,17 @@ namespace LabelDesigner.Tests
             const int records = 10100;
             string file = Path.Combine(Path.GetTempPath(), "records-" + Guid.NewGuid().ToString("N") + ".xls");
             var workbook = new HSSFWorkbook();
+            // The sheet is found by the table's name, not by its place.
+            workbook.CreateSheet("Other").CreateRow(0).CreateCell(0).SetCellValue("Name");
             var sheet = workbook.CreateSheet("Items");
             var header = sheet.CreateRow(0);
             header.CreateCell(0).SetCellValue("Code");
-            header.CreateCell(1).SetCellValue("Name");
+            header.CreateCell(1).SetCellValue("Qty");
             for (int r = 0; r < records; r++)
             {
                 var row = sheet.CreateRow(r + 1);
                 row.CreateCell(0).SetCellValue("C" + r);
-                row.CreateCell(1).SetCellValue("item " + r);
+                row.CreateCell(1).SetCellValue(r * 2.5);
             }
             using (var fs = File.Create(file)) workbook.Write(fs);
             try
@@ -62,7 +64,8 @@ namespace LabelDesigner.Tests
                 Assert.False(dataManager.MoveNext());
 
                 Assert.True(dataManager.MoveTo(50));
-                Assert.Equal("item 50", Value(dataManager, 1));
+                // A number reads as the sheet shows it.
+                Assert.Equal("125", Value(dataManager, 1));
             }
             finally
             {
@@ -104,13 +107,15 @@ namespace LabelDesigner.Tests
             Environment.SetEnvironmentVariable("ODBCSYSINI", dir);
             string file = Path.Combine(dir, "items.csv");
             File.WriteAllText(file, "Code,Name\n007,bolt\n012,nut\n");
+            File.WriteAllText(Path.Combine(dir, "schema.ini"), "[other.csv]\nColNameHeader=True\n");
             try
             {
                 DataManager dataManager = Connect(ExternalDataType.Text, file, "items.csv");
                 Assert.True(dataManager.MoveFirst());
-                // The driver takes Code for a number; the schema.ini written makes every column text.
+                // The driver takes Code for a number; the schema.ini written makes every column text
+                // and keeps the other files' sections.
                 Assert.Equal("007", Value(dataManager, 0));
-                Assert.Equal(new[] { "[items.csv]", "Col1=Code Char Width 255", "Col2=Name Char Width 255" },
+                Assert.Equal(new[] { "[other.csv]", "ColNameHeader=True", "[items.csv]", "Col1=Code Char Width 255", "Col2=Name Char Width 255" },
                     File.ReadAllLines(Path.Combine(dir, "schema.ini")));
                 Assert.True(dataManager.MoveNext());
                 Assert.Equal("012", Value(dataManager, 0));

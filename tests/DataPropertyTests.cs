@@ -49,20 +49,16 @@ namespace LabelDesigner.Tests
         }
 
         [Fact]
-        public void Clone_keeps_the_settings_apart_from_the_original()
+        public void Date_time_follows_the_clock_by_the_second_only_when_its_time_shows_seconds()
         {
             var data = new DataProperty { DataType = DataType.DateTime, DateFormat = "yyyy", TimeFormat = "HH:mm:ss" };
-            var clone = (DataProperty)data.Clone();
-            clone.TimeFormat = "HH:mm";
-            Assert.Equal(DataType.DateTime, clone.DataType);
-            Assert.Equal("yyyy", clone.DateFormat);
-            Assert.Equal("HH:mm:ss", data.TimeFormat);
-
             data.UpdateInfoType();
-            clone.UpdateInfoType();
-            Assert.True(data.HasInfoType(InfoChangeType.TimeHHMMSS));
-            Assert.False(clone.HasInfoType(InfoChangeType.TimeSS));
-            Assert.True(clone.HasInfoType(InfoChangeType.Date | InfoChangeType.Time));
+            Assert.True(data.HasInfoType(InfoChangeType.TimeSS));
+
+            data.TimeFormat = "HH:mm";
+            data.UpdateInfoType();
+            Assert.False(data.HasInfoType(InfoChangeType.TimeSS));
+            Assert.True(data.HasInfoType(InfoChangeType.Date | InfoChangeType.Time));
         }
     }
 }

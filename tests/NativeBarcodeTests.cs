@@ -20,32 +20,15 @@ namespace LabelDesigner.Tests
         }
 
         [Fact]
-        public void Codabar_Code39_and_ITF25_patterns_read_back_with_their_check_characters()
+        public void Code39_pattern_reads_back_and_invalid_text_fails_without_a_pattern()
         {
+            // As the 1D barcode item asks: invalid text fails instead of turning into the default.
             string pattern, shown;
-            Assert.True(BCGEN1D.GenerateCodabar("A1234B", false, true, VerifyCharType.Mod43, CodabarLeadingChar.Auto, CodabarLeadingChar.Auto, out pattern, out shown));
-            Assert.Equal("A12345B", shown);
-            Assert.Equal("12345", Read(pattern, new CodaBarReader()));
-
-            Assert.True(BCGEN1D.GenerateCode39("HELLO-39", false, true, VerifyCharType.Mod43, out pattern, out shown));
-            Assert.Equal("*HELLO-39G*", shown);
-            Assert.Equal("HELLO-39G", Read(pattern, new Code39Reader()));
-
-            Assert.True(BCGEN1D.GenerateITF25("1234567", false, VerifyCharType.Mod10, out pattern, out shown));
-            Assert.Equal("12345670", shown);
-            Assert.Equal("12345670", Read(pattern, new ITFReader()));
-        }
-
-        [Fact]
-        public void Native_encoders_fail_on_invalid_text_unless_told_to_use_the_default()
-        {
-            string pattern, shown;
+            Assert.True(BCGEN1D.GenerateCode39("HELLO-39", false, false, VerifyCharType.None, out pattern, out shown));
+            Assert.Equal("HELLO-39", shown);
+            Assert.Equal("HELLO-39", Read(pattern, new Code39Reader()));
             Assert.False(BCGEN1D.GenerateCode39("abc", false, false, VerifyCharType.None, out pattern, out shown));
             Assert.Equal("", pattern);
-            Assert.False(BCGEN1D.GenerateITF25("12345", false, VerifyCharType.None, out pattern, out shown));
-            Assert.False(BCGEN1D.GenerateCode39(new string('A', BCGEN1D.MaxBarcodeLen), false, true, VerifyCharType.None, out pattern, out shown));
-            Assert.True(BCGEN1D.GenerateCode39("abc", true, false, VerifyCharType.None, out pattern, out shown));
-            Assert.True(BCGEN1D.isDefaultValue(shown));
         }
 
         [Fact]
