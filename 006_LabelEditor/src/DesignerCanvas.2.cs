@@ -700,6 +700,7 @@ namespace LabelEditor
                 // restored label properties.
                 lastPrintJobSetting = null; //Reset JobSettting
                 RefreshLabelProperty(false);
+                RaiseEvent(new RoutedEventArgs(LabelPropertyChangedEvent));
             }
 
             foreach (var item in itemDictionary.Keys)
@@ -750,6 +751,7 @@ namespace LabelEditor
             {
                 lastPrintJobSetting = null; //Reset JobSettting
                 RefreshLabelProperty(false);
+                RaiseEvent(new RoutedEventArgs(LabelPropertyChangedEvent));
             }
 
             foreach (var item in itemDictionary.Keys)

@@ -902,9 +902,10 @@ namespace LabelEditor
                 }
             }
             logUndoDraggingItems.Clear();
-            StopLogUndoInfo();
+            // The length that follows the items is part of the same step.
             if (AutoLengthEn)
                 AutoLengthRefresh();
+            StopLogUndoInfo();
         }
 
         /// <summary>

@@ -319,6 +319,19 @@ namespace LabelEditor
             RaiseEvent(new RoutedEventArgs(LabelPropertyChangedEvent));
         }
 
+        /// <summary>
+        /// Sets one label property as an undo step, as the lock and the label properties dialog do;
+        /// a value it already has is no change.
+        /// </summary>
+        public void SetLabelProperty(DependencyProperty property, object value)
+        {
+            object oldValue = labelProperty.GetValue(property);
+            if (ValuesEqual(oldValue, value))
+                return;
+            labelProperty.SetValue(property, value);
+            LogUndoChange(new LogUndoPropChange(labelProperty, property, oldValue, value));
+        }
+
         private static Dictionary<DependencyProperty, object> GetLocalValues(DependencyObject obj)
         {
             Dictionary<DependencyProperty, object> values = new Dictionary<DependencyProperty, object>();

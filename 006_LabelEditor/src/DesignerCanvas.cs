@@ -590,11 +590,12 @@ namespace LabelEditor
                 // The length is the farthest edge plus the gap length, clamped to 20..999 mm. For
                 // example, 100 mm with a 3 mm gap gives 103. 10 mm with a 3 mm gap gives 13,
                 // raised to 20. 1200 mm is cut down to 999.
-                labelProperty.LabelWidth = Math.Min(999d, Math.Max(20d, right + labelProperty.GapLength));
                 // The shown value is computed the same way as the stored width so the two match.
                 // PT3100LengthControl is only set by AutoLengthEnable and is cleared by
-                // AutoLengthDisable, so calling this while disabled throws here.
+                // AutoLengthDisable, so calling this while disabled throws here. It is set first, as
+                // the main window writes the box's value into the label; the exact length follows.
                 PT3100LengthControl.RealValue = Math.Min(999d, Math.Max(20d, right + labelProperty.GapLength));
+                SetLabelProperty(LabelProperty.LabelWidthProperty, Math.Min(999d, Math.Max(20d, right + labelProperty.GapLength)));
             }
             else
             {
@@ -604,8 +605,8 @@ namespace LabelEditor
                     // Same mm conversion as the horizontal branch, applied to Top + Height.
                     bottom = Math.Max((Canvas.GetTop(item) + item.Height) * 25.4 / 96d, bottom);
                 }));
-                labelProperty.LabelHeight = Math.Min(999d, Math.Max(20d, bottom + labelProperty.GapLength));
                 PT3100LengthControl.RealValue = Math.Min(999d, Math.Max(20d, bottom + labelProperty.GapLength));
+                SetLabelProperty(LabelProperty.LabelHeightProperty, Math.Min(999d, Math.Max(20d, bottom + labelProperty.GapLength)));
             }
             // Applies the new length to the canvas after both the property and the control have
             // been updated.

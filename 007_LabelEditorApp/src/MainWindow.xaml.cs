@@ -808,13 +808,17 @@ namespace LabelEditorApp
         #endregion
         #region PT3100P
         /// <summary>
+        /// Set while the bar shows the label's values, so its handlers do not write them back.
+        /// </summary>
+        private bool isShowingLabelProperty;
+        /// <summary>
         /// 处理纸带改变
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void xListTapeSize_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (this.MyDesigner == null)
+            if (this.MyDesigner == null || this.isShowingLabelProperty)
             {
                 return;
             }
@@ -830,30 +834,30 @@ namespace LabelEditorApp
                     {
                         if (selectedIndex == 4)
                         {
-                            this.MyDesigner.labelProperty.TapeType = TapeSizeEnum.PT_W24;
+                            this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W24);
                             num = 24.0;
                         }
                         else
                         {
-                            this.MyDesigner.labelProperty.TapeType = TapeSizeEnum.PT_W18;
+                            this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W18);
                             num = 18.0;
                         }
                     }
                     else
                     {
-                        this.MyDesigner.labelProperty.TapeType = TapeSizeEnum.PT_W12;
+                        this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W12);
                         num = 12.0;
                     }
                 }
                 else
                 {
-                    this.MyDesigner.labelProperty.TapeType = TapeSizeEnum.PT_W9;
+                    this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W9);
                     num = 9.0;
                 }
             }
             else
             {
-                this.MyDesigner.labelProperty.TapeType = TapeSizeEnum.PT_W6;
+                this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W6);
                 num = 6.0;
             }
             if (this.MyDesigner.lastPrintJobSetting != null)
@@ -867,14 +871,14 @@ namespace LabelEditorApp
             {
                 if (this.MyDesigner.labelProperty.LabelHeight != num)
                 {
-                    this.MyDesigner.labelProperty.LabelHeight = num;
+                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, num);
                     this.MyDesigner.RefreshLabelProperty(false);
                     return;
                 }
             }
             else if (this.MyDesigner.labelProperty.LabelWidth != num)
             {
-                this.MyDesigner.labelProperty.LabelWidth = num;
+                this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, num);
                 this.MyDesigner.RefreshLabelProperty(false);
             }
         }
@@ -969,7 +973,7 @@ namespace LabelEditorApp
         /// <param name="e"></param>
         private void xNumLabelLength_OnValueChanged(object sender, NumericUpDown.ValueChangedArgs e)
         {
-            if (this.MyDesigner == null)
+            if (this.MyDesigner == null || this.isShowingLabelProperty)
             {
                 return;
             }
@@ -983,7 +987,7 @@ namespace LabelEditorApp
                     // limit before the length is applied.
                     this.xNumMargin.MaxValue = Math.Min(99, Math.Max(0, this.xNumLabelLength.Value / 20 - 10));
                     this.xNumMargin.Value = Math.Min(this.xNumMargin.MaxValue, this.xNumMargin.Value);
-                    this.MyDesigner.labelProperty.LabelWidth = (double)this.xNumLabelLength.RealValue;
+                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, (double)this.xNumLabelLength.RealValue);
                     this.MyDesigner.RefreshLabelProperty(false);
                     return;
                 }
@@ -994,7 +998,7 @@ namespace LabelEditorApp
                 // instead of 10.
                 this.xNumMargin.MaxValue = Math.Min(99, Math.Max(0, this.xNumLabelLength.Value / 10 - 10));
                 this.xNumMargin.Value = Math.Min(this.xNumMargin.MaxValue, this.xNumMargin.Value);
-                this.MyDesigner.labelProperty.LabelHeight = (double)this.xNumLabelLength.RealValue;
+                this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, (double)this.xNumLabelLength.RealValue);
                 this.MyDesigner.RefreshLabelProperty(false);
             }
         }
@@ -1025,17 +1029,16 @@ namespace LabelEditorApp
         /// <param name="e"></param>
         private void xNumMargin_OnValueChanged(object sender, NumericUpDown.ValueChangedArgs e)
         {
-            if (this.MyDesigner == null)
+            if (this.MyDesigner == null || this.isShowingLabelProperty)
             {
                 return;
             }
-            this.MyDesigner.labelProperty.GapLength = (double)this.xNumMargin.RealValue;
+            this.MyDesigner.SetLabelProperty(LabelProperty.GapLengthProperty, (double)this.xNumMargin.RealValue);
             this.MyDesigner.RefreshLabelProperty(false);
             if (this.MyDesigner.lastPrintJobSetting != null)
             {
-                // The cast binds before the multiplication, so the fraction is dropped first: a
-                // GapLength of 2.5 is stored as 2 * 100 = 200.
-                this.MyDesigner.lastPrintJobSetting.PrinterSetting.GapLength = new int?((int)this.MyDesigner.labelProperty.GapLength * 100);
+                // In hundredths of a millimetre: a GapLength of 2.5 is stored as 250.
+                this.MyDesigner.lastPrintJobSetting.PrinterSetting.GapLength = new int?((int)(this.MyDesigner.labelProperty.GapLength * 100));
             }
         }
         /// <summary>
@@ -1045,11 +1048,11 @@ namespace LabelEditorApp
         /// <param name="e"></param>
         private void xRdoHorizontal_Checked(object sender, RoutedEventArgs e)
         {
-            if (this.MyDesigner == null)
+            if (this.MyDesigner == null || this.isShowingLabelProperty)
             {
                 return;
             }
-            this.MyDesigner.labelProperty.PrintDirection = PrintDirection.HORIZONTAL;
+            this.MyDesigner.SetLabelProperty(LabelProperty.PrintDirectionProperty, PrintDirection.HORIZONTAL);
             double num;
             // Same index-to-width mapping as xListTapeSize_SelectionChanged; the two must stay in
             // step.
@@ -1074,8 +1077,8 @@ namespace LabelEditorApp
             // In horizontal mode the tape width becomes the label height and the entered length
             // the width. Both are assigned and refreshed unconditionally.
             double realValue = (double)this.xNumLabelLength.RealValue;
-            this.MyDesigner.labelProperty.LabelHeight = num;
-            this.MyDesigner.labelProperty.LabelWidth = realValue;
+            this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, num);
+            this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, realValue);
             this.MyDesigner.RefreshLabelProperty(false);
         }
         /// <summary>
@@ -1085,11 +1088,11 @@ namespace LabelEditorApp
         /// <param name="e"></param>
         private void xRdoVertical_Checked(object sender, RoutedEventArgs e)
         {
-            if (this.MyDesigner == null)
+            if (this.MyDesigner == null || this.isShowingLabelProperty)
             {
                 return;
             }
-            this.MyDesigner.labelProperty.PrintDirection = PrintDirection.VERTICAL;
+            this.MyDesigner.SetLabelProperty(LabelProperty.PrintDirectionProperty, PrintDirection.VERTICAL);
             double num;
             switch (this.xListTapeSize.SelectedIndex)
             {
@@ -1112,8 +1115,8 @@ namespace LabelEditorApp
             // Vertical mode swaps the sides: the entered length becomes the height and the tape
             // width the width.
             double realValue = (double)this.xNumLabelLength.RealValue;
-            this.MyDesigner.labelProperty.LabelHeight = realValue;
-            this.MyDesigner.labelProperty.LabelWidth = num;
+            this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, realValue);
+            this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, num);
             this.MyDesigner.RefreshLabelProperty(false);
         }
 
@@ -1133,6 +1136,22 @@ namespace LabelEditorApp
         /// <param name="e"></param>
         private void MyDesigner_LabelPropertyChanged(object sender, RoutedEventArgs e)
         {
+            // The PT-3100P bar shows the label's tape, length, margin and direction. Auto length
+            // is the designer's, not the label's: its check box, the only switch, keeps showing it.
+            LabelProperty label = this.MyDesigner.labelProperty;
+            bool horizontal = !label.PrintLandscape;
+            int tapeIndex = Array.IndexOf(new TapeSizeEnum[] { TapeSizeEnum.PT_W6, TapeSizeEnum.PT_W9, TapeSizeEnum.PT_W12, TapeSizeEnum.PT_W18, TapeSizeEnum.PT_W24 }, label.TapeType);
+            this.isShowingLabelProperty = true;
+            // A label without a tape is laid out as on 18 mm, as RefreshLabelProperty and the tape
+            // list's handler take it.
+            this.xListTapeSize.SelectedIndex = tapeIndex < 0 ? 3 : tapeIndex;
+            (horizontal ? this.xRdoHorizontal : this.xRdoVertical).IsChecked = true;
+            this.xNumLabelLength.RealValue = horizontal ? label.LabelWidth : label.LabelHeight;
+            // The margin limit follows the length as in xNumLabelLength_OnValueChanged; the margin
+            // is shown as the label has it.
+            this.xNumMargin.MaxValue = Math.Min(99, Math.Max(0, this.xNumLabelLength.Value / (horizontal ? 20 : 10) - 10));
+            this.xNumMargin.RealValue = label.GapLength;
+            this.isShowingLabelProperty = false;
         }
         /// <summary>
         /// 当鼠标发生变化时
