@@ -168,6 +168,7 @@ namespace LabelEditor
             OpenFileCacheTempPath = bagPath;
             InitialiseOpenCacheTempPath = bagPath;
             newDataManager.SetSuperFileNameForOpenBag(bagPath);
+            newLabelProperty.SetSuperFileNameForOpenBag(bagPath);
             ExternalDataType = newDataManager.ExternalDataType;
             labelProperty = newLabelProperty;
             lastPrintJobSetting = null;
@@ -227,8 +228,8 @@ namespace LabelEditor
         }
 
         /// <summary>
-        /// Saves the label under a new name as a package: the data file and pictures it uses are
-        /// copied into the new file's folder and named "\name" from there.
+        /// Saves the label under a new name as a package: the data file, background picture and
+        /// pictures it uses are copied into the new file's folder and named "\name" from there.
         /// </summary>
         public bool DoSaveAsFile()
         {
@@ -245,6 +246,7 @@ namespace LabelEditor
             string savePath = Path.GetDirectoryName(Path.GetFullPath(saveDlg.FileName));
             List<ISaveAsUpdateBag> bagParts = new List<ISaveAsUpdateBag>();
             bagParts.Add(theDataManager);
+            bagParts.Add(labelProperty);
             foreach (DesignerItem item in GetAllItems())
             {
                 if (item.Content is ISaveAsUpdateBag)

@@ -7,7 +7,7 @@ namespace LabelEditor
     /// millimetres; a darkness or speed of 255 means the printer's default. Every setting is a
     /// dependency property, so the undo log can record and restore it.
     /// </summary>
-    public class LabelProperty : DependencyObject
+    public class LabelProperty : DependencyObject, Objects.ISaveAsUpdateBag, Objects.IOpenAsBag
     {
         public static readonly DependencyProperty LabelTypeProperty = DependencyProperty.Register("LabelType", typeof(string), typeof(LabelProperty), new PropertyMetadata(null));
         public static readonly DependencyProperty LabelWidthProperty = DependencyProperty.Register("LabelWidth", typeof(double), typeof(LabelProperty), new PropertyMetadata(50d));
@@ -129,6 +129,25 @@ namespace LabelEditor
         {
             get { return (SuperFileName)GetValue(BackgroundFileProperty); }
             set { SetValue(BackgroundFileProperty, value); }
+        }
+
+        /// <summary>
+        /// Copies the background picture, as the label finds it, into the package at SavePath and
+        /// repoints both names at the copy; nothing changes when the copy returns an empty name.
+        /// </summary>
+        public void saveAsBag(string SavePath, string OpenFileCacheTempPath)
+        {
+            string bagName = CommonLibrary.Comm.FileBagHelp.CopyFile(SavePath, BackgroundFile.GetActualName(DataManager.theLabelFile));
+            if (bagName != "")
+            {
+                BackgroundFile.AbsoluteName = bagName;
+                BackgroundFile.RelativeName = bagName;
+            }
+        }
+
+        public void SetSuperFileNameForOpenBag(string BagPath)
+        {
+            BackgroundFile.BagPath = BagPath;
         }
 
         public bool IsLocked

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 
 namespace CommonLibrary.Comm
 {
@@ -8,10 +9,11 @@ namespace CommonLibrary.Comm
     public class FileBagHelp
     {
         /// <summary>
-        /// Copies file into savePath, replacing a file of the same name, and returns its name
-        /// relative to the bag, with a leading backslash ("\logo.png"), as the openers join it to
-        /// the bag folder. A missing file is not copied and gives ""; a file already in savePath
-        /// stays as it is.
+        /// Copies file into savePath and returns its name relative to the bag, with a leading
+        /// backslash ("\logo.png"), as the openers join it to the bag folder. Another file of that
+        /// name already there is kept, and the copy takes the first free name ("\logo(1).png"); a
+        /// file of the same content there (the file itself, or a copy made for another part of the
+        /// label) is used as it is. A missing file is not copied and gives "".
         /// </summary>
         public static string CopyFile(string savePath, string file)
         {
@@ -19,9 +21,11 @@ namespace CommonLibrary.Comm
             string name = Path.GetFileName(file);
             string target = Path.Combine(savePath, name);
             Directory.CreateDirectory(savePath);
-            if (!string.Equals(Path.GetFullPath(file), Path.GetFullPath(target), System.StringComparison.OrdinalIgnoreCase))
-                File.Copy(file, target, true);
-            return "\\" + name;
+            for (int i = 1; File.Exists(target) && !File.ReadAllBytes(target).SequenceEqual(File.ReadAllBytes(file)); i++)
+                target = Path.Combine(savePath, Path.GetFileNameWithoutExtension(name) + "(" + i + ")" + Path.GetExtension(name));
+            if (!File.Exists(target))
+                File.Copy(file, target);
+            return "\\" + Path.GetFileName(target);
         }
     }
 }
