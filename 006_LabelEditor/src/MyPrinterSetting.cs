@@ -54,8 +54,9 @@ namespace LabelEditor
         /// Finds the model of PrinterName and the device it prints to, and remembers the printer.
         /// The attached devices (SelectPrintDevice) are tried in turn: one that PrintLib knows by
         /// its path alone (the T-series) serves a printer whose name holds that model's name, any
-        /// other one a model PrintLib knows by the printer's name. With no such device, a model
-        /// known by name gets an empty path, which the transport takes as its spool folder itself.
+        /// other one a model PrintLib knows by the printer's name when its USB id is that model's.
+        /// With no such device, a model known by name gets an empty path. The firmware version is
+        /// not asked of the printer: it is empty, which keeps the drivers' older layouts.
         /// Darkness and speed not set take the model's defaults; with toDefaults (another printer
         /// chosen) both do.
         /// </summary>
@@ -68,10 +69,15 @@ namespace LabelEditor
                 PrintType byPath = PrintLib.GetPrintTypeByNameOrPath("", vpath);
                 PrintType = byPath == null ? PrintLib.GetPrintTypeByNameOrPath(name, vpath)
                     : name.IndexOf(byPath.Name, StringComparison.OrdinalIgnoreCase) >= 0 ? byPath : null;
+                if (byPath == null && vpath != "" && !(PrintType is PT80DC ? PrintLib.IsPt80Dc(vpath) : PrintType is PT82DC ? PrintLib.IsPt82Dc(vpath)
+                    : PrintType is PT3100P_1 ? PrintLib.IsPt3100P(vpath) : PrintLib.IsPtDc(vpath)))
+                {
+                    PrintType = null;
+                }
                 if (PrintType != null)
                 {
                     PrintType.vPath = vpath;
-                    PrintType.Version = SelectPrintDevice.GetDeviceVersion(vpath);
+                    PrintType.Version = "";
                     PrintType.CurrentNameID = name;
                     break;
                 }

@@ -1,7 +1,8 @@
-/* Shared by the printer-transport stand-ins PtPrintDll.c and libT3200.c: where a job's bytes go.
- * The spool folder is the environment variable LABELPRINTER_SPOOL, or else "spool" beside this
- * library (which sits beside the program). Each send is written whole to the next free file
- * <prefix>-NNNNNN.bin of the device's folder. */
+/* Shared by the printer stand-ins PtPrintDll.c, libT3200.c and setupapi.c: where a job's bytes go
+ * and which printers are attached. The spool folder is the environment variable LABELPRINTER_SPOOL,
+ * or else "spool" beside this library (which sits beside the program). Each send is written whole
+ * to the next free file <prefix>-NNNNNN.bin of the device's folder; each sub-folder of the spool
+ * folder is an attached printer, named by its device path. */
 #ifndef SPOOL_H
 #define SPOOL_H
 #define _GNU_SOURCE
@@ -9,6 +10,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
+#include <dirent.h>
 #ifdef _WIN32
 #include <windows.h>
 #include <direct.h>
@@ -60,6 +62,25 @@ static int spool_folder(char *dir, const char *device)
     if (stat(dir, &st) != 0 || !S_ISDIR(st.st_mode) || strlen(dir) + 1 >= SPOOL_MAX) return 0;
     strcat(dir, "/");
     return 1;
+}
+
+/* Calls found(name, arg) for each sub-folder (attached printer) of the spool folder until one
+ * gives non-zero, and returns that; 0 when none does or the folder cannot be read. */
+static int spool_devices(int (*found)(const char *name, void *arg), void *arg)
+{
+    char dir[SPOOL_MAX], path[2 * SPOOL_MAX];
+    struct dirent *entry;
+    struct stat st;
+    int result = 0;
+    DIR *d;
+    if (!spool_folder(dir, NULL) || (d = opendir(dir)) == NULL) return 0;
+    while (!result && (entry = readdir(d)) != NULL) {
+        snprintf(path, sizeof path, "%s%s", dir, entry->d_name);
+        if (entry->d_name[0] != '.' && stat(path, &st) == 0 && S_ISDIR(st.st_mode))
+            result = found(entry->d_name, arg);
+    }
+    closedir(d);
+    return result;
 }
 
 /* Writes len bytes of doc to the next free <prefix>-NNNNNN.bin of the device's folder. */
