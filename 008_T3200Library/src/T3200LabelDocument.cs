@@ -91,7 +91,7 @@ namespace T3200Library
             List<byte> list = new List<byte>();
             System.Drawing.Bitmap bitmap = BitmapFromSource(img);
             // Width / 8 drops the leftover columns of a width that is not a multiple of 8. This
-            // matches the header width, Width - Width % 8, built in ToArray.
+            // matches the header width, PixelWidth - PixelWidth % 8, built in ToArray.
             byte[] last = new byte[bitmap.Width / 8];
             uint num = 0;
 
@@ -226,7 +226,7 @@ namespace T3200Library
             list.AddRange(Encoding.ASCII.GetBytes(string.Format("&DY&{0}", Math.Min((byte)99, Math.Max((byte)1, this.Copies)))));
             // Image must be set; it stays null when the file constructor could not load the
             // picture.
-            list.AddRange(Encoding.ASCII.GetBytes(string.Format("&G{0}K{1}&", this.Image.Height, this.Image.Width - (this.Image.Width % 8))));
+            list.AddRange(Encoding.ASCII.GetBytes(string.Format("&G{0}K{1}&", this.Image.PixelHeight, this.Image.PixelWidth - (this.Image.PixelWidth % 8))));
             // LabelType 0 selects &YH&; any other value selects &WH&.
             list.AddRange(Encoding.ASCII.GetBytes((this.LabelType == 0) ? "&YH&" : "&WH&"));
             list.AddRange(Encoding.ASCII.GetBytes(string.Format("&H{0}&", this.Density)));
