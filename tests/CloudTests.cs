@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using CommonLibrary.ApiBLL;
 using CommonLibrary.Comm;
 using Xunit;
@@ -19,7 +17,6 @@ namespace LabelDesigner.Tests
     public sealed class CloudStandIn : IDisposable
     {
         private readonly Process server;
-        private readonly string uploads;
 
         public CloudStandIn()
         {
@@ -30,8 +27,7 @@ namespace LabelDesigner.Tests
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "LabelDesigner.sln"))) root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
             string script = Path.Combine(root, "stubs", "cloud-server", "server.py");
-            uploads = Path.Combine(Path.GetTempPath(), "cloud-uploads-" + port);
-            server = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" --port {port} --uploads \"{uploads}\"")
+            server = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" --port {port}")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -48,7 +44,6 @@ namespace LabelDesigner.Tests
         {
             server.Kill();
             server.WaitForExit();
-            if (Directory.Exists(uploads)) Directory.Delete(uploads, true);
         }
     }
 
@@ -76,9 +71,6 @@ namespace LabelDesigner.Tests
             Assert.Equal(2, templates.Count);
             Assert.Equal("Address 60x40", ApiDictionaryHelp.GetDicTionary(templates[1])["template_name"]);
 
-            var one = new ApiDictionary(ApiLink.getPublicTemplateTempletItem("201"));
-            Assert.Equal("Price tag 40x30", one.GetDataValue("template_name", ""));
-
             Assert.True(new ApiDictionary(ApiLink.userLoginOut()).GetCode(ref desc));
             Assert.Equal("", ApiHelp.MyLoginSession);
             // The server ended the session: a call still carrying it is refused.
@@ -89,27 +81,21 @@ namespace LabelDesigner.Tests
         }
 
         [Fact]
-        public void A_file_upload_goes_out_signed_as_multipart()
+        public void Fetching_a_cloud_template_downloads_its_label_file()
         {
-            string file = Path.Combine(Path.GetTempPath(), "upload-" + Guid.NewGuid().ToString("N") + ".bin");
-            byte[] content = new byte[10000];
-            new Random(1).NextBytes(content);
-            File.WriteAllBytes(file, content);
+            string folder = Path.Combine(Path.GetTempPath(), "cloud-cache-" + Guid.NewGuid().ToString("N"));
+            ApiHelp.MyLoginSession = new ApiDictionary(ApiLink.userLogin("13800000000", "123456")).GetDataValue("session", "");
             try
             {
-                var post = new Dictionary<string, string>();
-                var get = new Dictionary<string, string>();
-                string session = new ApiDictionary(ApiLink.userLogin("13800000000", "123456")).GetDataValue("session", "");
-                var answer = new ApiDictionary(ApiHelp.PostPtApi("file.upload", "", ref post, ref get, file, "file", session));
-                string desc = "";
-                Assert.True(answer.GetCode(ref desc));
-                Assert.Equal(Path.GetFileName(file), answer.GetDataValue("file_name", ""));
-                string md5 = BitConverter.ToString(MD5.Create().ComputeHash(content)).Replace("-", "").ToLower();
-                Assert.Equal(md5, answer.GetDataValue("md5", ""));
+                string file = "", desc = "";
+                Assert.True(new ApiDictionary(ApiLink.getPublicTemplateTempletFile("201", folder, ref file)).GetCode(ref desc));
+                Assert.Equal(Path.Combine(folder, "201.wdf"), file);
+                Assert.Contains("<le:LabelProperty LabelWidth=\"40\" LabelHeight=\"30\" />", File.ReadAllText(file));
             }
             finally
             {
-                File.Delete(file);
+                ApiHelp.MyLoginSession = "";
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
         }
     }

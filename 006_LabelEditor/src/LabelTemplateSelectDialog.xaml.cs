@@ -95,6 +95,7 @@ namespace LabelEditor
                             ListItemClass listItemClass = new ListItemClass();
                             listItemClass.ImageFileName = ApiHelp.BASEURL + "/statics" + Conversion.ToString(imgItemArray["preview_image"], "");
                             listItemClass.Name = imgItemArray["template_name"].ToString();
+                            listItemClass.TemplateId = Conversion.ToString(imgItemArray["template_id"], "");
                             xTemplateItemsList.Items.Add(listItemClass);
                         }
                     }
@@ -114,6 +115,8 @@ namespace LabelEditor
 		{
             if (SelectedItem != null)
             {
+                if (!FetchCloudTemplate())
+                    return;
                 Filename = SelectedItem.FilePath;
                 IsTemplate = true;
 
@@ -130,12 +133,34 @@ namespace LabelEditor
 		{
             if (SelectedItem != null)
             {
+                if (!FetchCloudTemplate())
+                    return;
                 Filename = SelectedItem.FilePath;
                 IsTemplate = true;
 
                 this.EndDialog(true);
             }
 
+		}
+
+		/// <summary>
+		/// A cloud template is downloaded into the program's cache folder and opened from there;
+		/// false when the cloud refuses it.
+		/// </summary>
+		private bool FetchCloudTemplate()
+		{
+			if (SelectedItem.TemplateId == null)
+				return true;
+			string file = "";
+			var apiLink = new ApiDictionary(ApiLink.getPublicTemplateTempletFile(SelectedItem.TemplateId, PublicCode.GetAppBasePath + "CacheTemp", ref file));
+			string code = "";
+			if (!apiLink.GetCode(ref code))
+			{
+				System.Windows.MessageBox.Show(code);
+				return false;
+			}
+			SelectedItem.FilePath = file;
+			return true;
 		}
 
 		#region 显示文件夹
@@ -520,6 +545,7 @@ namespace LabelEditor
             public string ImageFileName{get;set;}
             public string Name { get; set; }
             public string FilePath { get; set; }
+            public string TemplateId { get; set; }
         }
     }
 }

@@ -1,6 +1,8 @@
 using CommonLibrary.Comm;
 using System.Web;
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
 using System.Security.Cryptography.X509Certificates;
 namespace CommonLibrary.ApiBLL
 {
@@ -101,6 +103,31 @@ namespace CommonLibrary.ApiBLL
             // ApiHelp adds.
             PostParam.Add("t_client_type", "1");
             string resultJson = ApiHelp.PostPtApi("template.get", "", ref PostParam, ref GetParam, "", "", ApiHelp.myLoginSession);
+            return resultJson;
+        }
+        #endregion
+
+        #region 下载公有的套打模板文件getPublicTemplateTempletFile
+        /// <summary>
+        /// Asks for one template with getPublicTemplateTempletItem and downloads the file its
+        /// answer names (template_file, under BASEURL + "/statics", as the preview images are) into
+        /// folder. Returns the answer; fileName is the downloaded file, unchanged when the answer
+        /// names none.
+        /// </summary>
+        /// <param name="templateId">模板id</param>
+        /// <param name="folder">下载目录</param>
+        /// <param name="fileName">下载的文件</param>
+        /// <returns></returns>
+        public static string getPublicTemplateTempletFile(string templateId, string folder, ref string fileName)
+        {
+            string resultJson = getPublicTemplateTempletItem(templateId);
+            string file = new ApiDictionary(resultJson).GetDataValue("template_file", "");
+            if (file != "")
+            {
+                Directory.CreateDirectory(folder);
+                fileName = Path.Combine(folder, Path.GetFileName(file));
+                new WebClient().DownloadFile(ApiHelp.BASEURL + "/statics" + file, fileName);
+            }
             return resultJson;
         }
         #endregion
