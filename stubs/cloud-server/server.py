@@ -7,24 +7,20 @@ ApiLink calls, in the JSON shape that ApiDictionary and its callers read:
   user.logout                 query session                -> code 0
   template.classification.get                              -> data [category tree]
   template.get                body classification_id       -> data [templates of the category]
-  template.get                body template_id             -> data {one template}
-  file.upload                 multipart file               -> data {file_name, size, md5}
-(no program call names an upload method yet; file.upload is this stand-in's own name for one).
+  template.get                body template_id             -> data {one template, with its template_file}
 Every call must carry the sign ApiHelp computes: md5 of the hex of the UTF-8 query string
 "k=v&k=v..." of all query fields in order but sign. A bad sign, a wrong password, an unknown
 user or session answer with a code of ApiDictionary's table. Users, categories and templates are
-read from the data folder; /statics/<path> serves files from data/statics (the preview images).
+read from the data folder; /statics/<path> serves files from data/statics (the preview images
+and the template files).
 
-    python3 stubs/cloud-server/server.py [--port 8099] [--data DIR] [--uploads DIR]
+    python3 stubs/cloud-server/server.py [--port 8099] [--data DIR]
 """
 import argparse
-import email.parser
-import email.policy
 import hashlib
 import json
 import os
 import secrets
-import tempfile
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qsl, urlsplit
 
@@ -43,11 +39,11 @@ def load(data, name):
 
 
 class Cloud:
-    def __init__(self, data, uploads):
-        self.data, self.uploads = data, uploads
+    def __init__(self, data):
+        self.data = data
         self.sessions = {}
 
-    def call(self, method, query, body, files):
+    def call(self, method, query, body):
         if method == "username.login":
             user = next((u for u in load(self.data, "users.json") if u["mobile"] == body.get("mobile")), None)
             if user is None:
@@ -71,29 +67,7 @@ class Cloud:
                 one = next((t for t in templates if str(t["template_id"]) == body["template_id"]), None)
                 return (OK, one) if one else (BAD_PARAM, None)
             return OK, [t for t in templates if str(t["classification_id"]) == body.get("classification_id")]
-        if method == "file.upload" and files:
-            name, content = files[0]
-            os.makedirs(self.uploads, exist_ok=True)
-            with open(os.path.join(self.uploads, os.path.basename(name)), "wb") as f:
-                f.write(content)
-            return OK, {"file_name": name, "size": len(content), "md5": hashlib.md5(content).hexdigest()}
         return BAD_PARAM, None
-
-
-def read_body(headers, raw):
-    """Form fields of a url-encoded or multipart body, and the multipart files as (name, bytes)."""
-    ctype = headers.get("Content-Type", "")
-    if ctype.startswith("multipart/form-data"):
-        msg = email.parser.BytesParser(policy=email.policy.default).parsebytes(
-            b"Content-Type: " + ctype.encode() + b"\r\n\r\n" + raw)
-        fields, files = {}, []
-        for part in msg.iter_parts():
-            if part.get_filename() is not None:
-                files.append((part.get_filename(), part.get_payload(decode=True)))
-            else:
-                fields[part.get_param("name", header="content-disposition")] = part.get_content()
-        return fields, files
-    return dict(parse_qsl(raw.decode("utf-8"), keep_blank_values=True)), []
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -117,8 +91,8 @@ class Handler(BaseHTTPRequestHandler):
         if given.get("sign") != expected_sign(query):
             code, data = BAD_SIGN, None
         else:
-            body, files = read_body(self.headers, raw)
-            code, data = self.cloud.call(given.get("method", ""), given, body, files)
+            body = dict(parse_qsl(raw.decode("utf-8"), keep_blank_values=True))
+            code, data = self.cloud.call(given.get("method", ""), given, body)
         answer = {"code": code, "desc": "" if code == OK else "error " + str(code)}
         if data is not None:
             answer["data"] = data
@@ -145,9 +119,8 @@ def main():
     ap = argparse.ArgumentParser(description="Stand-in cloud server of the label designer")
     ap.add_argument("--port", type=int, default=8099)
     ap.add_argument("--data", default=os.path.join(here, "data"))
-    ap.add_argument("--uploads", default=os.path.join(tempfile.gettempdir(), "cloud-server-uploads"))
     args = ap.parse_args()
-    Handler.cloud = Cloud(args.data, args.uploads)
+    Handler.cloud = Cloud(args.data)
     server = ThreadingHTTPServer(("127.0.0.1", args.port), Handler)
     print("cloud stand-in on http://127.0.0.1:%d" % args.port, flush=True)
     server.serve_forever()

@@ -162,9 +162,6 @@ namespace CommonLibrary.Comm
         public static String HttpPostData(String url, String fileNameKey, String filePath, Dictionary<string, string> PostParam, Dictionary<string, string> GetParam = null)
         {
             string retString = "";
-            // The signed query fields go on the URL, as in HttpPost; the router reads the method
-            // and the sign from them.
-            url = GetParamUrl(url, GetParam);
             // The boundary is the current tick count in hex. It only has to be absent from the
             // file bytes and the header text.
             String boundary = DateTime.Now.Ticks.ToString("x");
