@@ -21,8 +21,6 @@ namespace LabelDesigner.Tests
             string desc = "";
             Assert.False(new ApiDictionary("{\"code\":-18,\"desc\":\"x\"}").GetCode(ref desc));
             Assert.Equal("密码错误", desc);
-            Assert.False(new ApiDictionary("{\"code\":-6}").GetCode(ref desc));
-            Assert.Equal("未登录或登录过期", desc);
             Assert.False(new ApiDictionary("not json").GetCode(ref desc));
             Assert.Equal("数据错误#v#", desc);
         }

@@ -216,6 +216,7 @@ namespace LabelEditor
             var folder =  Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName +
 				(System.Globalization.CultureInfo.CurrentCulture.Name.Equals("en-US") ? "\\TemplateEN" : "\\Template");
 			if (Directory.Exists(folder))
+			{
 			foreach (string file in Directory.EnumerateDirectories(folder))
             {
                 string filename = System.IO.Path.GetFileNameWithoutExtension(file);
@@ -225,6 +226,7 @@ namespace LabelEditor
                     path = folder + "\\" + filename
                 });
             }
+			}
             obj.Add(new LocalFileNote()
             {
                 child = localNote

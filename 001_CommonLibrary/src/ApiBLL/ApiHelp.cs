@@ -15,8 +15,7 @@ namespace CommonLibrary.ApiBLL
     {
         /// <summary>
         /// The cloud address. The appSettings key CloudBaseUrl in the program's .config file points
-        /// it elsewhere, e.g. at the stand-in server (stubs/cloud-server); without the key this
-        /// address is used.
+        /// it at another server; without the key this address is used.
         /// </summary>
         public static string BASEURL = ConfigurationManager.AppSettings["CloudBaseUrl"] ?? "https://app1.docprint.example:8099";
         /// <summary>
@@ -166,8 +165,7 @@ namespace CommonLibrary.ApiBLL
         #endregion
 
         /// <summary>
-        /// Kept out of the request methods so they load without WPF; the box is only needed once
-        /// a call fails.
+        /// Shows a failed call's exception in a message box.
         /// </summary>
         private static void ShowError(Exception ex)
         {
