@@ -699,8 +699,10 @@ namespace LabelEditor
                 case ObjectType.Line: return new LabelEditor.Objects.ObjectLine();
                 case ObjectType.Rectangle: return new LabelEditor.Objects.ObjectRectangle();
                 case ObjectType.arch: return new ObjectsArch();
-                case ObjectType.leftArrow: return new ObjecleftArrow();
-                case ObjectType.rightArrow: return new Objectright();
+                // The arrow classes are named against their shapes: Objectright draws the
+                // left-pointing arrow, ObjecleftArrow the right-pointing one.
+                case ObjectType.leftArrow: return new Objectright();
+                case ObjectType.rightArrow: return new ObjecleftArrow();
                 case ObjectType.Cylinder: return new ObjectCylinder();
                 default: return null;
             }
