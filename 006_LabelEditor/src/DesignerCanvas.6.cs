@@ -339,6 +339,34 @@ namespace LabelEditor
             SetMenuCommand("MITableCellProperties", CellProperties, isTable);
             SetMenuCommand("MITableMergeCell", TableMergeCell, isTable);
             SetMenuCommand("MITableSplitCell", TableSplitCell, isTable);
+            SetMenuCommand("MIFontBold", EditingCommands.ToggleBold, true);
+            SetMenuCommand("MIFontItalic", EditingCommands.ToggleItalic, true);
+            SetMenuCommand("MIFontUnderline", EditingCommands.ToggleUnderline, true);
+            SetMenuCommand("MIFontStrikethrough", FontStrikethrough, true);
+            SetMenuCommand("MIFontBlackWhite", FontBackWhiteColor, true);
+            SetMenuCommand("MIContentLeft", EditingCommands.AlignLeft, true);
+            SetMenuCommand("MIContentCenter", EditingCommands.AlignCenter, true);
+            SetMenuCommand("MIContentRight", EditingCommands.AlignRight, true);
+            SetMenuCommand("MIContentJustify", EditingCommands.AlignJustify, true);
+
+            SetMenuCommand("MILabelProperties", LabelProperties, true);
+            SetMenuCommand("MIPaste", ApplicationCommands.Paste, true);
+
+            SetMenuCommand("MICut", ApplicationCommands.Cut, true);
+            SetMenuCommand("MICopy", ApplicationCommands.Copy, true);
+            SetMenuCommand("MIDelete", ApplicationCommands.Delete, true);
+            SetMenuCommand("MIAlignLeft", AlignLeft, true);
+            SetMenuCommand("MIAlignRight", AlignRight, true);
+            SetMenuCommand("MIAlignTop", AlignTop, true);
+            SetMenuCommand("MIAlignBottom", AlignBottom, true);
+            SetMenuCommand("MIAlignSameWidth", AlignSameWidth, true);
+            SetMenuCommand("MIAlignSameHeight", AlignSameHeight, true);
+            SetMenuCommand("MIAlignHorizontalCenter", AlignHorizontalCenter, true);
+            SetMenuCommand("MIAlignVerticalCenter", AlignVerticalCenter, true);
+            SetMenuCommand("MIAlignSameHorizontalGap", AlignSameHorizontalGap, true);
+            SetMenuCommand("MIAlignSameVerticalGap", AlignSameVerticalGap, true);
+            SetMenuCommand("MIAlignHorizontalSame", AlignHorizontalSame, true);
+            SetMenuCommand("MIAlignVerticalSame", AlignVerticalSame, true);
         }
 
         private void SetMenuCommand(string name, ICommand command, bool visible)
@@ -350,6 +378,8 @@ namespace LabelEditor
             {
                 menuItem.Command = command;
                 menuItem.CommandTarget = this;
+                // The toggles read and show their state on the item that sends them.
+                menuItem.CommandParameter = menuItem;
             }
             menuItem.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
         }

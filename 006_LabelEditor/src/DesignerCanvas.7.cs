@@ -526,6 +526,23 @@ namespace LabelEditor
             e.Handled = true;
         }
 
+        /// <summary>
+        /// A right press selects what is under the pointer before the context menu opens: an item
+        /// not yet selected alone, the label (nothing) on its empty area; a selected item keeps
+        /// the selection. A text edited in place keeps the press for its own menu.
+        /// </summary>
+        protected override void OnMouseRightButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseRightButtonDown(e);
+            if (e.Handled || ScrollViewerMove || InPlaceEdit)
+                return;
+            DesignerItem item = GetOwnerItem(e.OriginalSource as DependencyObject);
+            if (item == null)
+                DeselectAll();
+            else if (!selectedItems.Contains(item))
+                SelectItem(item);
+        }
+
         private void BeginMouseDrag(Point pos, object content)
         {
             startPoint = pos;
