@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using LabelEditor;
 using LabelEditor.Objects;
@@ -47,6 +48,20 @@ namespace LabelEditorApp
         private void editControlPanel_SelectionChanged(object sender, RoutedEventArgs e)
         {
             ToolBarsFrmSelectionChanged(mainWindow.MyDesigner, editControlPanel.SelectedItem);
+        }
+
+        /// <summary>
+        /// Closing the window docks the palette back into the main window (toggleBarTools hides
+        /// the window); the palette's ToggleBt floats it again. Once the main window is gone the
+        /// window closes.
+        /// </summary>
+        private void Window_Closing(object sender, CancelEventArgs e)
+        {
+            if (!mainWindow.IsVisible)
+                return;
+            e.Cancel = true;
+            mainWindow.editControlPanelBorder.Visibility = Visibility.Collapsed;
+            mainWindow.toggleBarTools();
         }
     }
 }
