@@ -538,14 +538,14 @@ namespace LabelEditor
                 {
                     foreach (Object itemObject in SelectedItems)
                     {
-                        (itemObject as DesignerItem).RotateAngle = rotateAngle;
+                        SetRotateAngle(itemObject as DesignerItem, rotateAngle);
                     }                
                 }
                 else
                 {
                     foreach (Object itemObject in SelectedItems)
                     {
-                        (itemObject as DesignerItem).RotateAngle += rotateAngle;
+                        SetRotateAngle(itemObject as DesignerItem, (itemObject as DesignerItem).RotateAngle + rotateAngle);
                     }                
                 }
             }

@@ -495,11 +495,35 @@ namespace LabelEditor
         }
 
         /// <summary>
-        /// Sets the size the content asked for, without the minimum-size rule.
+        /// Sets the size the content asked for, turned with the item, without the minimum-size
+        /// rule.
         /// </summary>
         public void UpdateItemSize_NR(DesignerItem item, double width, double height)
         {
-            SetSizeBase(item, width, height);
+            Size size = TurnSize(item, new Size(width, height));
+            SetSizeBase(item, size.Width, size.Height);
+        }
+
+        /// <summary>
+        /// A size of the content as the item turned by 90 or 270 degrees holds it, and back.
+        /// </summary>
+        public static Size TurnSize(DesignerItem item, Size size)
+        {
+            return item.RotateAngle == 90 || item.RotateAngle == 270 ? new Size(size.Height, size.Width) : size;
+        }
+
+        /// <summary>
+        /// Turns the item to angle; a quarter turn swaps its width and height about its centre.
+        /// </summary>
+        public void SetRotateAngle(DesignerItem item, int angle)
+        {
+            int oldAngle = item.RotateAngle;
+            item.RotateAngle = angle;
+            if ((item.RotateAngle - oldAngle) % 180 != 0)
+            {
+                SetPos(item, item.CenterHorizontal - item.Height / 2, item.CenterVertical - item.Width / 2);
+                SetSizeBase(item, item.Height, item.Width);
+            }
         }
 
         /// <summary>
@@ -512,9 +536,7 @@ namespace LabelEditor
             IObjectSize objectSize = item.Content as IObjectSize;
             if (objectSize != null)
                 objectSize.CalcInitSize(ref minSize, ref preferSize);
-            if (item.RotateAngle == 90 || item.RotateAngle == 270)
-                return new Size(minSize.Height, minSize.Width);
-            return minSize;
+            return TurnSize(item, minSize);
         }
 
         /// <summary>

@@ -357,11 +357,12 @@ namespace LabelEditor
                 SetPropertyChangedHook(item, false);
             if (accepted)
             {
-                Size? preferSize = dialog.PreferSize;
+                // The content's own size: the item's turned back.
+                Size? preferSize = dialog.PreferSize.HasValue ? TurnSize(item, dialog.PreferSize.Value) : dialog.PreferSize;
                 IItemProperty itemProperty = item.Content as IItemProperty;
                 if (itemProperty != null)
                 {
-                    Size size = preferSize ?? new Size(item.Width, item.Height);
+                    Size size = preferSize ?? TurnSize(item, new Size(item.Width, item.Height));
                     if (itemProperty.OnProperty(ref size) != UcPPChangeType.None)
                         preferSize = size;
                 }

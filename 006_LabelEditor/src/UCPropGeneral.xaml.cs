@@ -50,7 +50,7 @@ namespace LabelEditor
             parentCanvas.SetSize(Item, txtWidth.GetLength() * 96d / 25.4, txtHeight.GetLength() * 96d / 25.4);
 
             // The first checked box among 90, 180 and 270 wins, and 0 is used otherwise.
-            Item.RotateAngle = radioRotate90.IsChecked.Value ? 90 : (radioRotate180.IsChecked.Value ? 180 : (radioRotate270.IsChecked.Value ? 270 : 0));
+            parentCanvas.SetRotateAngle(Item, radioRotate90.IsChecked.Value ? 90 : (radioRotate180.IsChecked.Value ? 180 : (radioRotate270.IsChecked.Value ? 270 : 0)));
             Item.IsLocked = chkLock.IsChecked.Value;
             // The box reads "Do not print", so its value is inverted.
             Item.IsPrint = !chkPrint.IsChecked.Value;
