@@ -736,7 +736,8 @@ namespace LabelEditor
         {
             DesignerItem item = new DesignerItem() { Content = content };
             Size minSize = new Size(1, 1);
-            Size preferSize = new Size(96d / 2.54, 96d / 2.54);
+            // The dragged box seeds the preferred size, so a line takes the way it was dragged.
+            Size preferSize = new Size(Math.Max(1, rect.Width), Math.Max(1, rect.Height));
             IObjectSize objectSize = content as IObjectSize;
             if (objectSize != null)
                 objectSize.CalcInitSize(ref minSize, ref preferSize);
