@@ -347,15 +347,7 @@ namespace LabelEditor
                 return;
             StopInPlaceEdit(true);
             ItemPropertyDialog dialog = new ItemPropertyDialog(item);
-            // A table cell is not hooked as the canvas's items are: its changes are logged while
-            // its dialog is open.
-            bool isCell = !Children.Contains(item);
-            if (isCell)
-                SetPropertyChangedHook(item, true);
-            bool accepted = dialog.ShowDialog(this);
-            if (isCell)
-                SetPropertyChangedHook(item, false);
-            if (accepted)
+            if (dialog.ShowDialog(this))
             {
                 // The content's own size: the item's turned back.
                 Size? preferSize = dialog.PreferSize.HasValue ? TurnSize(item, dialog.PreferSize.Value) : dialog.PreferSize;

@@ -35,12 +35,14 @@ namespace LabelEditor.Objects
 
         static ObjectTable()
         {
-            // An alignment set on the table goes to its selected cells, even when the table
-            // already has that value (coercion runs on every set).
+            // An alignment or font set on the table goes to its selected cells, even when the
+            // table already has that value (coercion runs on every set).
             HorizontalContentAlignmentProperty.OverrideMetadata(typeof(ObjectTable), new FrameworkPropertyMetadata(null, new CoerceValueCallback(
                 (d, value) => { ((ObjectTable)d).ForSelectedCells(c => c.HorizontalContentAlignment = (HorizontalAlignment)value); return value; })));
             VerticalContentAlignmentProperty.OverrideMetadata(typeof(ObjectTable), new FrameworkPropertyMetadata(null, new CoerceValueCallback(
                 (d, value) => { ((ObjectTable)d).ForSelectedCells(c => c.VerticalContentAlignment = (VerticalAlignment)value); return value; })));
+            FontFamilyProperty.OverrideMetadata(typeof(ObjectTable), new FrameworkPropertyMetadata(null, new CoerceValueCallback(
+                (d, value) => { ((ObjectTable)d).ForSelectedCells(c => c.FontFamily = (FontFamily)value); return value; })));
         }
 
         private readonly List<ObjectTableCell> cellList = new List<ObjectTableCell>();
@@ -440,14 +442,21 @@ namespace LabelEditor.Objects
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
-            // A font set on the table goes to its selected cells; an inherited one does not.
-            if (e.Property == FontFamilyProperty
-                && DependencyPropertyHelper.GetValueSource(this, FontFamilyProperty).BaseValueSource == BaseValueSource.Local)
-            {
-                ForSelectedCells(c => c.FontFamily = FontFamily);
-            }
-            if (PropertyChanged != null)
+            // The table's own font and alignments only pass to its cells, which report theirs.
+            if (PropertyChanged != null && e.Property != FontFamilyProperty
+                && e.Property != HorizontalContentAlignmentProperty && e.Property != VerticalContentAlignmentProperty)
                 PropertyChanged(this, e);
+        }
+
+        /// <summary>
+        /// A change of a cell redraws the table and is reported as the table's; the size Refresh
+        /// gives the cell is not.
+        /// </summary>
+        internal void OnCellPropertyChanged(ObjectTableCell cell, DependencyPropertyChangedEventArgs e)
+        {
+            InvalidateVisual();
+            if (PropertyChanged != null && e.Property != WidthProperty && e.Property != HeightProperty)
+                PropertyChanged(cell, e);
         }
     }
 }

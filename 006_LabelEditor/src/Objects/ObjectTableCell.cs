@@ -52,13 +52,13 @@ namespace LabelEditor.Objects
         }
 
         /// <summary>
-        /// A change of the cell redraws its table.
+        /// A change of the cell redraws its table, which reports it.
         /// </summary>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
             if (Table != null)
-                Table.InvalidateVisual();
+                Table.OnCellPropertyChanged(this, e);
         }
     }
 }
