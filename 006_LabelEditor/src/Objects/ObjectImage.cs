@@ -75,9 +75,11 @@ namespace LabelEditor.Objects
 
         /// <summary>
         /// Zero or negative values fall back to 100, so the threshold handed to PBinary is always
-        /// positive.
+        /// positive. It and the dither values below are kept in dependency properties, so their
+        /// changes are undo steps.
         /// </summary>
-        int _ItemBlackWhiteValue;
+        int _ItemBlackWhiteValue { get { return (int)GetValue(ItemBlackWhiteValueProperty); } set { SetValue(ItemBlackWhiteValueProperty, value); } }
+        public static readonly DependencyProperty ItemBlackWhiteValueProperty = DependencyProperty.Register("ItemBlackWhiteValue", typeof(int), typeof(ObjectImage), new UIPropertyMetadata(0, OnVisualValueChanged));
         public int ItemBlackWhiteValue
         {
             get
@@ -108,7 +110,8 @@ namespace LabelEditor.Objects
         /// Used as the recursion depth for the dither matrix; zero or less becomes 2, which gives
         /// an 8x8 matrix.
         /// </summary>
-        int _ItemDitherTimesValue;
+        int _ItemDitherTimesValue { get { return (int)GetValue(ItemDitherTimesValueProperty); } set { SetValue(ItemDitherTimesValueProperty, value); } }
+        public static readonly DependencyProperty ItemDitherTimesValueProperty = DependencyProperty.Register("ItemDitherTimesValue", typeof(int), typeof(ObjectImage), new UIPropertyMetadata(0, OnVisualValueChanged));
         public int ItemDitherTimesValue
         {
             get
@@ -135,7 +138,8 @@ namespace LabelEditor.Objects
         /// <summary>
         /// Step added per matrix cell in dithering; zero or less becomes 10.
         /// </summary>
-        int _ItemDitherConstValue;
+        int _ItemDitherConstValue { get { return (int)GetValue(ItemDitherConstValueProperty); } set { SetValue(ItemDitherConstValueProperty, value); } }
+        public static readonly DependencyProperty ItemDitherConstValueProperty = DependencyProperty.Register("ItemDitherConstValue", typeof(int), typeof(ObjectImage), new UIPropertyMetadata(0, OnVisualValueChanged));
         public int ItemDitherConstValue
         {
             get
