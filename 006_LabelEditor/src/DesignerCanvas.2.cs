@@ -701,6 +701,8 @@ namespace LabelEditor
                 lastPrintJobSetting = null; //Reset JobSettting
                 RefreshLabelProperty(false);
             }
+            if ((itemType & LogUndoItemType.DataManager) != 0)
+                ExternalDataType = theDataManager.ExternalDataType;
 
             foreach (var item in itemDictionary.Keys)
             {
@@ -751,6 +753,8 @@ namespace LabelEditor
                 lastPrintJobSetting = null; //Reset JobSettting
                 RefreshLabelProperty(false);
             }
+            if ((itemType & LogUndoItemType.DataManager) != 0)
+                ExternalDataType = theDataManager.ExternalDataType;
 
             foreach (var item in itemDictionary.Keys)
             {

@@ -836,7 +836,10 @@ namespace LabelEditor
 
         public void ShowExternalDataProperty()
         {
+            // The source chosen or removed is an undo step.
+            var oldValues = GetLocalValues(theDataManager);
             theDataManager.ShowExternalDataProperty(this);
+            LogLocalValueChanges(theDataManager, oldValues);
             // Kept in step with the data manager, since the property dialog may change or clear
             // the source.
             ExternalDataType = theDataManager.ExternalDataType;
@@ -844,7 +847,9 @@ namespace LabelEditor
 
         public void ShowExternalDataProperty(ExternalDataType dataType, string connectionString)
         {
+            var oldValues = GetLocalValues(theDataManager);
             theDataManager.ShowExternalDataProperty(dataType, connectionString, this);
+            LogLocalValueChanges(theDataManager, oldValues);
             ExternalDataType = theDataManager.ExternalDataType;
         }
 

@@ -289,18 +289,7 @@ namespace LabelEditor
             if (!dialog.ShowDialog(this))
                 return;
 
-            Dictionary<DependencyProperty, object> newValues = GetLocalValues(labelProperty);
-            foreach (DependencyProperty property in oldValues.Keys)
-            {
-                if (!newValues.ContainsKey(property))
-                    newValues[property] = labelProperty.GetValue(property);
-            }
-            foreach (KeyValuePair<DependencyProperty, object> pair in newValues)
-            {
-                object oldValue = oldValues.ContainsKey(pair.Key) ? oldValues[pair.Key] : pair.Key.GetMetadata(labelProperty).DefaultValue;
-                if (!ValuesEqual(oldValue, pair.Value))
-                    LogUndoChange(new LogUndoPropChange(labelProperty, pair.Key, oldValue, pair.Value));
-            }
+            LogLocalValueChanges(labelProperty, oldValues);
             if (labelProperty.IsScalingElements && oldWidth > 0 && oldHeight > 0)
             {
                 double rateX = labelProperty.LabelWidth / oldWidth;
@@ -326,6 +315,26 @@ namespace LabelEditor
             while (enumerator.MoveNext())
                 values[enumerator.Current.Property] = enumerator.Current.Value;
             return values;
+        }
+
+        /// <summary>
+        /// Logs each value of obj that an edit changed from oldValues, its local values before
+        /// the edit.
+        /// </summary>
+        private void LogLocalValueChanges(DependencyObject obj, Dictionary<DependencyProperty, object> oldValues)
+        {
+            Dictionary<DependencyProperty, object> newValues = GetLocalValues(obj);
+            foreach (DependencyProperty property in oldValues.Keys)
+            {
+                if (!newValues.ContainsKey(property))
+                    newValues[property] = obj.GetValue(property);
+            }
+            foreach (KeyValuePair<DependencyProperty, object> pair in newValues)
+            {
+                object oldValue = oldValues.ContainsKey(pair.Key) ? oldValues[pair.Key] : pair.Key.GetMetadata(obj).DefaultValue;
+                if (!ValuesEqual(oldValue, pair.Value))
+                    LogUndoChange(new LogUndoPropChange(obj, pair.Key, oldValue, pair.Value));
+            }
         }
 
         /// <summary>
