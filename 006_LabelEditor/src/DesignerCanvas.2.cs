@@ -455,12 +455,15 @@ namespace LabelEditor
             // label has no printer yet.
             if (jobSetting.SaveInfoAfterPrint || String.IsNullOrEmpty(labelProperty.PrinterName))
             {
+                // Written into the label, they are an undo step as the label properties are.
+                var oldValues = GetLocalValues(labelProperty);
                 bool printerChanged = (labelProperty.PrinterName != jobSetting.PrinterSetting.PrinterName);
                 labelProperty.PrinterName = jobSetting.PrinterSetting.PrinterName;
                 labelProperty.AutoCutEn = jobSetting.PrinterSetting.AutoCutEn;
                 labelProperty.MirrowEn = jobSetting.PrinterSetting.MirrowEn;
                 if (jobSetting.PrinterSetting.PrintDarkness != null) labelProperty.DarknessAdjust = (int)jobSetting.PrinterSetting.PrintDarkness;
                 if (jobSetting.PrinterSetting.PrintSpeed != null) labelProperty.SpeedAdjust = (int)jobSetting.PrinterSetting.PrintSpeed;
+                LogLocalValueChanges(labelProperty, oldValues);
 
                 // The label properties are refreshed with true only when the printer changed.
                 // After printing they are always refreshed with false.
