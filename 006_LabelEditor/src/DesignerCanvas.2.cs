@@ -821,14 +821,12 @@ namespace LabelEditor
             else if (undoItem is LogUndoPropChange)
             {
                 LogUndoPropChange ci = undoItem as LogUndoPropChange;
-                if (undo)
-                {
-                    ci.Object.SetValue(ci.Property, ci.OldValue);
-                }
+                object value = undo ? ci.OldValue : ci.NewValue;
+                // A value logged as not set is cleared, so the object takes its default again.
+                if (value == DependencyProperty.UnsetValue)
+                    ci.Object.ClearValue(ci.Property);
                 else
-                {
-                    ci.Object.SetValue(ci.Property, ci.NewValue);
-                }
+                    ci.Object.SetValue(ci.Property, value);
                 // Property changes on label or data-manager objects return no item. They only set
                 // flags so the caller refreshes that state.
                 if (ci.Object is DesignerItem)

@@ -876,7 +876,10 @@ namespace LabelEditor
                     return;
                 }
             }
-            LogUndoChange(new LogUndoPropChange(obj, e.Property, e.OldValue, e.NewValue));
+            // A value the object only took by default is not logged as its own: undo clears it
+            // again when it was the old value, redo when the change cleared it.
+            object oldValue = Equals(e.OldValue, e.Property.GetMetadata(obj).DefaultValue) ? DependencyProperty.UnsetValue : e.OldValue;
+            LogUndoChange(new LogUndoPropChange(obj, e.Property, oldValue, source == BaseValueSource.Local ? e.NewValue : DependencyProperty.UnsetValue));
         }
 
         private static readonly DependencyProperty[] draggingProperties = { LeftProperty, TopProperty, WidthProperty, HeightProperty };

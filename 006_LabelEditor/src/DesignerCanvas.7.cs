@@ -319,7 +319,7 @@ namespace LabelEditor
 
         /// <summary>
         /// Logs each value of obj that an edit changed from oldValues, its local values before
-        /// the edit.
+        /// the edit; a value not set before or after is logged as not set.
         /// </summary>
         private void LogLocalValueChanges(DependencyObject obj, Dictionary<DependencyProperty, object> oldValues)
         {
@@ -333,7 +333,7 @@ namespace LabelEditor
             {
                 object oldValue = oldValues.ContainsKey(pair.Key) ? oldValues[pair.Key] : pair.Key.GetMetadata(obj).DefaultValue;
                 if (!ValuesEqual(oldValue, pair.Value))
-                    LogUndoChange(new LogUndoPropChange(obj, pair.Key, oldValue, pair.Value));
+                    LogUndoChange(new LogUndoPropChange(obj, pair.Key, oldValues.ContainsKey(pair.Key) ? oldValue : DependencyProperty.UnsetValue, obj.ReadLocalValue(pair.Key)));
             }
         }
 
