@@ -455,12 +455,15 @@ namespace LabelEditor
             // label has no printer yet.
             if (jobSetting.SaveInfoAfterPrint || String.IsNullOrEmpty(labelProperty.PrinterName))
             {
+                // Written into the label, they are an undo step as the label properties are.
+                var oldValues = GetLocalValues(labelProperty);
                 bool printerChanged = (labelProperty.PrinterName != jobSetting.PrinterSetting.PrinterName);
                 labelProperty.PrinterName = jobSetting.PrinterSetting.PrinterName;
                 labelProperty.AutoCutEn = jobSetting.PrinterSetting.AutoCutEn;
                 labelProperty.MirrowEn = jobSetting.PrinterSetting.MirrowEn;
                 if (jobSetting.PrinterSetting.PrintDarkness != null) labelProperty.DarknessAdjust = (int)jobSetting.PrinterSetting.PrintDarkness;
                 if (jobSetting.PrinterSetting.PrintSpeed != null) labelProperty.SpeedAdjust = (int)jobSetting.PrinterSetting.PrintSpeed;
+                LogLocalValueChanges(labelProperty, oldValues);
 
                 // The label properties are refreshed with true only when the printer changed.
                 // After printing they are always refreshed with false.
@@ -702,6 +705,8 @@ namespace LabelEditor
                 RefreshLabelProperty(false);
                 RaiseEvent(new RoutedEventArgs(LabelPropertyChangedEvent));
             }
+            if ((itemType & LogUndoItemType.DataManager) != 0)
+                ExternalDataType = theDataManager.ExternalDataType;
 
             foreach (var item in itemDictionary.Keys)
             {
@@ -753,6 +758,8 @@ namespace LabelEditor
                 RefreshLabelProperty(false);
                 RaiseEvent(new RoutedEventArgs(LabelPropertyChangedEvent));
             }
+            if ((itemType & LogUndoItemType.DataManager) != 0)
+                ExternalDataType = theDataManager.ExternalDataType;
 
             foreach (var item in itemDictionary.Keys)
             {
@@ -816,14 +823,12 @@ namespace LabelEditor
             else if (undoItem is LogUndoPropChange)
             {
                 LogUndoPropChange ci = undoItem as LogUndoPropChange;
-                if (undo)
-                {
-                    ci.Object.SetValue(ci.Property, ci.OldValue);
-                }
+                object value = undo ? ci.OldValue : ci.NewValue;
+                // A value logged as not set is cleared, so the object takes its default again.
+                if (value == DependencyProperty.UnsetValue)
+                    ci.Object.ClearValue(ci.Property);
                 else
-                {
-                    ci.Object.SetValue(ci.Property, ci.NewValue);
-                }
+                    ci.Object.SetValue(ci.Property, value);
                 // Property changes on label or data-manager objects return no item. They only set
                 // flags so the caller refreshes that state.
                 if (ci.Object is DesignerItem)

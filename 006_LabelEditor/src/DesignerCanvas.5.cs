@@ -538,14 +538,14 @@ namespace LabelEditor
                 {
                     foreach (Object itemObject in SelectedItems)
                     {
-                        (itemObject as DesignerItem).RotateAngle = rotateAngle;
+                        SetRotateAngle(itemObject as DesignerItem, rotateAngle);
                     }                
                 }
                 else
                 {
                     foreach (Object itemObject in SelectedItems)
                     {
-                        (itemObject as DesignerItem).RotateAngle += rotateAngle;
+                        SetRotateAngle(itemObject as DesignerItem, (itemObject as DesignerItem).RotateAngle + rotateAngle);
                     }                
                 }
             }
@@ -836,7 +836,10 @@ namespace LabelEditor
 
         public void ShowExternalDataProperty()
         {
+            // The source chosen or removed is an undo step.
+            var oldValues = GetLocalValues(theDataManager);
             theDataManager.ShowExternalDataProperty(this);
+            LogLocalValueChanges(theDataManager, oldValues);
             // Kept in step with the data manager, since the property dialog may change or clear
             // the source.
             ExternalDataType = theDataManager.ExternalDataType;
@@ -844,7 +847,9 @@ namespace LabelEditor
 
         public void ShowExternalDataProperty(ExternalDataType dataType, string connectionString)
         {
+            var oldValues = GetLocalValues(theDataManager);
             theDataManager.ShowExternalDataProperty(dataType, connectionString, this);
+            LogLocalValueChanges(theDataManager, oldValues);
             ExternalDataType = theDataManager.ExternalDataType;
         }
 

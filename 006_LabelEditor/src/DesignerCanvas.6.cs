@@ -525,11 +525,35 @@ namespace LabelEditor
         }
 
         /// <summary>
-        /// Sets the size the content asked for, without the minimum-size rule.
+        /// Sets the size the content asked for, turned with the item, without the minimum-size
+        /// rule.
         /// </summary>
         public void UpdateItemSize_NR(DesignerItem item, double width, double height)
         {
-            SetSizeBase(item, width, height);
+            Size size = TurnSize(item, new Size(width, height));
+            SetSizeBase(item, size.Width, size.Height);
+        }
+
+        /// <summary>
+        /// A size of the content as the item turned by 90 or 270 degrees holds it, and back.
+        /// </summary>
+        public static Size TurnSize(DesignerItem item, Size size)
+        {
+            return item.RotateAngle == 90 || item.RotateAngle == 270 ? new Size(size.Height, size.Width) : size;
+        }
+
+        /// <summary>
+        /// Turns the item to angle; a quarter turn swaps its width and height about its centre.
+        /// </summary>
+        public void SetRotateAngle(DesignerItem item, int angle)
+        {
+            int oldAngle = item.RotateAngle;
+            item.RotateAngle = angle;
+            if ((item.RotateAngle - oldAngle) % 180 != 0)
+            {
+                SetPos(item, item.CenterHorizontal - item.Height / 2, item.CenterVertical - item.Width / 2);
+                SetSizeBase(item, item.Height, item.Width);
+            }
         }
 
         /// <summary>
@@ -542,9 +566,7 @@ namespace LabelEditor
             IObjectSize objectSize = item.Content as IObjectSize;
             if (objectSize != null)
                 objectSize.CalcInitSize(ref minSize, ref preferSize);
-            if (item.RotateAngle == 90 || item.RotateAngle == 270)
-                return new Size(minSize.Height, minSize.Width);
-            return minSize;
+            return TurnSize(item, minSize);
         }
 
         /// <summary>
@@ -746,7 +768,8 @@ namespace LabelEditor
         {
             DesignerItem item = new DesignerItem() { Content = content };
             Size minSize = new Size(1, 1);
-            Size preferSize = new Size(96d / 2.54, 96d / 2.54);
+            // The dragged box seeds the preferred size, so a line takes the way it was dragged.
+            Size preferSize = new Size(Math.Max(1, rect.Width), Math.Max(1, rect.Height));
             IObjectSize objectSize = content as IObjectSize;
             if (objectSize != null)
                 objectSize.CalcInitSize(ref minSize, ref preferSize);
@@ -885,7 +908,10 @@ namespace LabelEditor
                     return;
                 }
             }
-            LogUndoChange(new LogUndoPropChange(obj, e.Property, e.OldValue, e.NewValue));
+            // A value the object only took by default is not logged as its own: undo clears it
+            // again when it was the old value, redo when the change cleared it.
+            object oldValue = Equals(e.OldValue, e.Property.GetMetadata(obj).DefaultValue) ? DependencyProperty.UnsetValue : e.OldValue;
+            LogUndoChange(new LogUndoPropChange(obj, e.Property, oldValue, source == BaseValueSource.Local ? e.NewValue : DependencyProperty.UnsetValue));
         }
 
         private static readonly DependencyProperty[] draggingProperties = { LeftProperty, TopProperty, WidthProperty, HeightProperty };

@@ -286,18 +286,7 @@ namespace LabelEditor
             if (!dialog.ShowDialog(this))
                 return;
 
-            Dictionary<DependencyProperty, object> newValues = GetLocalValues(labelProperty);
-            foreach (DependencyProperty property in oldValues.Keys)
-            {
-                if (!newValues.ContainsKey(property))
-                    newValues[property] = labelProperty.GetValue(property);
-            }
-            foreach (KeyValuePair<DependencyProperty, object> pair in newValues)
-            {
-                object oldValue = oldValues.ContainsKey(pair.Key) ? oldValues[pair.Key] : pair.Key.GetMetadata(labelProperty).DefaultValue;
-                if (!ValuesEqual(oldValue, pair.Value))
-                    LogUndoChange(new LogUndoPropChange(labelProperty, pair.Key, oldValue, pair.Value));
-            }
+            LogLocalValueChanges(labelProperty, oldValues);
             if (labelProperty.IsScalingElements && oldWidth > 0 && oldHeight > 0)
             {
                 double rateX = labelProperty.LabelWidth / oldWidth;
@@ -339,6 +328,26 @@ namespace LabelEditor
         }
 
         /// <summary>
+        /// Logs each value of obj that an edit changed from oldValues, its local values before
+        /// the edit; a value not set before or after is logged as not set.
+        /// </summary>
+        private void LogLocalValueChanges(DependencyObject obj, Dictionary<DependencyProperty, object> oldValues)
+        {
+            Dictionary<DependencyProperty, object> newValues = GetLocalValues(obj);
+            foreach (DependencyProperty property in oldValues.Keys)
+            {
+                if (!newValues.ContainsKey(property))
+                    newValues[property] = obj.GetValue(property);
+            }
+            foreach (KeyValuePair<DependencyProperty, object> pair in newValues)
+            {
+                object oldValue = oldValues.ContainsKey(pair.Key) ? oldValues[pair.Key] : pair.Key.GetMetadata(obj).DefaultValue;
+                if (!ValuesEqual(oldValue, pair.Value))
+                    LogUndoChange(new LogUndoPropChange(obj, pair.Key, oldValues.ContainsKey(pair.Key) ? oldValue : DependencyProperty.UnsetValue, obj.ReadLocalValue(pair.Key)));
+            }
+        }
+
+        /// <summary>
         /// Equal values, or file names naming the same files.
         /// </summary>
         private static bool ValuesEqual(object value1, object value2)
@@ -357,21 +366,14 @@ namespace LabelEditor
                 return;
             StopInPlaceEdit(true);
             ItemPropertyDialog dialog = new ItemPropertyDialog(item);
-            // A table cell is not hooked as the canvas's items are: its changes are logged while
-            // its dialog is open.
-            bool isCell = !Children.Contains(item);
-            if (isCell)
-                SetPropertyChangedHook(item, true);
-            bool accepted = dialog.ShowDialog(this);
-            if (isCell)
-                SetPropertyChangedHook(item, false);
-            if (accepted)
+            if (dialog.ShowDialog(this))
             {
-                Size? preferSize = dialog.PreferSize;
+                // The content's own size: the item's turned back.
+                Size? preferSize = dialog.PreferSize.HasValue ? TurnSize(item, dialog.PreferSize.Value) : dialog.PreferSize;
                 IItemProperty itemProperty = item.Content as IItemProperty;
                 if (itemProperty != null)
                 {
-                    Size size = preferSize ?? new Size(item.Width, item.Height);
+                    Size size = preferSize ?? TurnSize(item, new Size(item.Width, item.Height));
                     if (itemProperty.OnProperty(ref size) != UcPPChangeType.None)
                         preferSize = size;
                 }
