@@ -944,7 +944,9 @@ namespace LabelEditor
             bool? isChecked = GetElementIsChecked(e.Parameter as FrameworkElement);
             if (isChecked.HasValue)
             {
-                bool value = !isChecked.Value;
+                // A toggle button has already turned its check when it runs the command; a menu
+                // item has not.
+                bool value = e.Parameter is ToggleButton ? isChecked.Value : !isChecked.Value;
                 foreach (DesignerItem designerItem in SelectedItems)
                 {
                     object content = designerItem.Content;

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -311,9 +311,10 @@ namespace LabelEditor
         /// </summary>
         public void SetLabelProperty(DependencyProperty property, object value)
         {
-            object oldValue = labelProperty.GetValue(property);
-            if (ValuesEqual(oldValue, value))
+            if (ValuesEqual(labelProperty.GetValue(property), value))
                 return;
+            // A value the label did not set is logged as not set, so undo clears it again.
+            object oldValue = labelProperty.ReadLocalValue(property);
             labelProperty.SetValue(property, value);
             LogUndoChange(new LogUndoPropChange(labelProperty, property, oldValue, value));
         }
