@@ -129,7 +129,8 @@ namespace LabelEditor
         /// </summary>
         public double RealValue
         {
-            get { return this.Value / Math.Pow(10, this.DecimalDigits); }
+            // Truncated to long as ValueToString shows it, so the +0.1 below is not read back.
+            get { return (long)this.Value / Math.Pow(10, this.DecimalDigits); }
             // The +0.1 keeps truncation to long in ValueToString from losing a unit to floating
             // error: 12.34 * 100 is 1233.99…, becomes 1234.09, and shows as "12.34".
             set { this.Value = (double)(value * Math.Pow(10, this.DecimalDigits) + 0.1); }

@@ -27,7 +27,8 @@ namespace LabelEditor
             {
                 // 获取字体
                 MyFontFamily fontFamily = s.SelectedItem as MyFontFamily;
-                if (fontFamily != null)
+                // The "-" entries only separate the list.
+                if (fontFamily != null && fontFamily.Source != "-")
                 {
                     // 获取目标字体
                     FontFamily fontFamilyt = fontFamily.FontFamily;

@@ -1303,6 +1303,8 @@ namespace LabelEditorApp
             {
                 NormalWindowns();
             }
+            // Handled, so the second press does not also start dragging the window.
+            e.Handled = true;
         }
         #endregion
 
