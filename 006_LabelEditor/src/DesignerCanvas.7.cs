@@ -369,8 +369,8 @@ namespace LabelEditor
             ItemPropertyDialog dialog = new ItemPropertyDialog(item);
             if (dialog.ShowDialog(this))
             {
-                // The content's own size: the item's turned back.
-                Size? preferSize = dialog.PreferSize.HasValue ? TurnSize(item, dialog.PreferSize.Value) : dialog.PreferSize;
+                // The pages give the content's own size; the item's is turned back to it.
+                Size? preferSize = dialog.PreferSize;
                 IItemProperty itemProperty = item.Content as IItemProperty;
                 if (itemProperty != null)
                 {

@@ -56,7 +56,7 @@ namespace LabelEditor
             Item.IsPrint = !chkPrint.IsChecked.Value;
 
             if (retChange.HasFlag(UcPPChangeType.Dimension))
-                preferSize = parentCanvas.GetSize(Item); // overrides what assigned by SetSize
+                preferSize = DesignerCanvas.TurnSize(Item, parentCanvas.GetSize(Item).Value); // the content's size, as the other pages give it
 
             return retChange;
         }
