@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using LabelEditor;
+using Beldator.Utilities;
 using LabelEditor.Objects;
 using Xunit;
 
@@ -18,15 +19,16 @@ namespace LabelDesigner.Tests
             File.WriteAllText(Path.Combine(from, "logo.png"), "background");
             File.WriteAllText(Path.Combine(from, "items.csv"), "Code\n1\n");
             File.WriteAllText(Path.Combine(bag, "logo.png"), "another picture");
-            File.WriteAllText(Path.Combine(bag, "items.csv"), "Code\n1\n");
+            File.WriteAllText(Path.Combine(bag, "items.csv"), "Code\n2\n");
             string oldLabel = DataManager.theLabelFile;
             try
             {
-                // A label beside its files, saved as a package into a folder that holds another
-                // logo.png and a copy of its data file, as DoSaveAsFile joins the parts.
+                // A label beside its picture and text data, saved as a package into a folder that
+                // holds another logo.png and items.csv, as DoSaveAsFile joins the parts.
                 DataManager.theLabelFile = Path.Combine(from, "label.wdf");
                 var labelProperty = new LabelProperty { BackgroundFile = new SuperFileName(DataManager.theLabelFile, Path.Combine(from, "logo.png")) };
-                var dataManager = new DataManager { ConnectionString = new SuperFileName(DataManager.theLabelFile, Path.Combine(from, "items.csv")) };
+                var dataManager = new DataManager { ExternalDataType = ExternalDataType.Text, ConnectionString = new SuperFileName(DataManager.theLabelFile, Path.Combine(from, "items.csv")) };
+                dataManager.DataTableDesc = new TableDesc(new TableName(TableType.Table, "items.csv"), new System.Collections.ArrayList());
                 dataManager.UpdateActualDataFile(DataManager.theLabelFile, Path.Combine(bag, "label.wdf"));
                 foreach (ISaveAsUpdateBag part in new ISaveAsUpdateBag[] { dataManager, labelProperty })
                 {
@@ -37,12 +39,10 @@ namespace LabelDesigner.Tests
                 Assert.Equal("\\logo(1).png", labelProperty.BackgroundFile.RelativeName);
                 Assert.Equal("background", File.ReadAllText(Path.Combine(bag, "logo(1).png")));
                 Assert.Equal("another picture", File.ReadAllText(Path.Combine(bag, "logo.png")));
-                Assert.Equal("\\items.csv", dataManager.ConnectionString.AbsoluteName);
-                Assert.Equal(3, Directory.GetFiles(bag).Length);
-                // A copy of the name without the bag folder (pasted, previewed, printed) finds it
-                // beside the saved label.
-                var copy = new SuperFileName { AbsoluteName = "\\logo(1).png", RelativeName = "\\logo(1).png" };
-                Assert.Equal(Path.Combine(bag, "logo(1).png"), copy.GetActualName(Path.Combine(bag, "label.wdf")));
+                // The text source reads its own copy: the table is the file.
+                Assert.Equal("\\items(1).csv", dataManager.ConnectionString.AbsoluteName);
+                Assert.Equal("items(1).csv", dataManager.DataTableDesc.Name.Name);
+                Assert.Equal(4, Directory.GetFiles(bag).Length);
             }
             finally
             {

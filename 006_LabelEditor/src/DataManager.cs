@@ -335,6 +335,9 @@ namespace LabelEditor
                 {
                     ConnectionString.AbsoluteName = RelativeName;
                     ConnectionString.RelativeName = RelativeName;
+                    // A text source's table is its file, which may have been copied under a free name.
+                    if (ExternalDataType == ExternalDataType.Text && DataTableDesc != null)
+                        DataTableDesc = new TableDesc(new TableName(TableType.Table, RelativeName.TrimStart('\\')), DataTableDesc.Fields);
                 }
             }
         }
