@@ -152,7 +152,17 @@ namespace LabelEditor
 			if (SelectedItem.TemplateId == null)
 				return true;
 			string file = "";
-			var apiLink = new ApiDictionary(ApiLink.getPublicTemplateTempletFile(SelectedItem.TemplateId, PublicCode.GetAppBasePath + "CacheTemp", ref file));
+			ApiDictionary apiLink;
+			try
+			{
+				apiLink = new ApiDictionary(ApiLink.getPublicTemplateTempletFile(SelectedItem.TemplateId, PublicCode.GetAppBasePath + "CacheTemp", ref file));
+			}
+			catch (System.Net.WebException ex)
+			{
+				// A download that fails shows its error, and nothing is opened.
+				System.Windows.MessageBox.Show(ex.Message);
+				return false;
+			}
 			string code = "";
 			if (!apiLink.GetCode(ref code))
 			{
