@@ -944,9 +944,7 @@ namespace LabelEditor
             bool? isChecked = GetElementIsChecked(e.Parameter as FrameworkElement);
             if (isChecked.HasValue)
             {
-                // A toggle button has already turned its check when it runs the command; a menu
-                // item has not.
-                bool value = e.Parameter is ToggleButton ? isChecked.Value : !isChecked.Value;
+                bool value = !isChecked.Value;
                 foreach (DesignerItem designerItem in SelectedItems)
                 {
                     object content = designerItem.Content;

@@ -731,6 +731,81 @@ namespace LabelEditorApp
             }
             
         }
+        #region 版本12程序界面重构增加
+
+        /// <summary>
+        /// 处理字体大小修改
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void FontSize_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MyFontSize myFontSize = FontSize;
+            if (myFontSize == null)
+            {
+                return;
+            }
+            Double size = 0;
+            if (myFontSize.GetSize(ref size))
+            {
+                foreach (DesignerItem current in this.MyDesigner.SelectedItems)
+                {
+                    this.MyDesigner.SetItemFontSize(current, size);
+                }
+            }
+            // Runs even when GetSize fails and no item changes, so WPF re-evaluates CanExecute for
+            // commands either way.
+            CommandManager.InvalidateRequerySuggested();
+        }
+        /// <summary>
+        /// 处理字体修改
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void FontList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            CommandComboBox commandComboBox = FontList;
+            if (commandComboBox == null || this.MyDesigner == null)
+            {
+                return;
+            }
+            MyFontFamily myFontFamily = commandComboBox.SelectedItem as MyFontFamily;
+            if (myFontFamily == null)
+            {
+                return;
+            }
+            // Entries whose Source is "-" are ignored.
+            if (myFontFamily.Source == "-")
+            {
+                return;
+            }
+            // With several items selected only the first one is checked. If it cannot take a font
+            // family, or already uses the chosen one, the combo box moves to its last entry and no
+            // font is applied.
+            if (this.MyDesigner.SelectedItems.Count > 1 && this.MyDesigner.SelectedItems[this.MyDesigner.SelectedItems.Count - 1] is DesignerItem)
+            {
+                if (!(((DesignerItem)this.MyDesigner.SelectedItems[0]).Content is IFontFamily) || (((DesignerItem)this.MyDesigner.SelectedItems[0]).Content is Control && ((Control)((DesignerItem)this.MyDesigner.SelectedItems[0]).Content).FontFamily.Source == myFontFamily.FontFamily.Source))
+                {
+                    commandComboBox.SelectedIndex = commandComboBox.Items.Count - 1;
+                    return;
+                }
+            }
+            // Exceptions while applying are swallowed; items changed before the failure keep the
+            // new font.
+            try
+            {
+                FontFamily fontFamily = myFontFamily.FontFamily;
+                foreach (DesignerItem current in this.MyDesigner.SelectedItems)
+                {
+                    this.MyDesigner.SetItemFontFamily(current, fontFamily);
+                }
+                CommandManager.InvalidateRequerySuggested();
+            }
+            catch
+            {
+            }
+        }
+        #endregion
         #region PT3100P
         /// <summary>
         /// Set while the bar shows the label's values, so its handlers do not write them back.
@@ -1072,10 +1147,10 @@ namespace LabelEditorApp
             this.xListTapeSize.SelectedIndex = tapeIndex < 0 ? 3 : tapeIndex;
             (horizontal ? this.xRdoHorizontal : this.xRdoVertical).IsChecked = true;
             this.xNumLabelLength.RealValue = horizontal ? label.LabelWidth : label.LabelHeight;
-            // The margin limit follows the length as in xNumLabelLength_OnValueChanged; the margin
-            // is shown as the label has it.
-            this.xNumMargin.MaxValue = Math.Min(99, Math.Max(0, this.xNumLabelLength.Value / (horizontal ? 20 : 10) - 10));
+            // The margin is shown as the label has it. Its limit follows the length as in
+            // xNumLabelLength_OnValueChanged, but not below the label's own margin.
             this.xNumMargin.RealValue = label.GapLength;
+            this.xNumMargin.MaxValue = Math.Max(this.xNumMargin.Value, Math.Min(99, Math.Max(0, this.xNumLabelLength.Value / (horizontal ? 20 : 10) - 10)));
             this.isShowingLabelProperty = false;
         }
         /// <summary>
