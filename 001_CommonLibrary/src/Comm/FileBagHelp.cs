@@ -21,7 +21,8 @@ namespace CommonLibrary.Comm
             string name = Path.GetFileName(file);
             string target = Path.Combine(savePath, name);
             Directory.CreateDirectory(savePath);
-            for (int i = 1; File.Exists(target) && !File.ReadAllBytes(target).SequenceEqual(File.ReadAllBytes(file)); i++)
+            byte[] content = File.ReadAllBytes(file);
+            for (int i = 1; File.Exists(target) && !File.ReadAllBytes(target).SequenceEqual(content); i++)
                 target = Path.Combine(savePath, Path.GetFileNameWithoutExtension(name) + "(" + i + ")" + Path.GetExtension(name));
             if (!File.Exists(target))
                 File.Copy(file, target);
