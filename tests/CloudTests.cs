@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using CommonLibrary.ApiBLL;
 using CommonLibrary.Comm;
 using Xunit;
@@ -96,6 +98,50 @@ namespace LabelDesigner.Tests
             {
                 ApiHelp.MyLoginSession = "";
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
+        }
+    }
+
+    public class LinkHttpTests
+    {
+        [Fact]
+        public void Query_values_are_encoded_and_follow_an_existing_query()
+        {
+            var param = new Dictionary<string, string> { { "name", "Tom & Jerry 100%" } };
+            Assert.Equal("http://h/router?x=1&name=Tom+%26+Jerry+100%25", LinkHttp.GetParamUrl("http://h/router?x=1", param));
+        }
+
+        [Fact]
+        public void An_upload_sends_its_query_and_form_fields_with_the_file()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "label");
+            try
+            {
+                // Answers with the query and the body it received.
+                listener.GetContextAsync().ContinueWith(t =>
+                {
+                    byte[] echo = Encoding.UTF8.GetBytes(t.Result.Request.Url.Query + "\n" + new StreamReader(t.Result.Request.InputStream).ReadToEnd());
+                    t.Result.Response.OutputStream.Write(echo, 0, echo.Length);
+                    t.Result.Response.Close();
+                });
+                string answer = LinkHttp.HttpPostData(url + "router", "file", file,
+                    new Dictionary<string, string> { { "folder", "shop" } }, new Dictionary<string, string> { { "method", "file.upload" } });
+                Assert.StartsWith("?method=file.upload\n", answer);
+                Assert.Contains("name=\"folder\"\r\n\r\nshop\r\n", answer);
+                Assert.Contains("\r\n\r\nlabel\r\n", answer);
+            }
+            finally
+            {
+                listener.Close();
+                File.Delete(file);
             }
         }
     }

@@ -53,5 +53,15 @@ namespace LabelDesigner.Tests
             Assert.Equal("CODE-93", shown);
             Assert.Equal("CODE-93", Read(pattern, new Code93Reader()));
         }
+
+        [Fact]
+        public void UpcE_shows_the_check_digit_its_bars_carry()
+        {
+            // 0123450 expands to UPC-A 01200000345, whose check digit is 5
+            string pattern, shown;
+            Assert.True(BCGEN1D.GenerateUPCE("123450", false, VerifyCharType.None, out pattern, out shown));
+            Assert.Equal("01234505", shown);
+            Assert.Equal(shown, Read(pattern, new UPCEReader()));
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace Milelix.PixelAlignControl
         static PixelAlignControl()
         {
             PixelAlignScalerProperty = DependencyProperty.Register("PixelAlignScaler",typeof(PixelAlignScaler),typeof(PixelAlignControl),
-                new UIPropertyMetadata(PixelAlignScaler.Default,OnPixelAlignScalerChanged));
+                new UIPropertyMetadata(PixelAlignScaler.Default,OnPixelAlignScalerChanged,(d,value) => value ?? PixelAlignScaler.Default));
 
             SnapsToDevicePixelsProperty.OverrideMetadata(typeof(PixelAlignControl),new FrameworkPropertyMetadata(true));
             // Layout rounding is turned off here because the helper does its own flooring to
@@ -45,7 +45,8 @@ namespace Milelix.PixelAlignControl
         public PixelAlignScaler PixelAlignScaler
         {
             get { return (PixelAlignScaler)GetValue(PixelAlignScalerProperty); }
-            // Null is replaced by the shared default, so the getter never returns null.
+            // Null is replaced by the shared default (the property's coercion does the same for
+            // bindings, styles and SetValue), so the getter never returns null.
             set { SetValue(PixelAlignScalerProperty,value ?? PixelAlignScaler.Default); }
         }
 

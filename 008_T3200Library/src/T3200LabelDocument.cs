@@ -201,7 +201,7 @@ namespace T3200Library
             BitmapFrame frame;
             try
             {
-                using (FileStream fs = new FileStream(fileName, FileMode.Open))
+                using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 {
                     // The file is read fully into memory so the stream can be closed while the
                     // frame keeps decoding from the buffer.

@@ -3,7 +3,7 @@
 
 It is not the real service: it answers, on 127.0.0.1, the /router methods that CommonLibrary's
 ApiLink calls, in the JSON shape that ApiDictionary and its callers read:
-  username.login              body mobile, password        -> data {session, user_name}
+  user.login                  body mobile, password        -> data {session, user_name}
   user.logout                 query session                -> code 0
   template.classification.get                              -> data [category tree]
   template.get                body classification_id       -> data [templates of the category]
@@ -44,7 +44,7 @@ class Cloud:
         self.sessions = {}
 
     def call(self, method, query, body):
-        if method == "username.login":
+        if method == "user.login":
             user = next((u for u in load(self.data, "users.json") if u["mobile"] == body.get("mobile")), None)
             if user is None:
                 return NO_USER, None

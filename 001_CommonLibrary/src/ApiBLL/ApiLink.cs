@@ -47,7 +47,7 @@ namespace CommonLibrary.ApiBLL
             PostParam.Add("password", password);
             // Nothing here stores a session from the result. Setting ApiHelp.MyLoginSession is
             // left to the caller.
-            string resultJson = ApiHelp.PostPtApi("username.login", "", ref PostParam, ref GetParam);
+            string resultJson = ApiHelp.PostPtApi("user.login", "", ref PostParam, ref GetParam);
             return resultJson;
         }
         #endregion

@@ -37,13 +37,13 @@ namespace CommonLibrary.Comm
         /// </summary>
         public static string GetParamUrl(string url, Dictionary<string, string> param)
         {
-            string data = GetUrlParam(param);
+            string data = GetUrlParam(param, true);
             if (!string.IsNullOrEmpty(data))
             {
                 string[] arr = url.Split('?');
                 if (arr.Length > 1)
                 {
-                    url = arr[0] + "&" + data;
+                    url = url + "&" + data;
                 }
                 else
                 {
@@ -54,11 +54,12 @@ namespace CommonLibrary.Comm
         }
 
         /// <summary>
-        /// Keys are used as given and each value is passed through UrlDecode. Pairs follow the
-        /// dictionary's enumeration order, so {a:"1", b:"2"} gives "a=1&amp;b=2". A null dictionary
-        /// gives an empty string.
+        /// Keys are used as given. With encode each value is URL-encoded (the query string and the
+        /// form body); without it the value is kept as given (the text ApiHelp signs, which the
+        /// server rebuilds from the decoded fields). Pairs follow the dictionary's enumeration
+        /// order, so {a:"1", b:"2"} gives "a=1&amp;b=2". A null dictionary gives an empty string.
         /// </summary>
-        public static string GetUrlParam(Dictionary<string, string> param)
+        public static string GetUrlParam(Dictionary<string, string> param, bool encode = false)
         {
             string data = "";
             if (param == null) return data;
@@ -66,7 +67,7 @@ namespace CommonLibrary.Comm
             string oldvar = "";
             foreach (string key in param.Keys)
             {
-                data += oldvar + key + "=" +HttpUtility.UrlDecode(param[key]);
+                data += oldvar + key + "=" + (encode ? HttpUtility.UrlEncode(param[key]) : param[key]);
                 oldvar = "&";
             }
 
@@ -87,7 +88,7 @@ namespace CommonLibrary.Comm
         /// </summary>
         public static string HttpPost(string url, Dictionary<string, string> PostParam, Dictionary<string, string> GetParam = null)
         {
-            string data = GetUrlParam(PostParam);
+            string data = GetUrlParam(PostParam, true);
             url = GetParamUrl(url, GetParam);
             // Matches any URL that starts with "https", ignoring case. The callback is set on
             // ServicePointManager, so it applies to every later request in the process, not only
@@ -162,6 +163,9 @@ namespace CommonLibrary.Comm
         public static String HttpPostData(String url, String fileNameKey, String filePath, Dictionary<string, string> PostParam, Dictionary<string, string> GetParam = null)
         {
             string retString = "";
+            // The signed query fields go on the URL, as in HttpPost; the router reads the method
+            // and the sign from them.
+            url = GetParamUrl(url, GetParam);
             // The boundary is the current tick count in hex. It only has to be absent from the
             // file bytes and the header text.
             String boundary = DateTime.Now.Ticks.ToString("x");
@@ -187,9 +191,18 @@ namespace CommonLibrary.Comm
             //合并数据 
             BinaryReader r = new BinaryReader(fileStream);
             string fileHeaderTemplate = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"{0}\";" + "filename=\"{1}\"\r\nContent-Type:application/octet-stream\r\n\r\n";
-            string fileHeader = string.Format(fileHeaderTemplate, fileNameKey, Path.GetFileName(filePath));
-            // The header is UTF-8 encoded, so a non-ASCII file name is counted in bytes, not
-            // characters.
+            // Each form field goes in its own part before the file part.
+            string fileHeader = "";
+            if (PostParam != null)
+            {
+                foreach (string key in PostParam.Keys)
+                {
+                    fileHeader += "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + key + "\"\r\n\r\n" + PostParam[key] + "\r\n";
+                }
+            }
+            fileHeader += string.Format(fileHeaderTemplate, fileNameKey, Path.GetFileName(filePath));
+            // The header, form fields included, is UTF-8 encoded, so a non-ASCII file name or
+            // field is counted in bytes, not characters.
             byte[] fileHeaderBytes = Encoding.UTF8.GetBytes(fileHeader);
             byte[] endBytes = Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
             long length = fileStream.Length + fileHeaderBytes.Length + endBytes.Length;

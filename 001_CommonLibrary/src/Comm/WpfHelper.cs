@@ -158,7 +158,11 @@ namespace CommonLibrary.Comm
                         return;
                     }
                 }
-                GetChildUIElement<T>(ref elements, c);
+                GetChildUIElement<T>(ref elements, c, IsGetOne);
+                if (IsGetOne && elements.Count > 0)
+                {
+                    return;
+                }
             }
         }
 
@@ -220,7 +224,7 @@ namespace CommonLibrary.Comm
                     }
                 }
             }
-            return child as T;
+            return null;
         }
 
 

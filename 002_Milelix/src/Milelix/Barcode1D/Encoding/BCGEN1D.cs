@@ -135,7 +135,8 @@ namespace Milelix.Barcode1D.Encoding
         }
 
         /// <summary>
-        /// Encodes with the ZXing Code128Writer, and the shown text is the input unchanged.
+        /// Encodes with the ZXing Code128Writer in codeSet (Auto leaves the choice to the writer), and
+        /// the shown text is the input unchanged.
         /// </summary>
         public static bool GenerateCode128(string csText, bool invalidToDefault, Code128CodeSet codeSet, out string encodingResult, out string shownText)
         {
@@ -149,7 +150,8 @@ namespace Milelix.Barcode1D.Encoding
                 Code128Writer writer = new Code128Writer();
                 // Each element is one module. A bar becomes "2" and a space "1", so bar, bar,
                 // space gives "221". All the ZXing-based methods share this pattern format.
-                bool[] code = writer.encode(csText);
+                bool[] code = writer.encode(csText, codeSet == Code128CodeSet.Auto ? null
+                    : new System.Collections.Generic.Dictionary<EncodeHintType, object> { { EncodeHintType.FORCE_CODE_SET, ((char)codeSet).ToString() } });
                 string contents = "";
                 foreach (bool line in code)
                 {
@@ -406,8 +408,8 @@ namespace Milelix.Barcode1D.Encoding
             string code_digit = "";
             csText = csText.PadRight(7, '0').Substring(0, 7);
             // The computed check digit is used only for the shown text; the writer receives the 7
-            // digits without it.
-            code_digit = CalculateChecksumDigitModulo10(csText);
+            // digits without it and, like this, takes the check digit of the expanded UPC-A form.
+            code_digit = csText + CalculateChecksumDigitModulo10(UPCEReader.convertUPCEtoUPCA(csText)).Substring(11);
 
             StringBuilder encodingResultBuilder = new StringBuilder(MaxBarcodeLen * 16 + 10);
             StringBuilder shownTextBuilder = new StringBuilder(MaxBarcodeLen + 10);
