@@ -87,18 +87,16 @@ namespace LabelEditor.BLL
         protected byte[] ImageToPrintContentESC(BitmapSource img)
         {
 
-            var bmp = ImageUtils.ToBitmap(img);
-            return ImageToPrintContentESC(bmp);
+            using (var bmp = ImageUtils.ToBitmap(img))
+                return ImageToPrintContentESC(bmp);
         }
         protected byte[] ImageToPrintContentESC(string imagePath)
         {
-            System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(imagePath);
-            return ImageToPrintContentESC(bmp);
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(imagePath))
+                return ImageToPrintContentESC(bmp);
         }
         /// <summary>
-        /// Builds the same header as the GetPixel path but reads pixels through LockBits. No
-        /// column-count command is written before each band and no carriage return after it, so the
-        /// output differs from ImageToPrintContentESC.
+        /// Builds the same commands as the GetPixel path but reads pixels through LockBits.
         /// </summary>
         unsafe protected byte[] ImageToPrintContentESCNew(System.Drawing.Bitmap bmp)
         {
@@ -116,6 +114,7 @@ namespace LabelEditor.BLL
             byte[] PrintDensity = { 0x1D, 0x28, 0x4B, 0x03, 0x00, 0x30, 0x30, Density };
             byte Speed = this.Speed;
             byte[] PrintSpeed = { 0x1D, 0x28, 0x4B, 0x03, 0x00, 0x31, 0x30, Speed };
+            byte[] FF_LENGTH = { 0x1B, 0x2A, 0x21, (byte)(Width % 256), (byte)(Width / 256) };
 
             lb.AddRange(PPaperGap00);
             lb.AddRange(PrintDensity);
@@ -130,13 +129,14 @@ namespace LabelEditor.BLL
             byte* P = (byte*)(void*)data.Scan0;
             for (int j = 0; j < raw; j++)
             {
+                lb.AddRange(FF_LENGTH);
                 int offset = 0;
                 for (int i = 0; i < Width; i++)
                 {
                     for (int k = 0; k < 3; k++)      // 3个字节模式的，用于24个点阵的打印机
                     {
                         int n = 0;
-                        int sip = 0;
+                        int sip = data.Stride * 8 * k;
                         for (int l = 0; l < 8; l++)
                         {
                             // Reads the blue byte of a 24bpp pixel (BGR order); any value below
@@ -150,16 +150,14 @@ namespace LabelEditor.BLL
                             // vertically stacked pixels.
                             sip += data.Stride;
                         }
-                        // Moves right by one 24bpp pixel, so the three bytes of one column come
-                        // from three horizontally adjacent pixels rather than from the three 8-row
-                        // groups below.
-                        offset += 3;       // 位图的8个宽度，位图水平24个点。
                         lb.Add((byte)n);   // 打印机bit值为1的地方打印黑点
                     }
+                    // Moves right by one 24bpp pixel, to the next column of the band.
+                    offset += 3;       // 位图的8个宽度，位图水平24个点。
                 }
-                // Advances only three rows per band, while the band loop assumes 24 rows per band;
-                // the pointer and the band count follow different step sizes.
-                P += data.Stride * 3;       // 位图的8行  位图垂直24个点。
+                lb.Add(0x0D);
+                // Advances one band of 24 rows.
+                P += data.Stride * 24;       // 位图的8行  位图垂直24个点。
             }
             bmp.UnlockBits(data);
             data = null;
@@ -233,13 +231,13 @@ namespace LabelEditor.BLL
 
         protected byte[] ImageToPrintContentCPCL(BitmapSource img)
         {
-            var bmp = ImageUtils.ToBitmap(img);
-            return ImageToPrintContentCPCL(bmp);
+            using (var bmp = ImageUtils.ToBitmap(img))
+                return ImageToPrintContentCPCL(bmp);
         }
         protected byte[] ImageToPrintContentCPCL(string imagePath)
         {
-            System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(imagePath);
-            return ImageToPrintContentCPCL(bmp);
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(imagePath))
+                return ImageToPrintContentCPCL(bmp);
         }
         unsafe protected byte[] ImageToPrintContentCPCL(System.Drawing.Bitmap bmp)
         {
@@ -467,11 +465,11 @@ namespace LabelEditor.BLL
                                 }
                                 byte[] PrintCmds = lb.ToArray();
                                 ptliading.isPrint = true;
-                                v = DoPrint(PrintCmds,false);
+                                v &= DoPrint(PrintCmds,false);
                                 lb.Clear();
                                 // ESC @ resets the printer between copies so each label starts
                                 // from the default state.
-                                v = DoPrint(new byte[] { 0x1B, 0x40 },false);
+                                v &= DoPrint(new byte[] { 0x1B, 0x40 },false);
                                 atem++;
                                 // Cycles the trailing dots in the title from 0 to 3 as a busy
                                 // indicator.
@@ -494,7 +492,7 @@ namespace LabelEditor.BLL
                                 }
                                 byte[] PrintCmds = lb.ToArray();
                                 ptliading.isPrint = true;
-                                v = DoPrint(PrintCmds,false);
+                                v &= DoPrint(PrintCmds,false);
                                 lb.Clear();
                                 step = step - last;
                                 if(_type.PrintCmdMode!=PrintCmdModeEnum.CPCL)
@@ -507,20 +505,21 @@ namespace LabelEditor.BLL
                                 //走纸指令
                                 if (task == null || task.IsEnd(TaskId))
                                 {
-                                    v = DoPrint(new byte[] { 0x17, 0x00, 0x00, 0x00, 0x00, 0x30, 0x00, (byte)1, 0x01, 0x00, 0x00, 0x00, 0x00 },false);
+                                    v &= DoPrint(new byte[] { 0x17, 0x00, 0x00, 0x00, 0x00, 0x30, 0x00, (byte)1, 0x01, 0x00, 0x00, 0x00, 0x00 },false);
                                 }
-                                v = DoPrint(PrintCmd,false);
+                                v &= DoPrint(PrintCmd,false);
                             }
                         }
                     }
                 }
                 // A final ESC @ after all images leaves the printer in its default state for the
                 // next job.
-                v = DoPrint(new byte[] { 0x1B, 0x40 },false);
+                v &= DoPrint(new byte[] { 0x1B, 0x40 },false);
                 ptliading.CloseLoading();
             }
             catch (Exception)
             {
+                v = false;
                 ptliading.StepNum(System.Windows.Application.Current.Resources["PrintTaskPrompt3"] as string);
             }
             finally
@@ -579,7 +578,7 @@ namespace LabelEditor.BLL
                             if (PrintCmd == null)
                                 return false;
                             ptliading.isPrint = true;
-                            v = DoPrint(PrintCmd,false);
+                            v &= DoPrint(PrintCmd,false);
                             ptliading.isPrint = false;
                         }
                     }
@@ -592,6 +591,7 @@ namespace LabelEditor.BLL
             }
             catch (Exception)
             {
+                v = false;
                 ptliading.StepNum(System.Windows.Application.Current.Resources["PrintTaskPrompt3"] as string);
             }
             finally

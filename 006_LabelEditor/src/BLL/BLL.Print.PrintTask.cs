@@ -56,7 +56,9 @@ namespace LabelEditor.BLL
         {
             printController.isfinishTasks = false;
             // Starts a new drain thread only if none is running; a call made while draining just
-            // adds to the existing run.
+            // adds to the existing run. The drain thread clears StartThread under the same lock
+            // when it ends, so a job added as it ends is not left behind.
+            lock (locker)
             if (StartThread == null || ((StartThread != null && !StartThread.IsAlive)))
             {
                 try
@@ -87,6 +89,8 @@ namespace LabelEditor.BLL
                 string currentTaskId = "";
                 while (true)
                 {
+                    lock (locker)
+                    {
                         List<string> keys = new List<string>(PrintTasks.Keys);
                         if (keys.Count - 1 < i)
                         {
@@ -100,6 +104,7 @@ namespace LabelEditor.BLL
                         }
                         i++;
                         oldTaskId = keys[i];
+                    }
                 }
 
                 // Stops when the index runs past the key list or no new task id was found.
@@ -108,9 +113,10 @@ namespace LabelEditor.BLL
                     break;
                 }
 
-                if (PrintTasks.ContainsKey(currentTaskId))
+                AsbPtPrint task = null;
+                lock (locker) PrintTasks.TryGetValue(currentTaskId, out task);
+                if (task != null)
                 {
-                    var task = PrintTasks[currentTaskId];
                     // Starts at most one command-handler thread at a time, and none once the
                     // controller reports its tasks finished.
                     if (PVThread == null || ((PVThread != null && !PVThread.IsAlive)))
@@ -161,6 +167,12 @@ namespace LabelEditor.BLL
                     }
                 }
             }
+            // A job added after the loop found the queue empty starts the next drain thread.
+            lock (locker)
+            {
+                StartThread = null;
+                if (PrintTasks.Count > 0) DoPtPrintTasks();
+            }
         }
         /// <summary>
         /// 添加任务队列
@@ -174,7 +186,7 @@ namespace LabelEditor.BLL
             bool isOk = ptPrint.PrintImageBegin();
             if (isOk)
             {
-                PrintTasks.Add(TaskId, ptPrint);
+                lock (locker) PrintTasks.Add(TaskId, ptPrint);
                 IsSetBackGo();
             }
             return isOk;
@@ -187,7 +199,8 @@ namespace LabelEditor.BLL
         {
             // Throws KeyNotFoundException for an unknown id. Items are marked GiveUp before the
             // task is disposed.
-            var task = PrintTasks[TaskId];
+            AsbPtPrint task;
+            lock (locker) task = PrintTasks[TaskId];
             if (task.itemCaches != null)
             {
                 foreach (var item in task.itemCaches)
@@ -198,10 +211,13 @@ namespace LabelEditor.BLL
 
             // The entry is set to null and then removed, and the task is disposed when the using
             // block exits.
-            using (PrintTasks[TaskId])
+            using (task)
             {
-                PrintTasks[TaskId] = null;
-                PrintTasks.Remove(TaskId);
+                lock (locker)
+                {
+                    PrintTasks[TaskId] = null;
+                    PrintTasks.Remove(TaskId);
+                }
                 IsSetBackGo();
             }
             return true;

@@ -83,7 +83,7 @@ namespace LabelEditor.BLL
 
         public override bool PrintImageBody(IPrintTask task = null)
         {
-            bool isSuccess = false;
+            bool isSuccess = true;
             int sumStepNum = Copies * itemCaches.Count;
             int currumStepNum = 0;
             try
@@ -107,18 +107,18 @@ namespace LabelEditor.BLL
                                 return false;
                             }
                             ptliading.isPrint = true;
-                            // The counter is pre-incremented, so the displayed remaining count
-                            // reaches 0 on the last step.
-                            ptliading.StepNum((string)Application.Current.Resources["PrintTaskPrompt5"], sumStepNum - (++currumStepNum));
+                            // Each command prints all copies of its item, so the counter advances by
+                            // Copies and the displayed remaining count reaches 0 on the last item.
+                            ptliading.StepNum((string)Application.Current.Resources["PrintTaskPrompt5"], sumStepNum - (currumStepNum += Copies));
                             // Only the final send passes the extra arguments, including 5000, so
                             // waiting applies once at the end of the job rather than per item.
                             if (currumStepNum == sumStepNum)
                             {
-                                isSuccess = DoPrint(cmd, true, 5000);
+                                isSuccess &= DoPrint(cmd, true, 5000);
                             }
                             else
                             {
-                                isSuccess = DoPrint(cmd);
+                                isSuccess &= DoPrint(cmd);
                             }
                         }
                     }
@@ -126,6 +126,7 @@ namespace LabelEditor.BLL
             }
             catch (Exception ex)
             {
+                isSuccess = false;
                 this.ptliading.StepNum((string)Application.Current.Resources["PrintTaskPrompt3"], 0);
             }
             finally
@@ -227,8 +228,8 @@ namespace LabelEditor.BLL
         protected byte[] ImageToPrintContent(BitmapSource img)
         {
             if (img == null) return null;
-            System.Drawing.Bitmap bitmap = CommonLibrary.Comm.ImageUtils.ToBitmap(img);
-            return ImageToPrintContent(bitmap);
+            using (System.Drawing.Bitmap bitmap = CommonLibrary.Comm.ImageUtils.ToBitmap(img))
+                return ImageToPrintContent(bitmap);
         }
 
         /// <summary>
@@ -236,10 +237,12 @@ namespace LabelEditor.BLL
         /// </summary>
         protected byte[] ImageToPrintContent(string imagePath, ref int width, ref int height)
         {
-            System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(imagePath); //位图路径
-            width = bitmap.Width;
-            height = bitmap.Height;
-            return ImageToPrintContent(bitmap);
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(imagePath)) //位图路径
+            {
+                width = bitmap.Width;
+                height = bitmap.Height;
+                return ImageToPrintContent(bitmap);
+            }
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace LabelEditor.BLL {
             return true;
         }
         public override bool PrintImageBody(IPrintTask task = null) {
-            bool result = false;
+            bool result = true;
             try {
                 int Numbers = Copies * itemCaches.Count;
                 int j = 0;
@@ -81,18 +81,19 @@ namespace LabelEditor.BLL {
                             return false;
                         }
                         ptliading.isPrint = true;
-                        ptliading.StepNum((string)Application.Current.Resources["PrintTaskPrompt5"], Numbers - (++j));
+                        // Each command prints all copies of its item, so j advances by Copies.
+                        ptliading.StepNum((string)Application.Current.Resources["PrintTaskPrompt5"], Numbers - (j += Copies));
                         // Only the last send gets a 5000 ms wait so the job can finish before the
                         // loading window closes.
                         if (j == Numbers) {
-                            result = DoPrint(PrintCmd, true, 5 * 1000);
+                            result &= DoPrint(PrintCmd, true, 5 * 1000);
                         } else {
-                            result = DoPrint(PrintCmd);
+                            result &= DoPrint(PrintCmd);
                         }
                     }
                 }
             } catch (Exception ex) {
-
+                result = false;
                 ptliading.StepNum((string)Application.Current.Resources["PrintTaskPrompt3"], 0);
             } finally {
                 ptliading.isPrint = false;
@@ -174,16 +175,16 @@ namespace LabelEditor.BLL {
             if (img == null) {
                 return null;
             }
-            Bitmap bmp = ImageUtils.ToBitmap(img);
-           
-            return ImageToPrintContent(bmp);
+            using (Bitmap bmp = ImageUtils.ToBitmap(img))
+                return ImageToPrintContent(bmp);
         }
         //将图片转化为打印格式内容
         protected byte[] ImageToPrintContent(string imagePath, ref int width, ref int height) {
-            Bitmap bmp = new Bitmap(imagePath);
-            width = bmp.Width;
-            height = bmp.Height;
-            return ImageToPrintContent(bmp);
+            using (Bitmap bmp = new Bitmap(imagePath)) {
+                width = bmp.Width;
+                height = bmp.Height;
+                return ImageToPrintContent(bmp);
+            }
         }
         //将图片转化为打印格式内容
         protected byte[] ImageToPrintContent(string[] imagePaths, ref int width, ref int height) {

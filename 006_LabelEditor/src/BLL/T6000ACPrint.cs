@@ -75,7 +75,7 @@ namespace LabelEditor.BLL
         /// </summary>
         public override bool PrintImageBody(IPrintTask task = null)
         {
-            bool isbeginresult = false;
+            bool isbeginresult = true;
             var count = itemCaches.Count;
             int i = 0;
             try
@@ -109,9 +109,9 @@ namespace LabelEditor.BLL
                             // Only the last item waits 5000 ms after sending, so the printer can
                             // drain before the dialog closes.
                             if (i == count)
-                                isbeginresult = DoPrint(printCommand, true, 5000);
+                                isbeginresult &= DoPrint(printCommand, true, 5000);
                             else
-                                isbeginresult = DoPrint(printCommand);
+                                isbeginresult &= DoPrint(printCommand);
                         }
                     }
                     #endregion
@@ -119,6 +119,7 @@ namespace LabelEditor.BLL
             }
             catch (Exception)
             {
+                isbeginresult = false;
                 //打印队列进度条 结束
                 this.ptliading.StepNum((string)Application.Current.Resources["PrintTaskPrompt3"], 0);
             }
@@ -434,8 +435,8 @@ namespace LabelEditor.BLL
         /// </summary>
         protected List<byte> ImageToPrintContent(string imagePath, ref int width, ref int height)
         {
-            Bitmap bmp = new Bitmap(imagePath);
-            return ImageToPrintContent(bmp, ref width, ref height);
+            using (Bitmap bmp = new Bitmap(imagePath))
+                return ImageToPrintContent(bmp, ref width, ref height);
         }
 
         /// <summary>
@@ -463,8 +464,8 @@ namespace LabelEditor.BLL
         {
             if (img == null)
                 return null;
-            Bitmap bmp = CommonLibrary.Comm.ImageUtils.ToBitmap(img);
-            return ImageToPrintContent(bmp, ref width, ref height);
+            using (Bitmap bmp = CommonLibrary.Comm.ImageUtils.ToBitmap(img))
+                return ImageToPrintContent(bmp, ref width, ref height);
         }
 
         /// <summary>
