@@ -54,7 +54,9 @@ namespace LabelEditor.BLL
                     }
                     else
                     {
-                        viewbox.SetValue(Canvas.LeftProperty, viewbox.Width - (spacew / 2.0));
+                        // The bitmap is turned 180 degrees after this, so the offset mirrors the
+                        // Rotate0 one and the label lands where it does.
+                        viewbox.SetValue(Canvas.LeftProperty, spacew / 4.0);
                         viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height);
                     }
                 }

@@ -57,10 +57,9 @@ namespace LabelEditor.BLL
 
                 if(strings.Length >= 3)
                 {
-                    // Each part is compared on its own, not in order, so "2.5.0" also selects
-                    // CroppedBitmap3 because 5 > 1. Trim('0') also strips trailing zeros, so "410"
-                    // is read as 41.
-                    if(Conversion.ToInt(strings[0].Trim('0'), 0) > 3 || Conversion.ToInt(strings[1].Trim('0'), 0) > 1 || Conversion.ToInt(strings[2].Trim('0'), 0) > 411)
+                    // The parts are compared as numbers in order, major, then minor, then build,
+                    // so "2.5.0" keeps the older layouts and "3.10.0" selects CroppedBitmap3.
+                    if(Conversion.ToInt(strings[0], 0) > 3 || Conversion.ToInt(strings[0], 0) == 3 && (Conversion.ToInt(strings[1], 0) > 1 || Conversion.ToInt(strings[1], 0) == 1 && Conversion.ToInt(strings[2], 0) > 411))
                     {
                         flag = false;
                     }

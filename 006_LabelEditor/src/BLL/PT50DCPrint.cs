@@ -68,7 +68,9 @@ namespace LabelEditor.BLL
                     }
                     else
                     {
-                        viewbox1.SetValue(Canvas.LeftProperty, viewbox1.Width - spacew / 2);
+                        // The bitmap is turned 180 degrees after this, so the offset mirrors the
+                        // Rotate0 one and the label lands where it does.
+                        viewbox1.SetValue(Canvas.LeftProperty, spacew / 4);
                         viewbox1.SetValue(Canvas.TopProperty, canvas1.Height - viewbox1.Height);
                     }
                 }

@@ -53,16 +53,15 @@ namespace LabelEditor.BLL
             // With an empty version string the older layout is used.
             if (this._type.Version != "")
             {
-                // The result of this replace is discarded, so letters stay in the version parsed
-                // below.
-                System.Text.RegularExpressions.Regex.Replace(this._type.Version, @"[a-zA-Z]", "");
+                // Letters are removed, so "V3.1.412" is read as "3.1.412".
+                string version = System.Text.RegularExpressions.Regex.Replace(this._type.Version, @"[a-zA-Z]", "");
                 // Underscores are removed before splitting on dots, so for example "3_01.411" and
                 // "3.01.411" both give the parts 3, 01 and 411.
-                string[] array = System.Text.RegularExpressions.Regex.Replace(this._type.Version, "_", "").Split('.');
-                // Trimming zeros turns "01" into "1" and "0" into an empty string, which then
-                // converts to the default 0. Any part above 3, 1 or 411 respectively selects the
-                // newer layout; fewer than three parts keeps the older one.
-                if (array.Length >= 3 && (Conversion.ToInt(array[0].Trim('0'), 0) > 3 || Conversion.ToInt(array[1].Trim('0'), 0) > 1 || Conversion.ToInt(array[2].Trim('0'), 0) > 411))
+                string[] array = System.Text.RegularExpressions.Regex.Replace(version, "_", "").Split('.');
+                // The parts are compared as numbers in order, major, then minor, then build: a
+                // version above 3.1.411 selects the newer layout; fewer than three parts keeps the
+                // older one.
+                if (array.Length >= 3 && (Conversion.ToInt(array[0], 0) > 3 || Conversion.ToInt(array[0], 0) == 3 && (Conversion.ToInt(array[1], 0) > 1 || Conversion.ToInt(array[1], 0) == 1 && Conversion.ToInt(array[2], 0) > 411)))
                 {
                     flag = false;
                 }

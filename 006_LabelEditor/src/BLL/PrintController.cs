@@ -16,6 +16,9 @@ namespace LabelEditor.BLL
 
         private int _PV;
 
+        // Render threads release space while the controller thread adds it.
+        private readonly object _PVLock = new object();
+
         public bool isfinishTasks = false;
 
         public PrintController(Dictionary<string, AsbPtPrint> PrintTasks)
@@ -33,16 +36,22 @@ namespace LabelEditor.BLL
         /// </summary>
         public bool RemovePVCache(PrintItemCache cache)
         {
-            this._PV = _PV - cache.FileSize;
-            this._PV = this._PV <= 0 ? 0 : this._PV;
+            lock (_PVLock)
+            {
+                this._PV = _PV - cache.FileSize;
+                this._PV = this._PV <= 0 ? 0 : this._PV;
+            }
             return true;
         }
 
         public bool AddPVCache(PrintItemCache cache)
         {
 
-            this._PV = _PV + cache.FileSize;
-            this._PV = this._PV <= 0 ? 0 : this._PV;
+            lock (_PVLock)
+            {
+                this._PV = _PV + cache.FileSize;
+                this._PV = this._PV <= 0 ? 0 : this._PV;
+            }
             return true;
         }
 
@@ -70,9 +79,8 @@ namespace LabelEditor.BLL
 
                 AsbPtPrint ptPrint = _PrintTasks[keyN];
 
-                // One finished task ends the whole pass early without setting isfinishTasks, so a
-                // later call processes it again.
-                if (ptPrint.PVHanleCmdTaskFinish) return;
+                // A finished task is skipped; the later tasks are still rendered.
+                if (ptPrint.PVHanleCmdTaskFinish) continue;
 
                 List<PrintItemCache> caches = ptPrint.itemCaches;
 

@@ -67,13 +67,17 @@ namespace LabelEditor.BLL
         }
 
         /// <summary>
-        /// The dc branch applies margins and paper type only when it builds a new driver, so later
-        /// changes to PrintLeftDistance or PaperType don't reach a cached dc driver. The T-series
-        /// branches reapply margins on every call. A clone still overwrites the cached field, so
-        /// the next plain call returns the clone. Returns null for any other PrintType.
+        /// Margins (and the dc paper type) are reapplied on every call, so later changes reach a
+        /// cached driver. A clone is built by a factory of its own and never replaces the cached
+        /// driver. Returns null for any other PrintType.
         /// </summary>
         public AsbPtPrint GetAsbPtPrint(bool isClone = false)
         {
+            if (isClone)
+            {
+                return new PrintFactory(_Type) { PrintLeftDistance = this.PrintLeftDistance, PrintTopDistance = this.PrintTopDistance,
+                    PaperType = this.PaperType, ParentWindow = this.ParentWindow }.GetAsbPtPrint();
+            }
 
             if (_Type is PtDcBase)
             {
@@ -124,11 +128,11 @@ namespace LabelEditor.BLL
                     {
                         ptdc = new PTBaseDCPrint("", _Type);
                     }
-
-                    ptdc.spaceh = this.PrintTopDistance;
-                    ptdc.spacew = this.PrintLeftDistance;                 
-                    ptdc.PrintPaperType = this.PaperType;
                 }
+
+                ptdc.spaceh = this.PrintTopDistance;
+                ptdc.spacew = this.PrintLeftDistance;                 
+                ptdc.PrintPaperType = this.PaperType;
                 // ParentWindow is reassigned on every call, so the loading window is owned by the
                 // window that was current at the latest call.
                 ptdc.ParentWindow = this.ParentWindow;
@@ -185,11 +189,10 @@ namespace LabelEditor.BLL
         {
             if (_Type is PtDcBase)
             {
-                // A first-time dc driver here is always the base dc class, never the
-                // model-specific subclass that GetAsbPtPrint would choose.
+                // A first-time dc driver here is the model-specific one GetAsbPtPrint chooses.
                 if (ptdc == null)
                 {
-                    ptdc = new PTBaseDCPrint(images , _Type);
+                    GetAsbPtPrint().itemCaches = images;
                 }
                 else
                 {

@@ -5,6 +5,7 @@ using System.Windows;
 using System.IO;
 using CommonLibrary.Comm;
 using System.Threading;
+using System.Runtime.CompilerServices;
 
 namespace LabelEditor.BLL {
     /// <summary>
@@ -45,9 +46,11 @@ namespace LabelEditor.BLL {
         }
         /// <summary>
         /// Returns the one shared cache folder under CacheTemp, ending in a backslash; a fresh GUID
-        /// folder is created when none is set yet or the old folder was deleted.
+        /// folder is created when none is set yet or the old folder was deleted. One thread at a
+        /// time, so threads that find none set all get the same new folder.
         /// </summary>
         public static string CachedPath {
+            [MethodImpl(MethodImplOptions.Synchronized)]
             get {
                 string folder = "";
                 string parentFolder = AppDomain.CurrentDomain.BaseDirectory + "CacheTemp\\";
@@ -261,6 +264,8 @@ namespace LabelEditor.BLL {
                     _fileSize = (int)(Math.Floor((double)(new FileInfo(imagePath).Length / 1024)));
                     CacheFiles = new string[] { imagePath };
                     printItemCasheStatus = PrintItemCasheStatus.Initialise;
+                } else {
+                    printItemCasheStatus = PrintItemCasheStatus.Error;
                 }
             } catch {
                 printItemCasheStatus = PrintItemCasheStatus.Error;
