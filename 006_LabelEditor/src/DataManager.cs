@@ -682,6 +682,8 @@ namespace LabelEditor
                 try
                 {
                     object none = System.Reflection.Missing.Value;
+                    // The spreadsheet processes already running are the user's and are left alone.
+                    int[] userExcel = Array.ConvertAll(Process.GetProcessesByName("excel"), p => p.Id);
                     // This starts Excel through COM by its class id.
                     Microsoft.Office.Interop.Excel.Application excel = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
                     if (excel == null)
@@ -743,10 +745,9 @@ namespace LabelEditor
                                     dt.Rows.Add(newRow);
                                 }
 
-                                // The clamp uses the totalRows passed in, and every row is
-                                // returned regardless of startRow and maxRows.
-                                if (startRow > totalRows - maxRows)
-                                    startRow = Math.Max(0, totalRows - maxRows);
+                                // Every row is returned regardless of startRow and maxRows, so
+                                // the rows start at the first.
+                                startRow = 0;
 
                                 if (sourceTypeDesc != null)
                                 {
@@ -760,11 +761,11 @@ namespace LabelEditor
 
                         excel.Quit();
                         excel = null;
-                        // This ends every process named excel, including ones the user opened
-                        // themselves.
+                        // This ends only the processes named excel that were started since.
                         foreach (Process process in Process.GetProcessesByName("excel"))
                         {
-                            process.Kill();
+                            if (Array.IndexOf(userExcel, process.Id) < 0)
+                                process.Kill();
                         }
                         GC.Collect();
 
@@ -1049,6 +1050,7 @@ namespace LabelEditor
             using (new OverrideBusyCursor())
             {
                 object none = System.Reflection.Missing.Value;
+                int[] userExcel = Array.ConvertAll(Process.GetProcessesByName("excel"), p => p.Id);
                 Microsoft.Office.Interop.Excel.Application excel = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
                 if (excel == null)
                     return null;
@@ -1096,11 +1098,13 @@ namespace LabelEditor
                             dt.Rows.Add(newRow);
                         }
 
-                        if (startRow > totalRows - maxRows)
-                            startRow = Math.Max(0, totalRows - maxRows);
+                        startRow = 0;
 
-                        sourceTypeDesc.Database = connectionString;
-                        sourceTypeDesc.DataSource = ExternalDataType.Excel.ToString();
+                        if (sourceTypeDesc != null)
+                        {
+                            sourceTypeDesc.Database = connectionString;
+                            sourceTypeDesc.DataSource = ExternalDataType.Excel.ToString();
+                        }
 
                         totalRows = dt.Rows.Count;
                     }
@@ -1109,7 +1113,8 @@ namespace LabelEditor
                     excel = null;
                     foreach (Process process in Process.GetProcessesByName("excel"))
                     {
-                        process.Kill();
+                        if (Array.IndexOf(userExcel, process.Id) < 0)
+                            process.Kill();
                     }
                     GC.Collect();
 

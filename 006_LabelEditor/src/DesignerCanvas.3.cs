@@ -321,7 +321,9 @@ namespace LabelEditor
             }
             finally
             {
-                labelScaler.Unlock();
+                // The scaler is still missing when the first call fails before making it.
+                if (labelScaler != null)
+                    labelScaler.Unlock();
             }
         }
 
@@ -514,10 +516,47 @@ namespace LabelEditor
             }
         }
 
+        /// <summary>
+        /// Whether content is the designer's own form, as ItemsToXamlContent writes it: a list of
+        /// objects of this library, with rotations, x:Null and canvas positions, and no factory
+        /// method or constructor arguments. Only the XAML nodes are read: nothing is made.
+        /// </summary>
+        private static bool IsItemsXamlContent(string content)
+        {
+            using (System.Xaml.XamlXmlReader reader = new System.Xaml.XamlXmlReader(new StringReader(content), XamlReader.GetWpfSchemaContext()))
+            {
+                bool isRoot = true;
+                while (reader.Read())
+                {
+                    if (reader.NodeType == System.Xaml.XamlNodeType.StartObject)
+                    {
+                        Type t = reader.Type.UnderlyingType;
+                        if (isRoot ? t != typeof(ArrayList) : t == null || (t.Assembly != typeof(DesignerItem).Assembly
+                            && !typeof(System.Windows.Media.Transform).IsAssignableFrom(t) && t != typeof(NullExtension)))
+                            return false;
+                        isRoot = false;
+                    }
+                    else if (reader.NodeType == System.Xaml.XamlNodeType.StartMember)
+                    {
+                        System.Xaml.XamlMember m = reader.Member;
+                        if (m == System.Xaml.XamlLanguage.FactoryMethod || m == System.Xaml.XamlLanguage.Arguments
+                            || (m.IsAttachable && !typeof(Panel).IsAssignableFrom(m.DeclaringType.UnderlyingType)))
+                            return false;
+                    }
+                }
+                return !isRoot;
+            }
+        }
+
+        /// <summary>
+        /// Text of another form (clipboard text of unknown origin) is never parsed.
+        /// </summary>
         public static ArrayList XamlContentToItems(string content)
         {
             try
             {
+                if (!IsItemsXamlContent(content))
+                    return null;
                 ArrayList items = XamlReader.Parse(content) as ArrayList;
                 if (items != null && items.Count > 0 && items[0] is DesignerItem)
                     return items;

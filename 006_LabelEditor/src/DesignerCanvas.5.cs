@@ -345,7 +345,7 @@ namespace LabelEditor
         private void AlignSameAll_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             // Filtering on INChangeHeight only: an item that blocks width changes but allows
-            // height changes will still have its width set here.
+            // height changes gets only the height.
             DesignerItem firstItem = FirstSelected(delegate(Object content)
             {
                 return !(content is INChangeHeight);
@@ -360,7 +360,7 @@ namespace LabelEditor
                 {
                     if (item != firstItem && !(item.Content is INChangeHeight))
                     {
-                        ChangeDimension(item, fixedWidth, fixedHeight);
+                        ChangeDimension(item, item.Content is INChangeWidth ? (double?)null : fixedWidth, fixedHeight);
                     }
                 }
 

@@ -232,12 +232,6 @@ namespace LabelEditor
                 Size? preferSize = null;
                 UcPPChangeType changeType = UcPPChangeType.None;
 
-                if (propGeneral != null && propGeneral.ContentIsChanged)
-                   
-                {
-                    changeType |= propGeneral.AcceptChanges(ref preferSize);
-                }
-
                 if (propDefined != null && propDefined is UcPropTable)
                 {
                     UcPropTable table = propDefined as UcPropTable;
@@ -252,7 +246,9 @@ namespace LabelEditor
                     }
                 }
 
-                if (propData != null && propData.ContentIsChanged)
+                // Every check comes before any page applies its changes. The shown data is also
+                // checked against an encoding type changed on the barcode page.
+                if (propData != null && (propData.ContentIsChanged || (propDefined != null && propDefined.ContentIsChanged)))
                 {
 
                     if (this.item != null && this.item.Content != null && this.item.Content is LabelEditor.Objects.Barcode1DEncoding)
@@ -299,7 +295,16 @@ namespace LabelEditor
                         }
                        
                     }
+                }
 
+                if (propGeneral != null && propGeneral.ContentIsChanged)
+                   
+                {
+                    changeType |= propGeneral.AcceptChanges(ref preferSize);
+                }
+
+                if (propData != null && propData.ContentIsChanged)
+                {
                     changeType |= propData.AcceptChanges(ref preferSize);
                 }
 
