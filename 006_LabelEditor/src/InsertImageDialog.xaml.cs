@@ -143,6 +143,11 @@ namespace LabelEditor
             {
                 // en-US reads PictureEN. Every other culture reads Picture.
                 this.folderPath = CultureInfo.CurrentCulture.Name.Equals("en-US") ? "PictureEN" : "Picture";
+                // Refresh runs again after an update: the handler is taken off first so it stays
+                // subscribed once.
+                xLogoListView.xItemsList.MouseDoubleClick -= xItemsList_MouseDoubleClick;
+                xSymbolListView.xItemsList.MouseDoubleClick -= xItemsList_MouseDoubleClick;
+                xDecorationListView.xItemsList.MouseDoubleClick -= xItemsList_MouseDoubleClick;
                 xLogoListView.xItemsList.MouseDoubleClick += xItemsList_MouseDoubleClick;
                 xSymbolListView.xItemsList.MouseDoubleClick += xItemsList_MouseDoubleClick;
                 xDecorationListView.xItemsList.MouseDoubleClick += xItemsList_MouseDoubleClick;
@@ -154,7 +159,7 @@ namespace LabelEditor
                 int i = 0;
                 foreach (string folder in Directory.EnumerateDirectories(folderPath + "\\Logo"))
                 {
-                    xLogoListView.xGroupList.Items.Add(Path.GetFileNameWithoutExtension(folder));
+                    xLogoListView.xGroupList.Items.Add(Path.GetFileName(folder));
                     // For Logo, only the first group folder's images are loaded at startup. The
                     // other groups are filled by xLogoListView_GroupSelectionChanged.
                     if (i++ == 0)
@@ -185,7 +190,7 @@ namespace LabelEditor
                 // one list at startup; selecting the first group below then shows that group's.
                 foreach (string folder in Directory.EnumerateDirectories(folderPath + "\\Symbol"))
                 {
-                    xSymbolListView.xGroupList.Items.Add(Path.GetFileNameWithoutExtension(folder));
+                    xSymbolListView.xGroupList.Items.Add(Path.GetFileName(folder));
                     foreach (string file in Directory.GetFileSystemEntries(folder, "*.png"))
                     {
                         UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
@@ -208,7 +213,7 @@ namespace LabelEditor
                 xDecorationListView.xItemsList.Items.Clear();
                 foreach (string folder in Directory.EnumerateDirectories(folderPath + "\\Decoration"))
                 {
-                    xDecorationListView.xGroupList.Items.Add(Path.GetFileNameWithoutExtension(folder));
+                    xDecorationListView.xGroupList.Items.Add(Path.GetFileName(folder));
                     foreach (string file in Directory.GetFileSystemEntries(folder, "*.png"))
                     {
                         UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
@@ -225,7 +230,11 @@ namespace LabelEditor
                     xDecorationListView.xGroupList.SelectedIndex = 0;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                // A missing gallery folder or an image that cannot be read is shown, not dropped.
+                MyMessageBox.Show(this, ex.Message, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
 

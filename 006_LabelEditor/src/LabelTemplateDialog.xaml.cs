@@ -55,13 +55,13 @@ namespace LabelEditor
 
             this.xTemplateItemsList.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(XTemplateItemsList_MouseDoubleClick);
 
-            // Each subfolder becomes one group. The extension-stripping call drops anything after
-            // the last dot in a folder name. Without the folder the dialog shows no groups.
+            // Each subfolder becomes one group, under its whole folder name. Without the folder
+            // the dialog shows no groups.
             if (!Directory.Exists(folderPath))
                 return;
             foreach (string newFile in Directory.EnumerateDirectories(folderPath))
             {
-                this.xTemplateGroupList.Items.Add(Path.GetFileNameWithoutExtension(newFile));
+                this.xTemplateGroupList.Items.Add(Path.GetFileName(newFile));
             }
         }
 
@@ -151,6 +151,10 @@ namespace LabelEditor
                 }
 
 
+                // A file without a LabelProperty gets the default one, as when it is opened.
+                if (labelProperty == null)
+                    labelProperty = new LabelProperty();
+
                 // Label sizes are in millimetres and become pixels at 300 dpi (25.4 mm per inch).
                 // A 50 mm label gives 50 * 300 / 25.4 ≈ 590.6.
                 canvas.Width = labelProperty.LabelWidth * 300 / 25.4;
@@ -199,7 +203,7 @@ namespace LabelEditor
 
                 RenderTargetBitmap renderbitmap = new RenderTargetBitmap(
                     (int)(canvas.Width), (int)(canvas.Height),
-               300, 300, PixelFormats.Pbgra32);
+               96, 96, PixelFormats.Pbgra32);
 
                 //将画布的内容呈现到位图上
                 canvas.Measure(new Size((int)canvas.Width, (int)canvas.Height));
@@ -356,6 +360,9 @@ namespace LabelEditor
                 }
 
 
+                // A file without a LabelProperty gets the default one, as when it is opened.
+                if (labelProperty == null)
+                    labelProperty = new LabelProperty();
                 canvas.Width = labelProperty.LabelWidth * 300 / 25.4;
                 canvas.Height = labelProperty.LabelHeight * 300 / 25.4;
                 canvas.SnapsToDevicePixels = true;
@@ -411,7 +418,7 @@ namespace LabelEditor
 
                 RenderTargetBitmap renderbitmap = new RenderTargetBitmap(
                     (int)(viewbox.Width), (int)(viewbox.Height),
-               300, 300, PixelFormats.Pbgra32);
+               96, 96, PixelFormats.Pbgra32);
 
                 //将画布的内容呈现到位图上
                 viewbox.Measure(new Size((int)viewbox.Width, (int)viewbox.Height));

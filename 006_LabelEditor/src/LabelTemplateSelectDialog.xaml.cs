@@ -229,7 +229,7 @@ namespace LabelEditor
 			{
 			foreach (string file in Directory.EnumerateDirectories(folder))
             {
-                string filename = System.IO.Path.GetFileNameWithoutExtension(file);
+                string filename = System.IO.Path.GetFileName(file);
                 localNote.Add(new LocalFileItemNote()
                 {
                     name = filename,
@@ -333,6 +333,9 @@ namespace LabelEditor
 
                 ApiDictionary obj = new ApiDictionary(ApiLink.getPublicCategory());
                 ArrayList temp = obj.GetDataValue<ArrayList>("", null);
+                // 请求失败或无数据：保留加载中节点，下次展开再取
+                if (temp == null)
+                    return;
                 ObservableCollection<BaseItem> child = new ObservableCollection<BaseItem>();
                 for (int i = 0; i < temp.Count; i++)
                 {
@@ -466,6 +469,9 @@ namespace LabelEditor
                     return null;
                 }
 
+                // 无LabelProperty时与打开文件一样用缺省属性
+                if (lbprop == null)
+                    lbprop = new LabelProperty();
                 _card.Width = lbprop.LabelWidth * 300.0 / 25.4;
                 _card.Height = lbprop.LabelHeight * 300.0 / 25.4;
                 _card.SnapsToDevicePixels = true;
@@ -504,7 +510,7 @@ namespace LabelEditor
                 vb.Height = 300;
                 vb.Child = _card;
 
-                var rtb = new RenderTargetBitmap((int)vb.Width, (int)vb.Height, 300, 300, System.Windows.Media.PixelFormats.Pbgra32);
+                var rtb = new RenderTargetBitmap((int)vb.Width, (int)vb.Height, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
 
                 vb.Measure(new Size((int)(vb.Width), (int)(vb.Height)));
                 vb.Arrange(new Rect(new Size((int)(vb.Width), (int)(vb.Height))));

@@ -26,8 +26,11 @@ namespace LabelEditor
 
                 return builder.ToString();
             }
-            catch
-            { }
+            catch (System.Exception ex)
+            {
+                // A missing library or failed call is shown, so it is not taken for a cancel.
+                System.Windows.MessageBox.Show(ex.Message);
+            }
             return "";
 
         }

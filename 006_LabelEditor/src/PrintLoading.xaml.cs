@@ -90,6 +90,9 @@ namespace LabelEditor
             // isStop is raised at once, but the window only closes after isPrint turns false, so
             // the current label finishes printing first.
             isStop = true;
+            // A second click before the button is disabled starts no second wait loop.
+            if (thread != null)
+                return;
             // The wait loop runs on its own thread so the UI thread stays free to process the
             // Invoke calls it sends back.
             thread = new Thread(new ThreadStart(() =>

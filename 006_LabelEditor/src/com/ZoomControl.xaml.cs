@@ -199,6 +199,11 @@ namespace LabelEditor.com
             LogininBt.ContextMenu = null;
         }
 
+        /// <summary>
+        /// Counts the popups shown, so a timer closes only the popup of its own call.
+        /// </summary>
+        private int popShowCount;
+
         public void showOrHideLogininBt(bool isshow, string popMes = "", string toolTipMes = "")
         {
             if (isshow)
@@ -211,13 +216,15 @@ namespace LabelEditor.com
 
                 // A worker thread waits 4 seconds and then closes the popup through the
                 // Dispatcher, since the popup belongs to the UI thread. Each call starts its own
-                // timer.
+                // timer, which leaves the popup open when a later call has shown it again.
+                int shown = ++popShowCount;
                 new Thread(() =>
                 {
                     Thread.Sleep(4000);
                     LogininBt.Dispatcher.Invoke(new Action(() =>
                     {
-                        LogininBt.showPopTxt.IsOpen = false;
+                        if (shown == popShowCount)
+                            LogininBt.showPopTxt.IsOpen = false;
                     }));
                 }).Start();
             }
