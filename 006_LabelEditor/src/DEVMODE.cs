@@ -39,7 +39,7 @@ namespace LabelEditor
         [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValTStr, SizeConst = 32)]
         public string dmFormName; 
         public short dmLogPixels;
-        public short dmBitsPerPel;
+        public int dmBitsPerPel;
         public int dmPelsWidth;
         public int dmPelsHeight;
         public int dmDisplayFlags;

@@ -129,11 +129,12 @@ namespace LabelEditor
         /// </summary>
         public double RealValue
         {
-            // Truncated to long as ValueToString shows it, so the +0.1 below is not read back.
+            // Truncated to long as ValueToString shows it, so the 0.1 below is not read back.
             get { return (long)this.Value / Math.Pow(10, this.DecimalDigits); }
-            // The +0.1 keeps truncation to long in ValueToString from losing a unit to floating
-            // error: 12.34 * 100 is 1233.99…, becomes 1234.09, and shows as "12.34".
-            set { this.Value = (double)(value * Math.Pow(10, this.DecimalDigits) + 0.1); }
+            // The 0.1 away from zero keeps truncation to long in ValueToString from losing a unit to
+            // floating error: 12.34 * 100 is 1233.99…, becomes 1234.09, and shows as "12.34".
+            // Without decimal digits nothing is truncated, so nothing is added.
+            set { this.Value = (double)(value * Math.Pow(10, this.DecimalDigits) + (this.DecimalDigits > 0 ? (value < 0 ? -0.1 : 0.1) : 0)); }
         }
 
         /// <summary>
@@ -273,12 +274,12 @@ namespace LabelEditor
                 return false;
             }
             // Scales typed text into stored units, for example "1.5" with 2 digits gives 150, plus
-            // 0.1 for the same truncation reason as RealValue.
+            // 0.1 away from zero for the same truncation reason as RealValue.
             for (double num = (double)this.DecimalDigits; num > 0.0; num -= 1.0)
             {
                 result *= 10.0;
             }
-            value = (double)(result + 0.1);
+            value = (double)(result + (result < 0 ? -0.1 : 0.1));
             return true;
         }
 

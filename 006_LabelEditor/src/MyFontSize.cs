@@ -318,7 +318,8 @@ namespace LabelEditor
 					_index++;
 				}
 			}
-			// A size above the largest listed one leaves _index equal to the list length.
+			// A size above the largest listed one gives the largest listed size.
+			_index = Math.Min(_index, s_FontSizeSortList.Count() - 1);
 			return s_FontSizeSortList[_index] / 10.0;
 		}
 
@@ -371,9 +372,9 @@ namespace LabelEditor
 		{
 			try
 			{
-				// Typed text that is not a listed item returns false here, so the TryParse branch
-				// below is not reached.
-				if (!(SelectedItem is FontSizeDesc)) return false;
+				// A selected item that is not a size (the "-" entry) returns false; with no
+				// selection the typed text is parsed below.
+				if (SelectedItem != null && !(SelectedItem is FontSizeDesc)) return false;
 				FontSizeDesc desc = SelectedItem as FontSizeDesc;
 				if (desc == null)
 				{

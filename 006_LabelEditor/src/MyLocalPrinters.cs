@@ -52,7 +52,7 @@ namespace LabelEditor
 					{
 						for (int i = 0; i < Items.Count; i++)
 						{
-							if ((Items[i] as string).Equals(value, StringComparison.OrdinalIgnoreCase))
+							if (string.Equals(Items[i] as string, value, StringComparison.OrdinalIgnoreCase))
 							{
 								SelectedIndex = i;
 								return;
@@ -153,7 +153,6 @@ namespace LabelEditor
 				Items.Add(NotConnectPrinterItem);
 				if (Items.Count > 1)
 				{
-					System.Printing.LocalPrintServer printServer = new System.Printing.LocalPrintServer();
 					if (!string.IsNullOrEmpty(strSelectedPrinter)) {
 						SelectedPrinter = strSelectedPrinter;
 					}

@@ -20,7 +20,7 @@ namespace LabelEditor
             get { return (string)GetValue(PopBtTxtProperty); }
             set { SetValue(PopBtTxtProperty, value); }
         }
-        public static readonly DependencyProperty PopBtTxtProperty = DependencyProperty.Register("PopBtTxt", typeof(string), typeof(MyTextBox));
+        public static readonly DependencyProperty PopBtTxtProperty = DependencyProperty.Register("PopBtTxt", typeof(string), typeof(PopButtom));
 
         /// <summary>
         /// True only for non-null, non-empty hint text.

@@ -49,6 +49,8 @@ namespace LabelEditor
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             this.chkReverseWhite.IsChecked = this.Item.ReverseWhite;
+            // Setting the box above fires chkReverseWhite_Checked; clear the flag after loading.
+            ContentIsChanged = false;
         }
     }
 }
