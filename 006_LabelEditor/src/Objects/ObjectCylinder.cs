@@ -161,7 +161,7 @@ namespace LabelEditor.Objects
             Rect rect = new Rect(0, 0, base.ActualWidth, base.ActualHeight);
 
             // Same fill-or-stroke threshold as the arch. Unlike the arch, the rect is not inset
-            // here; the geometry below is inset by lineWidth instead.
+            // here; when stroked, the geometry below is inset by lineWidth instead.
             if (this.InternalFill || this.LineWidth >= Math.Min(this.ActualWidth, this.ActualHeight) / 2)
             {
                 aBrush = this.Foreground;
@@ -174,8 +174,9 @@ namespace LabelEditor.Objects
 
             StreamGeometry aGeometry = new StreamGeometry();
             // The cast binds before the multiply, so LineWidth is truncated and then doubled. The
-            // default 3.78 gives 6, 2.5 gives 4, and anything below 1 gives 0.
-            Int32 lineWidth = (int)LineWidth * 2;
+            // default 3.78 gives 6, 2.5 gives 4, and anything below 1 gives 0. A fill has no pen
+            // and fills the whole control.
+            Int32 lineWidth = aPen == null ? 0 : (int)LineWidth * 2;
             using (StreamGeometryContext context = aGeometry.Open())
             {
                 // lineWidth / 2 is integer division. For example, 40x40 with the default line

@@ -360,7 +360,7 @@ namespace LabelEditor.Objects
             }
             int Orect_W = orect.GetLength(0); //原矩阵宽度
             int new_W = Orect_W / 2 * 4;      //新矩阵宽度
-            int k = step + 1;
+            int k = Orect_W / 2;
             int[,] New_rect = new int[new_W, new_W];        //新矩阵
             for (int i = 0; i < new_W; i++)
             {
@@ -368,8 +368,7 @@ namespace LabelEditor.Objects
                 {
                     int i_orect = i % Orect_W;
                     int j_orect = j % Orect_W;
-                    // Quadrant split is at 2*k with k = step+1; this only matches the true
-                    // midpoint on the first two levels.
+                    // Quadrant split is at 2*k, the old width, which is the new matrix's midpoint.
                     if (i < 2 * k && j < 2 * k)              //左上
                         New_rect[j, i] = 4 * orect[j_orect, i_orect];
                     else if (i >= 2 * k && j < 2 * k)        //左下
@@ -473,8 +472,10 @@ namespace LabelEditor.Objects
             }
             Bitmap_Source.UnlockBits(bitmapData1);
             Bitmap_Target.UnlockBits(bitmapData2);
+            Bitmap_Source.Dispose();
                          
-            return  CommonLibrary.Comm.ImageUtils.ToBitmapSource(Bitmap_Target);
+            using (Bitmap_Target)
+                return  CommonLibrary.Comm.ImageUtils.ToBitmapSource(Bitmap_Target);
         }
 
         /// <summary>
@@ -514,8 +515,9 @@ namespace LabelEditor.Objects
         /// </summary>
         private static BitmapSource ConvertToBlackWhite(BitmapSource src,int value,bool isReverse)
         {
-           Bitmap bp= CommonLibrary.Comm.ImageUtils.ToBitmap(src);
-            return CommonLibrary.Comm.ImageUtils.ToBitmapSource( CommonLibrary.Comm.ImageUtils.PBinary(bp, value,isReverse));
+           using (Bitmap bp= CommonLibrary.Comm.ImageUtils.ToBitmap(src))
+           using (Bitmap bw = CommonLibrary.Comm.ImageUtils.PBinary(bp, value, isReverse))
+            return CommonLibrary.Comm.ImageUtils.ToBitmapSource(bw);
         }
 
         /// <summary>

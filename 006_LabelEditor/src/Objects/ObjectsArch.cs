@@ -225,9 +225,6 @@ namespace LabelEditor.Objects
                 rect.Width -= LineWidth;
                 rect.Height -= LineWidth;
             }
-            // This replaces any pen chosen above, so the outline is always stroked, including in
-            // the filled case.
-            pen = new Pen(Foreground, LineWidth);
             StreamGeometry ge = new StreamGeometry();
             using (var ctx = ge.Open())
             {
@@ -235,17 +232,20 @@ namespace LabelEditor.Objects
                 ctx.BeginFigure(new Point(0, rect.Height), true, true);
                 ctx.LineTo(new Point(rect.Width / 3, rect.Height), true, false);
                 ctx.LineTo(new Point(rect.Width / 3, rect.Height / 3 * 2), true, false);
-                // With a radius of 1 WPF scales the arc up to the smallest ellipse that reaches
-                // the end point, which gives a semicircle bulging upward across the middle third,
-                // from x = W/3 to 2W/3 at height 2H/3.
-                ctx.ArcTo(new Point(rect.Width / 3 * 2, rect.Height / 3 * 2), new Size(1, 1), 0, true, SweepDirection.Clockwise, true, false);
+                // A half arc bulging upward across the middle third, from x = W/3 to 2W/3 at
+                // height 2H/3: a semicircle of radius W/6, flattened to height H/6 when the item
+                // is wider than tall.
+                ctx.ArcTo(new Point(rect.Width / 3 * 2, rect.Height / 3 * 2), new Size(rect.Width / 6, Math.Min(rect.Width, rect.Height) / 6), 0, true, SweepDirection.Clockwise, true, false);
                 ctx.LineTo(new Point(rect.Width / 3 * 2, rect.Height), true, false);
                 ctx.LineTo(new Point(rect.Width, rect.Height), true, false);
                 ctx.LineTo(new Point(rect.Width, rect.Height / 2), true, false);
-                // The top arc runs from the right edge back to the left at half height and is also
-                // scaled up to a semicircle across the full width.
-                ctx.ArcTo(new Point(0, rect.Height / 2), new Size(1, 1), 0, true, SweepDirection.Counterclockwise, true, false);
+                // The top arc runs from the right edge back to the left at half height: a
+                // semicircle across the full width, flattened to a half ellipse reaching the top
+                // edge when the item is wider than tall.
+                ctx.ArcTo(new Point(0, rect.Height / 2), new Size(rect.Width / 2, Math.Min(rect.Width, rect.Height) / 2), 0, true, SweepDirection.Counterclockwise, true, false);
             }
+            // In outline mode the figure moves in with the inset rect, keeping the stroke inside.
+            ge.Transform = new TranslateTransform(rect.X, rect.Y);
 
             // Freezing makes the geometry immutable before it is handed to the drawing context.
             ge.Freeze();
