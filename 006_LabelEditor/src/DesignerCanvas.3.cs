@@ -482,11 +482,17 @@ namespace LabelEditor
             DoPrint();
         }
 
-        public bool GetClipboardText(ref string value)
+        /// <summary>
+        /// The clipboard format under which copied items are put beside their text. Only items
+        /// copied by the designer are pasted as items; XAML text of another origin is not parsed.
+        /// </summary>
+        public const string ItemsFormat = "LabelEditor.Items";
+
+        public bool GetClipboardText(ref string value, string format = null)
         {
             try
             {
-                object obj = Clipboard.GetData(DataFormats.UnicodeText)
+                object obj = format != null ? Clipboard.GetData(format) : Clipboard.GetData(DataFormats.UnicodeText)
                     ?? Clipboard.GetData(DataFormats.Text);
                 if (obj == null)
                     return false;
@@ -497,6 +503,16 @@ namespace LabelEditor
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Puts copied items on the clipboard as text and under ItemsFormat.
+        /// </summary>
+        public static void SetClipboardItems(string data)
+        {
+            DataObject obj = new DataObject(data);
+            obj.SetData(ItemsFormat, data);
+            Clipboard.SetDataObject(obj);
         }
 
         public static string ItemsToXamlContent(ArrayList items)
@@ -516,47 +532,10 @@ namespace LabelEditor
             }
         }
 
-        /// <summary>
-        /// Whether content is the designer's own form, as ItemsToXamlContent writes it: a list of
-        /// objects of this library, with rotations, x:Null and canvas positions, and no factory
-        /// method or constructor arguments. Only the XAML nodes are read: nothing is made.
-        /// </summary>
-        private static bool IsItemsXamlContent(string content)
-        {
-            using (System.Xaml.XamlXmlReader reader = new System.Xaml.XamlXmlReader(new StringReader(content), XamlReader.GetWpfSchemaContext()))
-            {
-                bool isRoot = true;
-                while (reader.Read())
-                {
-                    if (reader.NodeType == System.Xaml.XamlNodeType.StartObject)
-                    {
-                        Type t = reader.Type.UnderlyingType;
-                        if (isRoot ? t != typeof(ArrayList) : t == null || (t.Assembly != typeof(DesignerItem).Assembly
-                            && !typeof(System.Windows.Media.Transform).IsAssignableFrom(t) && t != typeof(NullExtension)))
-                            return false;
-                        isRoot = false;
-                    }
-                    else if (reader.NodeType == System.Xaml.XamlNodeType.StartMember)
-                    {
-                        System.Xaml.XamlMember m = reader.Member;
-                        if (m == System.Xaml.XamlLanguage.FactoryMethod || m == System.Xaml.XamlLanguage.Arguments
-                            || (m.IsAttachable && !typeof(Panel).IsAssignableFrom(m.DeclaringType.UnderlyingType)))
-                            return false;
-                    }
-                }
-                return !isRoot;
-            }
-        }
-
-        /// <summary>
-        /// Text of another form (clipboard text of unknown origin) is never parsed.
-        /// </summary>
         public static ArrayList XamlContentToItems(string content)
         {
             try
             {
-                if (!IsItemsXamlContent(content))
-                    return null;
                 ArrayList items = XamlReader.Parse(content) as ArrayList;
                 if (items != null && items.Count > 0 && items[0] is DesignerItem)
                     return items;
@@ -574,7 +553,7 @@ namespace LabelEditor
             using (var o = new OverrideBusyCursor())
             {
                 string data = string.Empty;
-                if (GetClipboardText(ref data))
+                if (GetClipboardText(ref data, InPlaceEdit ? null : ItemsFormat))
                 {
                     if (InPlaceEdit)
                         inPlaceTextBox.SelectedText = data;
@@ -587,7 +566,7 @@ namespace LabelEditor
         private void Paste_Enabled(object sender, CanExecuteRoutedEventArgs e)
         {
             string data = string.Empty;
-            if (GetClipboardText(ref data))
+            if (GetClipboardText(ref data, InPlaceEdit ? null : ItemsFormat))
             {
                 if (InPlaceEdit)
                     e.CanExecute = true;
@@ -629,7 +608,7 @@ namespace LabelEditor
                 {
                     string data = ItemsToXamlContent(GetZOrderSelectedItems());
                     if (!string.IsNullOrEmpty(data))
-                        Clipboard.SetDataObject(data);
+                        SetClipboardItems(data);
                 }
             }
         }

@@ -514,7 +514,7 @@ namespace LabelEditorApp
                         string value = DesignerCanvas.ItemsToXamlContent(MyDesigner.GetZOrderSelectedItems());
                         if (!string.IsNullOrEmpty(value))
                         {
-                            Clipboard.SetDataObject(value);
+                            DesignerCanvas.SetClipboardItems(value);
                         }
                     }
                     break;
@@ -523,9 +523,9 @@ namespace LabelEditorApp
                     {
                         string text = string.Empty;
                         // Nothing is pasted when the clipboard holds no usable text. In in-place
-                        // editing the text replaces the text box selection; otherwise it is parsed
-                        // back into items and cloned onto the canvas.
-                        if (!MyDesigner.GetClipboardText(ref text))
+                        // editing the text replaces the text box selection; otherwise the items the
+                        // designer copied are parsed back and cloned onto the canvas.
+                        if (!MyDesigner.GetClipboardText(ref text, MyDesigner.InPlaceEdit ? null : DesignerCanvas.ItemsFormat))
                         {
                             break;
                         }

@@ -83,7 +83,7 @@ namespace LabelEditor.BLL
 
         public override bool PrintImageBody(IPrintTask task = null)
         {
-            bool isSuccess = true;
+            bool isSuccess = itemCaches.Count > 0;
             int sumStepNum = Copies * itemCaches.Count;
             int currumStepNum = 0;
             try

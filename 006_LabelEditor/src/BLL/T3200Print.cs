@@ -61,7 +61,7 @@ namespace LabelEditor.BLL {
             return true;
         }
         public override bool PrintImageBody(IPrintTask task = null) {
-            bool result = true;
+            bool result = itemCaches.Count > 0;
             try {
                 int Numbers = Copies * itemCaches.Count;
                 int j = 0;

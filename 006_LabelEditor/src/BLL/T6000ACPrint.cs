@@ -75,7 +75,7 @@ namespace LabelEditor.BLL
         /// </summary>
         public override bool PrintImageBody(IPrintTask task = null)
         {
-            bool isbeginresult = true;
+            bool isbeginresult = itemCaches.Count > 0;
             var count = itemCaches.Count;
             int i = 0;
             try
