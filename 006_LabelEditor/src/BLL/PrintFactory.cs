@@ -83,7 +83,7 @@ namespace LabelEditor.BLL
             {
                 // The order of the subtype checks matters only if one model type derives from
                 // another. Any dc type not listed falls back to the base dc driver.
-                if (ptdc == null || isClone)
+                if (ptdc == null)
                 {
                     if (_Type is PT50DC)
                     {
@@ -140,7 +140,7 @@ namespace LabelEditor.BLL
             }
             else if (_Type is T3200)
             {
-                if (t3200 == null || isClone)
+                if (t3200 == null)
                 {
                     t3200 = new T3200Print("" ,_Type);
                 }
@@ -151,7 +151,7 @@ namespace LabelEditor.BLL
             }
             else if (_Type is T3210)
             {
-                if (t3210 == null || isClone)
+                if (t3210 == null)
                 {
                     t3210 = new T3210Print("", _Type);
                 }
@@ -162,7 +162,7 @@ namespace LabelEditor.BLL
             }
             else if (_Type is T6000AC)
             {
-                if (t6000ac == null || isClone)
+                if (t6000ac == null)
                 {
                     t6000ac = new T6000ACPrint("",_Type);
                 }
