@@ -29,7 +29,7 @@ namespace LabelDesigner.Tests
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "LabelDesigner.sln")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            var uris = new[] { "LabelEditor", "007_LabelEditorApp" }
+            var uris = new[] { "LabelEditor", "LabelEditorApp" }
                 .SelectMany(part => Directory.GetFiles(Path.Combine(root, part, "src"), "*.cs", SearchOption.AllDirectories))
                 .SelectMany(file => Regex.Matches(File.ReadAllText(file), "\"/?LabelEditorLibrary;component/([^\"]+\\.(cur|png))\"").Cast<Match>())
                 .ToList();
