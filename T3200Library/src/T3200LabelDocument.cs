@@ -93,7 +93,7 @@ namespace T3200Library
             // Width / 8 drops the leftover columns of a width that is not a multiple of 8. This
             // matches the header width, PixelWidth - PixelWidth % 8, built in ToArray.
             byte[] last = new byte[bitmap.Width / 8];
-            uint num = 0;
+            uint repeatedRows = 0;
 
             // A dark pixel becomes byte1, so reverse swaps ink and blank.
             byte byte0 = (byte)(reverse ? 1 : 0);
@@ -144,30 +144,30 @@ namespace T3200Library
                 // always sent in full, so the stream never starts or ends on a pending count.
                 if (dest.SequenceEqual(last) && (i > 0) && (i != (bitmap.Height - 1)))
                 {
-                    num++;
+                    repeatedRows++;
                 }
                 else
                 {
                     // Pending repeats must be flushed before the next distinct row so the printer
                     // repeats the right row.
-                    if (num > 0)
+                    if (repeatedRows > 0)
                     {
-                        list.AddRange(Encoding.ASCII.GetBytes(string.Format("&KH&0&    {0}&", num)));
-                        num = 0;
+                        list.AddRange(Encoding.ASCII.GetBytes(string.Format("&KH&0&    {0}&", repeatedRows)));
+                        repeatedRows = 0;
                     }
 
-                    byte[] source = ToRleRowDataArray(dest);
+                    byte[] compressed = ToRleRowDataArray(dest);
                     // Raw data is kept unless compression makes the row strictly shorter. Both
                     // forms carry their byte length in the &HA& header.
-                    if (source.Length >= dest.Length)
+                    if (compressed.Length >= dest.Length)
                     {
                         list.AddRange(Encoding.ASCII.GetBytes(string.Format("&HA&{0}&", dest.Length)));
                         list.AddRange(dest);
                     }
                     else
                     {
-                        list.AddRange(Encoding.ASCII.GetBytes(string.Format("&HA&{0}&", source.Length)));
-                        list.AddRange(source);
+                        list.AddRange(Encoding.ASCII.GetBytes(string.Format("&HA&{0}&", compressed.Length)));
+                        list.AddRange(compressed);
                     }
                     // Only rows that were actually sent update the comparison row.
                     dest.CopyTo(last, 0);
@@ -249,24 +249,24 @@ namespace T3200Library
             List<byte> destByteList = new List<byte>();
             // A run holds at most 63 bytes, so its count byte 0xC0 + count stays within
             // 0xC2..0xFF.
-            int num = 1;//记录出现次数，最多63
+            int runLength = 1;//记录出现次数，最多63
             // The first byte seeds the run, so the row must hold at least one byte; an image under
             // 8 pixels wide gives an empty row and fails here.
-            byte temp = srcData[0];
+            byte runByte = srcData[0];
 
             for (int i = 1; i < srcData.Length; i++)
             {
-                if (srcData[i] == temp && num < 63)
+                if (srcData[i] == runByte && runLength < 63)
                 {
-                    num++;
+                    runLength++;
                 }
                 else
                 {
-                    if (num == 1)
+                    if (runLength == 1)
                     {
                         // A lone byte above 192 would be read as a count byte, so it gets the
                         // count-of-one prefix 0xC1. For example, a single 0xD0 becomes C1 D0.
-                        if (temp > 192)
+                        if (runByte > 192)
                         {
                             destByteList.Add(0xC1);
                         }
@@ -274,31 +274,31 @@ namespace T3200Library
                     else
                     {
                         // For example, five 0x00 bytes in a row become C5 00.
-                        int tempNum = num + 0xC0;//0xC0=192
-                        destByteList.Add((byte)tempNum);
+                        int countByte = runLength + 0xC0;//0xC0=192
+                        destByteList.Add((byte)countByte);
                     }
-                    destByteList.Add(temp);
+                    destByteList.Add(runByte);
 
-                    temp = srcData[i];
-                    num = 1;
+                    runByte = srcData[i];
+                    runLength = 1;
                 }
 
                 // When the row ends on a new lone byte above 192, that byte is written after the
                 // loop, so its 0xC1 prefix must be added here.
-                if (i == srcData.Length - 1 && num == 1 && temp > 192)
+                if (i == srcData.Length - 1 && runLength == 1 && runByte > 192)
                 {
                     destByteList.Add(0xC1);
                 }
             }
-            if (num > 1)
+            if (runLength > 1)
             {
-                int tempNum = num + 0xC0;
-                destByteList.Add((byte)tempNum);
-                destByteList.Add(temp);
+                int countByte = runLength + 0xC0;
+                destByteList.Add((byte)countByte);
+                destByteList.Add(runByte);
             }
             else
             {
-                destByteList.Add(temp);
+                destByteList.Add(runByte);
             }
             return destByteList.ToArray();
         }
