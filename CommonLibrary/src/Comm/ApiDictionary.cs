@@ -57,50 +57,49 @@ namespace CommonLibrary.Comm
         {
             T value = default(T);
             bool isErr = false;
-            string[] arr = keyPath.Split('/');
-            Dictionary<string, object> secjsonmenu = JsonObj;
-            if (secjsonmenu != null)
+            string[] segments = keyPath.Split('/');
+            if (JsonObj != null)
             {
                 try
                 {
-                    Dictionary<string, object> json_menu = secjsonmenu;
-                    object seckeyObj = null;
+                    Dictionary<string, object> node = JsonObj;
+                    object found = null;
                     int i = 0;
-                    foreach (string one in arr)
+                    foreach (string segment in segments)
                     {
-                        // The last segment is read here. If it is missing, seckeyObj stays null
+                        // The last segment is read here. If it is missing, found stays null
                         // and the lookup fails below.
-                        if (arr.Length == ++i)
+                        if (segments.Length == ++i)
                         {
-                            if (json_menu.ContainsKey(one))
+                            if (node.ContainsKey(segment))
                             {
-                                seckeyObj = json_menu[one];
+                                found = node[segment];
                             }
                             break;
                         }
 
-                        if (json_menu.ContainsKey(one))
+                        if (node.ContainsKey(segment))
                         {
-                            if (json_menu != null)
+                            if (node != null)
                             {
-                                json_menu = (Dictionary<string, object>)json_menu[one];
+                                node = (Dictionary<string, object>)node[segment];
                                 continue;
                             }
                         }
                         throw new Exception("GetStr json error");
                     }
 
-                    if (seckeyObj != null)
+                    if (found != null)
                     {
-                        if (seckeyObj is T)
+                        if (found is T)
                         {
-                            return (T)seckeyObj;
+                            return (T)found;
                         }
                         else
                         {
                             // A value of another type, such as an int where a string is asked for,
                             // goes through Conversion.ConvertType.
-                            return Conversion.ConvertType<T>(seckeyObj);
+                            return Conversion.ConvertType<T>(found);
                         }
                     }
                     else
@@ -267,8 +266,7 @@ namespace CommonLibrary.Comm
 
         public T GetValue<T>(string keyPath, T defaultValue = default(T))
         {
-            T value = ApiDictionaryHelp.GetValue<T>(keyPath, JsonObj, defaultValue);
-            return value;
+            return ApiDictionaryHelp.GetValue<T>(keyPath, JsonObj, defaultValue);
         }
     }
 }
