@@ -64,11 +64,11 @@ namespace CommonLibrary.Comm
             string data = "";
             if (param == null) return data;
 
-            string oldvar = "";
+            string separator = "";
             foreach (string key in param.Keys)
             {
-                data += oldvar + key + "=" + (encode ? HttpUtility.UrlEncode(param[key]) : param[key]);
-                oldvar = "&";
+                data += separator + key + "=" + (encode ? HttpUtility.UrlEncode(param[key]) : param[key]);
+                separator = "&";
             }
 
             return data;
