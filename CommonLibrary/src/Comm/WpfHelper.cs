@@ -22,7 +22,7 @@ namespace CommonLibrary.Comm
             {
                 child = VisualTreeHelper.GetChild(obj, i);
 
-                if (child is T && ((T)child).GetType() == typename)
+                if (child is T && child.GetType() == typename)
                 {
                     lstchildren.Add(((T)child));
                 }
@@ -47,7 +47,7 @@ namespace CommonLibrary.Comm
             {
                 child = VisualTreeHelper.GetChild(obj, i);
 
-                if (child is T && (((T)child).GetType().ToString() == name | string.IsNullOrEmpty(name)))
+                if (child is T && (child.GetType().ToString() == name | string.IsNullOrEmpty(name)))
                 {
                     lstchildren.Add(((T)child));
                 }
