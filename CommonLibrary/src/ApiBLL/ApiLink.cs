@@ -20,7 +20,6 @@ namespace CommonLibrary.ApiBLL
         public static string userLoginOut()
         {
             Dictionary<string, string> PostParam = new Dictionary<string, string>();
-            Dictionary<string, string> GetParam = new Dictionary<string, string>();
             // The session goes into the dictionary that GetPtApi treats as its query parameters.
             // The LoginSession argument is empty, so the session is sent only as this field.
             PostParam.Add("session", ApiHelp.MyLoginSession);
