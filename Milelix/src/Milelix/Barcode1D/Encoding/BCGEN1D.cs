@@ -145,8 +145,6 @@ namespace Milelix.Barcode1D.Encoding
 
                 shownText = ""; //init
 
-                StringBuilder encodingResultBuilder = new StringBuilder(MaxBarcodeLen * 16 + 10);
-                StringBuilder shownTextBuilder = new StringBuilder(MaxBarcodeLen + 10);
                 Code128Writer writer = new Code128Writer();
                 // Each element is one module. A bar becomes "2" and a space "1", so bar, bar,
                 // space gives "221". All the ZXing-based methods share this pattern format.
@@ -225,7 +223,6 @@ namespace Milelix.Barcode1D.Encoding
                     //success
                     encodingResult = encodingResultBuilder.ToString();
                     shownText = shownTextBuilder.ToString();
-                    shownText = shownTextBuilder.ToString();
 
                     return true;
                 }
@@ -299,8 +296,6 @@ namespace Milelix.Barcode1D.Encoding
             try {
                 shownText = "";//init
 
-                StringBuilder encodingResultBuilder = new StringBuilder(MaxBarcodeLen * 16 + 10);
-                StringBuilder shownTextBuilder = new StringBuilder(MaxBarcodeLen + 10);
                 if (isDefaultValue(csText))
                 {
                     // Text recognised as a default value is replaced, so the encoded digits differ
@@ -350,8 +345,6 @@ namespace Milelix.Barcode1D.Encoding
             {
                 shownText = "";//init
 
-                StringBuilder encodingResultBuilder = new StringBuilder(MaxBarcodeLen * 16 + 10);
-                StringBuilder shownTextBuilder = new StringBuilder(MaxBarcodeLen + 10);
                 char check = ' ';
                 // Padded with zeros or truncated to 12 data digits, so any digits past the twelfth
                 // are dropped.
@@ -411,8 +404,6 @@ namespace Milelix.Barcode1D.Encoding
             // digits without it and, like this, takes the check digit of the expanded UPC-A form.
             code_digit = csText + CalculateChecksumDigitModulo10(UPCEReader.convertUPCEtoUPCA(csText)).Substring(11);
 
-            StringBuilder encodingResultBuilder = new StringBuilder(MaxBarcodeLen * 16 + 10);
-            StringBuilder shownTextBuilder = new StringBuilder(MaxBarcodeLen + 10);
             UPCEWriter writer = new UPCEWriter();
             bool[] code = writer.encode(csText);
             string contents = "";
@@ -456,8 +447,6 @@ namespace Milelix.Barcode1D.Encoding
                 // Leading zeros are trimmed for display, including zeros that belonged to the
                 // input. For example, "0036000291452" is shown as "36000291452".
                 csText = c.TrimStart(new char[] { '0' });
-                StringBuilder encodingResultBuilder = new StringBuilder(MaxBarcodeLen * 16 + 10);
-                StringBuilder shownTextBuilder = new StringBuilder(MaxBarcodeLen + 10);
                 EAN13Writer writer = new EAN13Writer();
                 bool[] code = writer.encode(c);
                         string contents = "";
