@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native Milelix.Barcode1D.Encoding.bcgen1d.dll, the maker's 1D barcode encoder
- * that Milelix.Barcode1D.Encoding.BCGEN1D (002) calls for Codabar, Code 39 and ITF 2 of 5.
+ * that Milelix.Barcode1D.Encoding.BCGEN1D calls for Codabar, Code 39 and ITF 2 of 5.
  * Written from those callers. It fills the caller's buffers with:
  *   encodingResult - one character a module, '2' for a bar and '1' for a space (the form of
  *                    BCGEN1D's ZXing paths), no quiet zone, a wide element 3 modules;
