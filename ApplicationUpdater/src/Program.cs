@@ -22,8 +22,7 @@ namespace ApplicationUpdater
                     var appBasePath = args[5];
                     var version = args[6];
                 
-                    System.Windows.
-                        Application app = new App();
+                    System.Windows.Application app = new App();
                     var ui = new ApplicationUpdater.UI.DownFileProcess(callExeName, updateLoc, appBasePath, version, autoStart) { WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen };
                     if (language.Equals("zh-CN"))
                     {

@@ -117,7 +117,6 @@ namespace ApplicationUpdater
             ProcessStartInfo psi = new ProcessStartInfo(updaterExe);
             psi.UseShellExecute = true;
             psi.WorkingDirectory = updaterExe.Substring(0, updaterExe.LastIndexOf(Path.DirectorySeparatorChar));
-            updateInfo.Desc = updateInfo.Desc; ;
             psi.Arguments = "update " + Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(language))
                 + " " + (autoStart?"true":"false") + " " + Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(CallExeName)) 
                 + " " + Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(localPathBase))
@@ -166,12 +165,8 @@ namespace ApplicationUpdater
         {
             get 
             {
-                string s = "";
                 var v = CurrentVersion;
-                s = "PC {0}(build {1}{2})";
-                s = string.Format(s, new object[] {v.ToString(), (2019 - v.Minor + 1).ToString().PadLeft(4,'0').Substring(2,2), v.Build.ToString().PadLeft(4,'0') });
-
-                return s;
+                return string.Format("PC {0}(build {1}{2})", new object[] {v.ToString(), (2019 - v.Minor + 1).ToString().PadLeft(4,'0').Substring(2,2), v.Build.ToString().PadLeft(4,'0') });
             }
         }
 
