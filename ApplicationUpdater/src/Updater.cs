@@ -117,11 +117,11 @@ namespace ApplicationUpdater
             ProcessStartInfo psi = new ProcessStartInfo(updaterExe);
             psi.UseShellExecute = true;
             psi.WorkingDirectory = updaterExe.Substring(0, updaterExe.LastIndexOf(Path.DirectorySeparatorChar));
-            psi.Arguments = "update " + Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(language))
-                + " " + (autoStart?"true":"false") + " " + Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(CallExeName)) 
-                + " " + Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(localPathBase))
-                + " " + Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(appBasePath))
-                + " " + Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(updateInfo.AppVersion.ToString()));
+            psi.Arguments = "update " + Convert.ToBase64String(Encoding.UTF8.GetBytes(language))
+                + " " + (autoStart?"true":"false") + " " + Convert.ToBase64String(Encoding.UTF8.GetBytes(CallExeName)) 
+                + " " + Convert.ToBase64String(Encoding.UTF8.GetBytes(localPathBase))
+                + " " + Convert.ToBase64String(Encoding.UTF8.GetBytes(appBasePath))
+                + " " + Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppVersion.ToString()));
             System.Diagnostics.Process.Start(psi);
         }
         /// <summary>
