@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the update server (005 Constants.RemoteUrl, http://app.example/EditorUpdate1).
+"""Stand-in for the update server (ApplicationUpdater's Constants.RemoteUrl, http://app.example/EditorUpdate1).
 
 Serves the files of the folder it is given on 127.0.0.1:
   update.xml      read by Updater.CheckUpdate / CheckUpdateAsync
