@@ -136,11 +136,10 @@ namespace LabelEditorApp
             // pointer so the content follows it: starting at vertical offset 100, a drag 30 px
             // down scrolls to 70.
             Point position = e.GetPosition(this);
-            double num = position.Y - this._startPosition.Y;
-            double num2 = position.X - this._startPosition.X;
-            Point point = e.GetPosition(this);
-            this.MyScrollView.ScrollToVerticalOffset(this._startVerticalOffset - num);
-            this.MyScrollView.ScrollToHorizontalOffset(this._startHorizontalOffset - num2);
+            double deltaY = position.Y - this._startPosition.Y;
+            double deltaX = position.X - this._startPosition.X;
+            this.MyScrollView.ScrollToVerticalOffset(this._startVerticalOffset - deltaY);
+            this.MyScrollView.ScrollToHorizontalOffset(this._startHorizontalOffset - deltaX);
         }
 
         private void MyScrollView_KeyDown(object sender, KeyEventArgs e)
@@ -715,7 +714,6 @@ namespace LabelEditorApp
                     {
                         return;
                     }
-                    var view =MyDesigner.Viewport;
                     if (e == null)
                     {
                         MyDesigner.ViewZoomRate = 0;
@@ -822,7 +820,7 @@ namespace LabelEditorApp
             {
                 return;
             }
-            double num;
+            double tapeWidth;
             int selectedIndex = this.xListTapeSize.SelectedIndex;
             // Index to tape width in mm: 0 → 6, 1 → 9, 2 → 12, 4 → 24. Anything else, including 3
             // and -1 for no selection, gives 18.
@@ -835,30 +833,30 @@ namespace LabelEditorApp
                         if (selectedIndex == 4)
                         {
                             this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W24);
-                            num = 24.0;
+                            tapeWidth = 24.0;
                         }
                         else
                         {
                             this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W18);
-                            num = 18.0;
+                            tapeWidth = 18.0;
                         }
                     }
                     else
                     {
                         this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W12);
-                        num = 12.0;
+                        tapeWidth = 12.0;
                     }
                 }
                 else
                 {
                     this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W9);
-                    num = 9.0;
+                    tapeWidth = 9.0;
                 }
             }
             else
             {
                 this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W6);
-                num = 6.0;
+                tapeWidth = 6.0;
             }
             if (this.MyDesigner.lastPrintJobSetting != null)
             {
@@ -869,16 +867,16 @@ namespace LabelEditorApp
             // vertical mode. The label is only refreshed when that side actually changes.
             if (this.xRdoHorizontal.IsChecked == true)
             {
-                if (this.MyDesigner.labelProperty.LabelHeight != num)
+                if (this.MyDesigner.labelProperty.LabelHeight != tapeWidth)
                 {
-                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, num);
+                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, tapeWidth);
                     this.MyDesigner.RefreshLabelProperty(false);
                     return;
                 }
             }
-            else if (this.MyDesigner.labelProperty.LabelWidth != num)
+            else if (this.MyDesigner.labelProperty.LabelWidth != tapeWidth)
             {
-                this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, num);
+                this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, tapeWidth);
                 this.MyDesigner.RefreshLabelProperty(false);
             }
         }
@@ -1053,31 +1051,31 @@ namespace LabelEditorApp
                 return;
             }
             this.MyDesigner.SetLabelProperty(LabelProperty.PrintDirectionProperty, PrintDirection.HORIZONTAL);
-            double num;
+            double tapeWidth;
             // Same index-to-width mapping as xListTapeSize_SelectionChanged; the two must stay in
             // step.
             switch (this.xListTapeSize.SelectedIndex)
             {
                 case 0:
-                    num = 6.0;
+                    tapeWidth = 6.0;
                     break;
                 case 1:
-                    num = 9.0;
+                    tapeWidth = 9.0;
                     break;
                 case 2:
-                    num = 12.0;
+                    tapeWidth = 12.0;
                     break;
                 default:
-                    num = 18.0;
+                    tapeWidth = 18.0;
                     break;
                 case 4:
-                    num = 24.0;
+                    tapeWidth = 24.0;
                     break;
             }
             // In horizontal mode the tape width becomes the label height and the entered length
             // the width. Both are assigned and refreshed unconditionally.
             double realValue = (double)this.xNumLabelLength.RealValue;
-            this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, num);
+            this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, tapeWidth);
             this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, realValue);
             this.MyDesigner.RefreshLabelProperty(false);
         }
@@ -1093,30 +1091,30 @@ namespace LabelEditorApp
                 return;
             }
             this.MyDesigner.SetLabelProperty(LabelProperty.PrintDirectionProperty, PrintDirection.VERTICAL);
-            double num;
+            double tapeWidth;
             switch (this.xListTapeSize.SelectedIndex)
             {
                 case 0:
-                    num = 6.0;
+                    tapeWidth = 6.0;
                     break;
                 case 1:
-                    num = 9.0;
+                    tapeWidth = 9.0;
                     break;
                 case 2:
-                    num = 12.0;
+                    tapeWidth = 12.0;
                     break;
                 default:
-                    num = 18.0;
+                    tapeWidth = 18.0;
                     break;
                 case 4:
-                    num = 24.0;
+                    tapeWidth = 24.0;
                     break;
             }
             // Vertical mode swaps the sides: the entered length becomes the height and the tape
             // width the width.
             double realValue = (double)this.xNumLabelLength.RealValue;
             this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, realValue);
-            this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, num);
+            this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, tapeWidth);
             this.MyDesigner.RefreshLabelProperty(false);
         }
 
