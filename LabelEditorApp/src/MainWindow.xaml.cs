@@ -891,13 +891,13 @@ namespace LabelEditorApp
             // this printer name and the name is "PT-3100P" does detection fall back to the stored
             // printer setting. Every other case, and an EMPTY tape on either path, only shows the
             // failure message and leaves the selection unchanged.
-            PT3100PDevice pT3100PDevice = MyLocalPrinters.GetPT3100PDevice(this.MyDesigner.labelProperty.PrinterName);
-            if (pT3100PDevice != null)
+            PT3100PDevice device = MyLocalPrinters.GetPT3100PDevice(this.MyDesigner.labelProperty.PrinterName);
+            if (device != null)
             {
                 int selectedIndex = 0;
                 // This mapping must follow the item order of xListTapeSize (6, 9, 12, 18, 24 mm).
                 // A tape size not listed here leaves the index at 0, the 6 mm item.
-                switch (pT3100PDevice.TapeSize)
+                switch (device.TapeSize)
                 {
                     case TapeSizeEnum.PT_W6:
                         selectedIndex = 0;
@@ -931,35 +931,35 @@ namespace LabelEditorApp
             }
             else if (this.MyDesigner.labelProperty.PrinterName.Equals("PT-3100P"))
             {
-                TapeSizeEnum pT3100PTapeType = MyPrinterSetting.GetPT3100PTapeType();
-                int selectedIndex2 = 0;
-                switch (pT3100PTapeType)
+                TapeSizeEnum tapeType = MyPrinterSetting.GetPT3100PTapeType();
+                int selectedIndex = 0;
+                switch (tapeType)
                 {
                     case TapeSizeEnum.PT_W6:
-                        selectedIndex2 = 0;
+                        selectedIndex = 0;
                         break;
                     case TapeSizeEnum.PT_W9:
-                        selectedIndex2 = 1;
+                        selectedIndex = 1;
                         break;
                     case TapeSizeEnum.PT_W12:
-                        selectedIndex2 = 2;
+                        selectedIndex = 2;
                         break;
                     case TapeSizeEnum.PT_W18:
-                        selectedIndex2 = 3;
+                        selectedIndex = 3;
                         break;
                     case TapeSizeEnum.PT_W24:
-                        selectedIndex2 = 4;
+                        selectedIndex = 4;
                         break;
                     case TapeSizeEnum.EMPTY:
                         MyMessageBox.Show(this, (string)System.Windows.Application.Current.Resources["PT3100P_TapeDetectFailed"], MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return;
                 }
-                if (this.xListTapeSize.SelectedIndex == selectedIndex2)
+                if (this.xListTapeSize.SelectedIndex == selectedIndex)
                 {
                     this.xListTapeSize_SelectionChanged(this, null);
                     return;
                 }
-                this.xListTapeSize.SelectedIndex = selectedIndex2;
+                this.xListTapeSize.SelectedIndex = selectedIndex;
                 return;
             }
             MessageBox.Show((string)System.Windows.Application.Current.Resources["PT3100P_TapeDetectFailed"]);
