@@ -182,7 +182,7 @@ namespace LabelEditorApp
                 {
                     if (window is T)
                     {
-                        result = (T)((object)window);
+                        result = (T)window;
                         result.InitialiseFrmForShow();
                         return result;
                     }
@@ -193,10 +193,10 @@ namespace LabelEditorApp
             }
             if (result == null)
             {
-                result = (T)((object)Activator.CreateInstance(typeof(T), new object[]
+                result = (T)Activator.CreateInstance(typeof(T), new object[]
                 {
                     this
-                }));
+                });
             }
             return result;
         }
@@ -722,7 +722,7 @@ namespace LabelEditorApp
                     // smaller of the two viewport ratios is used so the whole label fits. A 100 ×
                     // 24 mm label at 180 dpi is about 708.7 × 170.1 px. In a 1000 × 400 viewport
                     // the ratios are 1.41 and 2.35, so 1.41 is applied.
-                    MyDesigner.SetViewZoomRate(Math.Min(this.MyDesigner.Viewport.Width / (double)((this.MyDesigner.labelProperty.LabelWidth * (double)this.MyDesigner.LabelDpiX) / 25.4), this.MyDesigner.Viewport.Height / (double)((this.MyDesigner.labelProperty.LabelHeight * (double)this.MyDesigner.LabelDpiY) / 25.4)));
+                    MyDesigner.SetViewZoomRate(Math.Min(this.MyDesigner.Viewport.Width / (this.MyDesigner.labelProperty.LabelWidth * this.MyDesigner.LabelDpiX / 25.4), this.MyDesigner.Viewport.Height / (this.MyDesigner.labelProperty.LabelHeight * this.MyDesigner.LabelDpiY / 25.4)));
                     break;
                 default:
                     break;
@@ -977,7 +977,7 @@ namespace LabelEditorApp
             }
             if (this.xRdoHorizontal.IsChecked == true)
             {
-                if (this.MyDesigner.labelProperty.LabelWidth != (double)this.xNumLabelLength.Value)
+                if (this.MyDesigner.labelProperty.LabelWidth != this.xNumLabelLength.Value)
                 {
                     // The margin limit follows the length. In horizontal mode it is length / 20 -
                     // 10, kept within 0..99, so a length of 400 allows a margin of 10 and any
@@ -985,18 +985,18 @@ namespace LabelEditorApp
                     // limit before the length is applied.
                     this.xNumMargin.MaxValue = Math.Min(99, Math.Max(0, this.xNumLabelLength.Value / 20 - 10));
                     this.xNumMargin.Value = Math.Min(this.xNumMargin.MaxValue, this.xNumMargin.Value);
-                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, (double)this.xNumLabelLength.RealValue);
+                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, this.xNumLabelLength.RealValue);
                     this.MyDesigner.RefreshLabelProperty(false);
                     return;
                 }
             }
-            else if (this.MyDesigner.labelProperty.LabelHeight != (double)this.xNumLabelLength.Value)
+            else if (this.MyDesigner.labelProperty.LabelHeight != this.xNumLabelLength.Value)
             {
                 // In vertical mode the divisor is 10, so a length of 400 allows a margin of 30
                 // instead of 10.
                 this.xNumMargin.MaxValue = Math.Min(99, Math.Max(0, this.xNumLabelLength.Value / 10 - 10));
                 this.xNumMargin.Value = Math.Min(this.xNumMargin.MaxValue, this.xNumMargin.Value);
-                this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, (double)this.xNumLabelLength.RealValue);
+                this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, this.xNumLabelLength.RealValue);
                 this.MyDesigner.RefreshLabelProperty(false);
             }
         }
@@ -1031,12 +1031,12 @@ namespace LabelEditorApp
             {
                 return;
             }
-            this.MyDesigner.SetLabelProperty(LabelProperty.GapLengthProperty, (double)this.xNumMargin.RealValue);
+            this.MyDesigner.SetLabelProperty(LabelProperty.GapLengthProperty, this.xNumMargin.RealValue);
             this.MyDesigner.RefreshLabelProperty(false);
             if (this.MyDesigner.lastPrintJobSetting != null)
             {
                 // In hundredths of a millimetre: a GapLength of 2.5 is stored as 250.
-                this.MyDesigner.lastPrintJobSetting.PrinterSetting.GapLength = new int?((int)(this.MyDesigner.labelProperty.GapLength * 100));
+                this.MyDesigner.lastPrintJobSetting.PrinterSetting.GapLength = (int)(this.MyDesigner.labelProperty.GapLength * 100);
             }
         }
         /// <summary>
@@ -1074,7 +1074,7 @@ namespace LabelEditorApp
             }
             // In horizontal mode the tape width becomes the label height and the entered length
             // the width. Both are assigned and refreshed unconditionally.
-            double realValue = (double)this.xNumLabelLength.RealValue;
+            double realValue = this.xNumLabelLength.RealValue;
             this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, tapeWidth);
             this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, realValue);
             this.MyDesigner.RefreshLabelProperty(false);
@@ -1112,7 +1112,7 @@ namespace LabelEditorApp
             }
             // Vertical mode swaps the sides: the entered length becomes the height and the tape
             // width the width.
-            double realValue = (double)this.xNumLabelLength.RealValue;
+            double realValue = this.xNumLabelLength.RealValue;
             this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, realValue);
             this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, tapeWidth);
             this.MyDesigner.RefreshLabelProperty(false);
