@@ -17,7 +17,7 @@ namespace LabelEditorApp
     /// </summary>
     public partial class LanguageChangeDialog : Window
     {
-        String currentLangeage = "zh-CN";
+        String savedLanguage = "zh-CN";
 
 
         public LanguageChangeDialog()
@@ -32,11 +32,11 @@ namespace LabelEditorApp
                 this.xCbxLan.SelectedIndex = 0;
             }
 
-            currentLangeage = (string)LabelEditorApp.Properties.Settings.Default["Language"];
+            savedLanguage = (string)LabelEditorApp.Properties.Settings.Default["Language"];
             // These indexes must match the ComboBoxItem order in the XAML: 0 zh-CN, 1 zh-TW, 2
             // en-US, 3 ru-RU. An unknown saved value selects Simplified Chinese, and OK then stays
             // enabled because it differs from zh-CN.
-            switch (currentLangeage)
+            switch (savedLanguage)
             {
                 case "zh-CN":
                     this.xCbxLan.SelectedIndex = 0;

@@ -150,12 +150,12 @@ namespace LabelEditorApp.panels
         private void btn_Click(object sender, System.Windows.RoutedEventArgs e)
         {           
             // Every button in the XAML wires this handler, so the sender is always a Button.
-            Button obj = sender as Button;
+            Button button = sender as Button;
             // The highlight is applied before the name lookup. A button whose name is missing from
             // the switch still gets highlighted, but no event is raised for it.
-            _Select(obj);
+            _Select(button);
             //點選時觸發事件.
-            switch (obj.Name)//決定是哪一個按下了.
+            switch (button.Name)//決定是哪一個按下了.
             {
                 case "btn0":
                     // The backing field is written directly, not through SelectedItem. This avoids
