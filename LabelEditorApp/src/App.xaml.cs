@@ -137,8 +137,6 @@ namespace LabelEditorApp
             // splash automatically once the application has loaded.
             splashScreen.Show(true);
 
-            Version last_version = new Version("4.5.0.0");
-
             App app = new App();
             app.InitializeComponent();
             app.Run();

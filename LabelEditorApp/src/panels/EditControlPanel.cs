@@ -92,10 +92,9 @@ namespace LabelEditorApp.panels
         {
             // Enum names do not match button names everywhere. b12 highlights btn20 and b13
             // highlights btn21.
-            var status = item;
             // There is no default branch. An enum value not listed here leaves the current
             // highlight as it is, and nothing is raised.
-            switch (status)
+            switch (item)
             {
                 case LabelEditor.Objects.EnumFunctionItem.b0: _Select(btn0); break;
                 case LabelEditor.Objects.EnumFunctionItem.b1: _Select(btn1); break;
