@@ -52,7 +52,7 @@ namespace LabelEditorApp.frm
 
         private void loginbt_Click(object sender, RoutedEventArgs e)
         {
-            string user = ((TextBox)this.usdt).Text.Trim();
+            string user = this.usdt.Text.Trim();
             string pwd;
             // The password is copied out of the SecurePassword into an unmanaged BSTR so it can be
             // turned into the string the service call needs.
