@@ -40,16 +40,16 @@ namespace ApplicationUpdater
                     }
                     else
                     {
-                        System.Windows.ResourceDictionary dict2 = null;
+                        System.Windows.ResourceDictionary dict = null;
                         try
                         {
-                            dict2 = System.Windows.Application.LoadComponent(new System.Uri(@"/Language;component/en-US.xaml", System.UriKind.Relative)) as System.Windows.ResourceDictionary;
+                            dict = System.Windows.Application.LoadComponent(new System.Uri(@"/Language;component/en-US.xaml", System.UriKind.Relative)) as System.Windows.ResourceDictionary;
                         }
                         catch { }
-                        if (dict2 != null)
+                        if (dict != null)
                         {
                             System.Windows.Application.Current.Resources.MergedDictionaries.Clear();
-                            System.Windows.Application.Current.Resources.MergedDictionaries.Add(dict2);
+                            System.Windows.Application.Current.Resources.MergedDictionaries.Add(dict);
                         }
                     }
                     app.Run(ui);
