@@ -22,8 +22,7 @@ namespace ApplicationUpdater
                     var appBasePath = args[5];
                     var version = args[6];
                 
-                    System.Windows.
-                        Application app = new App();
+                    System.Windows.Application app = new App();
                     var ui = new ApplicationUpdater.UI.DownFileProcess(callExeName, updateLoc, appBasePath, version, autoStart) { WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen };
                     if (language.Equals("zh-CN"))
                     {
@@ -41,16 +40,16 @@ namespace ApplicationUpdater
                     }
                     else
                     {
-                        System.Windows.ResourceDictionary dict2 = null;
+                        System.Windows.ResourceDictionary dict = null;
                         try
                         {
-                            dict2 = System.Windows.Application.LoadComponent(new System.Uri(@"/Language;component/en-US.xaml", System.UriKind.Relative)) as System.Windows.ResourceDictionary;
+                            dict = System.Windows.Application.LoadComponent(new System.Uri(@"/Language;component/en-US.xaml", System.UriKind.Relative)) as System.Windows.ResourceDictionary;
                         }
                         catch { }
-                        if (dict2 != null)
+                        if (dict != null)
                         {
                             System.Windows.Application.Current.Resources.MergedDictionaries.Clear();
-                            System.Windows.Application.Current.Resources.MergedDictionaries.Add(dict2);
+                            System.Windows.Application.Current.Resources.MergedDictionaries.Add(dict);
                         }
                     }
                     app.Run(ui);

@@ -136,11 +136,10 @@ namespace LabelEditorApp
             // pointer so the content follows it: starting at vertical offset 100, a drag 30 px
             // down scrolls to 70.
             Point position = e.GetPosition(this);
-            double num = position.Y - this._startPosition.Y;
-            double num2 = position.X - this._startPosition.X;
-            Point point = e.GetPosition(this);
-            this.MyScrollView.ScrollToVerticalOffset(this._startVerticalOffset - num);
-            this.MyScrollView.ScrollToHorizontalOffset(this._startHorizontalOffset - num2);
+            double deltaY = position.Y - this._startPosition.Y;
+            double deltaX = position.X - this._startPosition.X;
+            this.MyScrollView.ScrollToVerticalOffset(this._startVerticalOffset - deltaY);
+            this.MyScrollView.ScrollToHorizontalOffset(this._startHorizontalOffset - deltaX);
         }
 
         private void MyScrollView_KeyDown(object sender, KeyEventArgs e)
@@ -183,7 +182,7 @@ namespace LabelEditorApp
                 {
                     if (window is T)
                     {
-                        result = (T)((object)window);
+                        result = (T)window;
                         result.InitialiseFrmForShow();
                         return result;
                     }
@@ -194,10 +193,10 @@ namespace LabelEditorApp
             }
             if (result == null)
             {
-                result = (T)((object)Activator.CreateInstance(typeof(T), new object[]
+                result = (T)Activator.CreateInstance(typeof(T), new object[]
                 {
                     this
-                }));
+                });
             }
             return result;
         }
@@ -715,7 +714,6 @@ namespace LabelEditorApp
                     {
                         return;
                     }
-                    var view =MyDesigner.Viewport;
                     if (e == null)
                     {
                         MyDesigner.ViewZoomRate = 0;
@@ -724,7 +722,7 @@ namespace LabelEditorApp
                     // smaller of the two viewport ratios is used so the whole label fits. A 100 ×
                     // 24 mm label at 180 dpi is about 708.7 × 170.1 px. In a 1000 × 400 viewport
                     // the ratios are 1.41 and 2.35, so 1.41 is applied.
-                    MyDesigner.SetViewZoomRate(Math.Min(this.MyDesigner.Viewport.Width / (double)((this.MyDesigner.labelProperty.LabelWidth * (double)this.MyDesigner.LabelDpiX) / 25.4), this.MyDesigner.Viewport.Height / (double)((this.MyDesigner.labelProperty.LabelHeight * (double)this.MyDesigner.LabelDpiY) / 25.4)));
+                    MyDesigner.SetViewZoomRate(Math.Min(this.MyDesigner.Viewport.Width / (this.MyDesigner.labelProperty.LabelWidth * this.MyDesigner.LabelDpiX / 25.4), this.MyDesigner.Viewport.Height / (this.MyDesigner.labelProperty.LabelHeight * this.MyDesigner.LabelDpiY / 25.4)));
                     break;
                 default:
                     break;
@@ -822,7 +820,7 @@ namespace LabelEditorApp
             {
                 return;
             }
-            double num;
+            double tapeWidth;
             int selectedIndex = this.xListTapeSize.SelectedIndex;
             // Index to tape width in mm: 0 → 6, 1 → 9, 2 → 12, 4 → 24. Anything else, including 3
             // and -1 for no selection, gives 18.
@@ -835,30 +833,30 @@ namespace LabelEditorApp
                         if (selectedIndex == 4)
                         {
                             this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W24);
-                            num = 24.0;
+                            tapeWidth = 24.0;
                         }
                         else
                         {
                             this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W18);
-                            num = 18.0;
+                            tapeWidth = 18.0;
                         }
                     }
                     else
                     {
                         this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W12);
-                        num = 12.0;
+                        tapeWidth = 12.0;
                     }
                 }
                 else
                 {
                     this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W9);
-                    num = 9.0;
+                    tapeWidth = 9.0;
                 }
             }
             else
             {
                 this.MyDesigner.SetLabelProperty(LabelProperty.TapeTypeProperty, TapeSizeEnum.PT_W6);
-                num = 6.0;
+                tapeWidth = 6.0;
             }
             if (this.MyDesigner.lastPrintJobSetting != null)
             {
@@ -869,16 +867,16 @@ namespace LabelEditorApp
             // vertical mode. The label is only refreshed when that side actually changes.
             if (this.xRdoHorizontal.IsChecked == true)
             {
-                if (this.MyDesigner.labelProperty.LabelHeight != num)
+                if (this.MyDesigner.labelProperty.LabelHeight != tapeWidth)
                 {
-                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, num);
+                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, tapeWidth);
                     this.MyDesigner.RefreshLabelProperty(false);
                     return;
                 }
             }
-            else if (this.MyDesigner.labelProperty.LabelWidth != num)
+            else if (this.MyDesigner.labelProperty.LabelWidth != tapeWidth)
             {
-                this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, num);
+                this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, tapeWidth);
                 this.MyDesigner.RefreshLabelProperty(false);
             }
         }
@@ -893,13 +891,13 @@ namespace LabelEditorApp
             // this printer name and the name is "PT-3100P" does detection fall back to the stored
             // printer setting. Every other case, and an EMPTY tape on either path, only shows the
             // failure message and leaves the selection unchanged.
-            PT3100PDevice pT3100PDevice = MyLocalPrinters.GetPT3100PDevice(this.MyDesigner.labelProperty.PrinterName);
-            if (pT3100PDevice != null)
+            PT3100PDevice device = MyLocalPrinters.GetPT3100PDevice(this.MyDesigner.labelProperty.PrinterName);
+            if (device != null)
             {
                 int selectedIndex = 0;
                 // This mapping must follow the item order of xListTapeSize (6, 9, 12, 18, 24 mm).
                 // A tape size not listed here leaves the index at 0, the 6 mm item.
-                switch (pT3100PDevice.TapeSize)
+                switch (device.TapeSize)
                 {
                     case TapeSizeEnum.PT_W6:
                         selectedIndex = 0;
@@ -933,35 +931,35 @@ namespace LabelEditorApp
             }
             else if (this.MyDesigner.labelProperty.PrinterName.Equals("PT-3100P"))
             {
-                TapeSizeEnum pT3100PTapeType = MyPrinterSetting.GetPT3100PTapeType();
-                int selectedIndex2 = 0;
-                switch (pT3100PTapeType)
+                TapeSizeEnum tapeType = MyPrinterSetting.GetPT3100PTapeType();
+                int selectedIndex = 0;
+                switch (tapeType)
                 {
                     case TapeSizeEnum.PT_W6:
-                        selectedIndex2 = 0;
+                        selectedIndex = 0;
                         break;
                     case TapeSizeEnum.PT_W9:
-                        selectedIndex2 = 1;
+                        selectedIndex = 1;
                         break;
                     case TapeSizeEnum.PT_W12:
-                        selectedIndex2 = 2;
+                        selectedIndex = 2;
                         break;
                     case TapeSizeEnum.PT_W18:
-                        selectedIndex2 = 3;
+                        selectedIndex = 3;
                         break;
                     case TapeSizeEnum.PT_W24:
-                        selectedIndex2 = 4;
+                        selectedIndex = 4;
                         break;
                     case TapeSizeEnum.EMPTY:
                         MyMessageBox.Show(this, (string)System.Windows.Application.Current.Resources["PT3100P_TapeDetectFailed"], MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return;
                 }
-                if (this.xListTapeSize.SelectedIndex == selectedIndex2)
+                if (this.xListTapeSize.SelectedIndex == selectedIndex)
                 {
                     this.xListTapeSize_SelectionChanged(this, null);
                     return;
                 }
-                this.xListTapeSize.SelectedIndex = selectedIndex2;
+                this.xListTapeSize.SelectedIndex = selectedIndex;
                 return;
             }
             MessageBox.Show((string)System.Windows.Application.Current.Resources["PT3100P_TapeDetectFailed"]);
@@ -979,7 +977,7 @@ namespace LabelEditorApp
             }
             if (this.xRdoHorizontal.IsChecked == true)
             {
-                if (this.MyDesigner.labelProperty.LabelWidth != (double)this.xNumLabelLength.Value)
+                if (this.MyDesigner.labelProperty.LabelWidth != this.xNumLabelLength.Value)
                 {
                     // The margin limit follows the length. In horizontal mode it is length / 20 -
                     // 10, kept within 0..99, so a length of 400 allows a margin of 10 and any
@@ -987,18 +985,18 @@ namespace LabelEditorApp
                     // limit before the length is applied.
                     this.xNumMargin.MaxValue = Math.Min(99, Math.Max(0, this.xNumLabelLength.Value / 20 - 10));
                     this.xNumMargin.Value = Math.Min(this.xNumMargin.MaxValue, this.xNumMargin.Value);
-                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, (double)this.xNumLabelLength.RealValue);
+                    this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, this.xNumLabelLength.RealValue);
                     this.MyDesigner.RefreshLabelProperty(false);
                     return;
                 }
             }
-            else if (this.MyDesigner.labelProperty.LabelHeight != (double)this.xNumLabelLength.Value)
+            else if (this.MyDesigner.labelProperty.LabelHeight != this.xNumLabelLength.Value)
             {
                 // In vertical mode the divisor is 10, so a length of 400 allows a margin of 30
                 // instead of 10.
                 this.xNumMargin.MaxValue = Math.Min(99, Math.Max(0, this.xNumLabelLength.Value / 10 - 10));
                 this.xNumMargin.Value = Math.Min(this.xNumMargin.MaxValue, this.xNumMargin.Value);
-                this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, (double)this.xNumLabelLength.RealValue);
+                this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, this.xNumLabelLength.RealValue);
                 this.MyDesigner.RefreshLabelProperty(false);
             }
         }
@@ -1033,12 +1031,12 @@ namespace LabelEditorApp
             {
                 return;
             }
-            this.MyDesigner.SetLabelProperty(LabelProperty.GapLengthProperty, (double)this.xNumMargin.RealValue);
+            this.MyDesigner.SetLabelProperty(LabelProperty.GapLengthProperty, this.xNumMargin.RealValue);
             this.MyDesigner.RefreshLabelProperty(false);
             if (this.MyDesigner.lastPrintJobSetting != null)
             {
                 // In hundredths of a millimetre: a GapLength of 2.5 is stored as 250.
-                this.MyDesigner.lastPrintJobSetting.PrinterSetting.GapLength = new int?((int)(this.MyDesigner.labelProperty.GapLength * 100));
+                this.MyDesigner.lastPrintJobSetting.PrinterSetting.GapLength = (int)(this.MyDesigner.labelProperty.GapLength * 100);
             }
         }
         /// <summary>
@@ -1053,31 +1051,31 @@ namespace LabelEditorApp
                 return;
             }
             this.MyDesigner.SetLabelProperty(LabelProperty.PrintDirectionProperty, PrintDirection.HORIZONTAL);
-            double num;
+            double tapeWidth;
             // Same index-to-width mapping as xListTapeSize_SelectionChanged; the two must stay in
             // step.
             switch (this.xListTapeSize.SelectedIndex)
             {
                 case 0:
-                    num = 6.0;
+                    tapeWidth = 6.0;
                     break;
                 case 1:
-                    num = 9.0;
+                    tapeWidth = 9.0;
                     break;
                 case 2:
-                    num = 12.0;
+                    tapeWidth = 12.0;
                     break;
                 default:
-                    num = 18.0;
+                    tapeWidth = 18.0;
                     break;
                 case 4:
-                    num = 24.0;
+                    tapeWidth = 24.0;
                     break;
             }
             // In horizontal mode the tape width becomes the label height and the entered length
             // the width. Both are assigned and refreshed unconditionally.
-            double realValue = (double)this.xNumLabelLength.RealValue;
-            this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, num);
+            double realValue = this.xNumLabelLength.RealValue;
+            this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, tapeWidth);
             this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, realValue);
             this.MyDesigner.RefreshLabelProperty(false);
         }
@@ -1093,30 +1091,30 @@ namespace LabelEditorApp
                 return;
             }
             this.MyDesigner.SetLabelProperty(LabelProperty.PrintDirectionProperty, PrintDirection.VERTICAL);
-            double num;
+            double tapeWidth;
             switch (this.xListTapeSize.SelectedIndex)
             {
                 case 0:
-                    num = 6.0;
+                    tapeWidth = 6.0;
                     break;
                 case 1:
-                    num = 9.0;
+                    tapeWidth = 9.0;
                     break;
                 case 2:
-                    num = 12.0;
+                    tapeWidth = 12.0;
                     break;
                 default:
-                    num = 18.0;
+                    tapeWidth = 18.0;
                     break;
                 case 4:
-                    num = 24.0;
+                    tapeWidth = 24.0;
                     break;
             }
             // Vertical mode swaps the sides: the entered length becomes the height and the tape
             // width the width.
-            double realValue = (double)this.xNumLabelLength.RealValue;
+            double realValue = this.xNumLabelLength.RealValue;
             this.MyDesigner.SetLabelProperty(LabelProperty.LabelHeightProperty, realValue);
-            this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, num);
+            this.MyDesigner.SetLabelProperty(LabelProperty.LabelWidthProperty, tapeWidth);
             this.MyDesigner.RefreshLabelProperty(false);
         }
 
