@@ -99,24 +99,24 @@ namespace LabelEditor.Objects
             }
             set
             {
-                SetValue(RoundWidthProperty, (double)value);
+                SetValue(RoundWidthProperty, value);
             }
         }
 
         public static readonly DependencyProperty RectTypeProperty = DependencyProperty.Register(
-            "RectType", typeof(ObjectRectType), typeof(ObjecleftArrow), new UIPropertyMetadata((object)ObjectRectType.Rectangle, new PropertyChangedCallback(PixelAlignControl.OnVisualValueChanged)));
+            "RectType", typeof(ObjectRectType), typeof(ObjecleftArrow), new UIPropertyMetadata(ObjectRectType.Rectangle, PixelAlignControl.OnVisualValueChanged));
 
         public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(
-            "LineWidth", typeof(double), typeof(ObjecleftArrow), new UIPropertyMetadata((object)3.779527559055118, new PropertyChangedCallback(PixelAlignControl.OnVisualValueChanged)));
+            "LineWidth", typeof(double), typeof(ObjecleftArrow), new UIPropertyMetadata(3.779527559055118, PixelAlignControl.OnVisualValueChanged));
 
         public static readonly DependencyProperty InternalFillProperty = DependencyProperty.Register(
-            "InternalFill", typeof(bool), typeof(ObjecleftArrow), new UIPropertyMetadata((object)false, new PropertyChangedCallback(PixelAlignControl.OnVisualValueChanged)));
+            "InternalFill", typeof(bool), typeof(ObjecleftArrow), new UIPropertyMetadata(false, PixelAlignControl.OnVisualValueChanged));
 
         public static readonly DependencyProperty RoundWidthProperty = DependencyProperty.Register(
-            "RoundWidth", typeof(double), typeof(ObjecleftArrow), new UIPropertyMetadata((object)7.559055118110236, new PropertyChangedCallback(PixelAlignControl.OnVisualValueChanged)));
+            "RoundWidth", typeof(double), typeof(ObjecleftArrow), new UIPropertyMetadata(7.559055118110236, PixelAlignControl.OnVisualValueChanged));
         
         public static readonly DependencyProperty ReverseWhiteProperty = DependencyProperty.Register(
-            "ReverseWhite", typeof(bool), typeof(ObjecleftArrow), new UIPropertyMetadata((object)false, new PropertyChangedCallback(PixelAlignControl.OnVisualValueChanged)));
+            "ReverseWhite", typeof(bool), typeof(ObjecleftArrow), new UIPropertyMetadata(false, PixelAlignControl.OnVisualValueChanged));
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public event PropertyChangedHandler PropertyChanged;
