@@ -113,7 +113,7 @@ namespace LabelEditor.com
                     case EnumZoomItem._300Percent:
                         // Stepping by one relies on the enum values being consecutive, e.g.
                         // _100Percent + 1 gives _200Percent.
-                        _zoomValue = (EnumZoomItem)(int)_zoomValue + 1;
+                        _zoomValue = _zoomValue + 1;
                         break;
 
                     // Full has no higher step, so no event is raised. At _400Percent no case
@@ -145,7 +145,7 @@ namespace LabelEditor.com
                     case EnumZoomItem._200Percent:
                     case EnumZoomItem._300Percent:
                     case EnumZoomItem._400Percent:
-                        _zoomValue = (EnumZoomItem)(int)_zoomValue - 1;
+                        _zoomValue = _zoomValue - 1;
                         break;
                     // Full stays Full on a step down, but ValueChanged is still raised. Only 75%
                     // returns without raising.
@@ -249,7 +249,7 @@ namespace LabelEditor.com
             {
                 case "loginoutMenu":
                     this.RaiseEvent(new RoutedEventArgs(ZoomControl.SelectionChangedEvent
-                        , new ClickEventParam(EnumFunctionItem.LoginOut))); ; break;
+                        , new ClickEventParam(EnumFunctionItem.LoginOut))); break;
                 case "changeLoginMenu":
                     this.RaiseEvent(new RoutedEventArgs(ZoomControl.SelectionChangedEvent
                  , new ClickEventParam(EnumFunctionItem.ChangeLogin))); break;
