@@ -567,17 +567,17 @@ namespace LabelEditor.Objects
         /// <summary>
         /// Picks the mode parameters from the item's stored values; other modes leave both at zero.
         /// </summary>
-        private void setInValue(ref int value, ref int value1)
+        private void setInValue(ref int value, ref int ditherStep)
         {
             switch (ColorMode)
             {
                 case ImageColorMode.BlackWhite:
                     value = ItemBlackWhiteValue;
-                    value1 = 0;
+                    ditherStep = 0;
                     break;
                 case ImageColorMode.Dither:
                     value = ItemDitherTimesValue;
-                    value1 = ItemDitherConstValue;
+                    ditherStep = ItemDitherConstValue;
                     break;
             }
         }
@@ -586,10 +586,10 @@ namespace LabelEditor.Objects
         {
 
             int value = 0;
-            int value1 = 0;
-            setInValue(ref value, ref value1);
+            int ditherStep = 0;
+            setInValue(ref value, ref ditherStep);
 
-            UpdateVisualCacheBase(ColorMode, value, value1);
+            UpdateVisualCacheBase(ColorMode, value, ditherStep);
         }
 
         /// <summary>
@@ -598,9 +598,9 @@ namespace LabelEditor.Objects
         public void UpdateVisualCacheDefault(bool isVisual=false)
         {
             int value = 0;
-            int value1 = 0;
-            setInValue(ref value, ref value1);
-            UpdateVisualCacheBase(ColorMode, value, value1, isVisual);
+            int ditherStep = 0;
+            setInValue(ref value, ref ditherStep);
+            UpdateVisualCacheBase(ColorMode, value, ditherStep, isVisual);
         }
 
 
@@ -615,10 +615,10 @@ namespace LabelEditor.Objects
         }
 
         /// <summary>
-        /// value is the threshold for BlackWhite or the matrix depth for Dither; value1 is the
-        /// dither step. isVisual requests a repaint.
+        /// value is the threshold for BlackWhite or the matrix depth for Dither; ditherStep is the
+        /// step between the thresholds of the dither matrix. isVisual requests a repaint.
         /// </summary>
-        public void UpdateVisualCacheBase(ImageColorMode colorMode, int value, int value1=0,bool isVisual = false)
+        public void UpdateVisualCacheBase(ImageColorMode colorMode, int value, int ditherStep=0,bool isVisual = false)
         {
             if (fileBitmap == null)
             {
@@ -645,7 +645,7 @@ namespace LabelEditor.Objects
                     }
                     break;
                 case ImageColorMode.Dither:
-                    shownBitmap = ConvertToDither(fileBitmap, ReverseWhite,value,value1);
+                    shownBitmap = ConvertToDither(fileBitmap, ReverseWhite,value,ditherStep);
                     break;
                 case ImageColorMode.TrueColor:
                 default:
