@@ -1,5 +1,16 @@
-using System; using System.Collections.Generic; using System.Text; using System.Linq; using System.Windows; using System.Windows.Documents; using System.Windows.Media;
- namespace LabelEditor { public class ResizeDecorator : System.Windows.Controls.Control { public static readonly DependencyProperty ShowDecoratorProperty = DependencyProperty.Register("ShowDecorator", typeof(bool), typeof(ResizeDecorator), new FrameworkPropertyMetadata(false, new PropertyChangedCallback(ShowDecoratorProperty_Changed)));
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Linq;
+using System.Windows;
+using System.Windows.Documents;
+using System.Windows.Media;
+
+namespace LabelEditor
+{
+    public class ResizeDecorator : System.Windows.Controls.Control
+    {
+        public static readonly DependencyProperty ShowDecoratorProperty = DependencyProperty.Register("ShowDecorator", typeof(bool), typeof(ResizeDecorator), new FrameworkPropertyMetadata(false, new PropertyChangedCallback(ShowDecoratorProperty_Changed)));
 
         /// <summary>
         /// Null until the adorner has been created on the first successful show, and again after
