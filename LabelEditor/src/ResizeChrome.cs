@@ -34,15 +34,15 @@ namespace LabelEditor
             new FrameworkPropertyMetadata(true));
 
             RadialWidthProperty = DependencyProperty.Register("RadialWidth", typeof(double), typeof(ResizeChrome),
-                 new UIPropertyMetadata((double)(5d)));
+                 new UIPropertyMetadata(5d));
             RadialHeithProperty = DependencyProperty.Register("RadialHeith", typeof(double), typeof(ResizeChrome),
-                 new UIPropertyMetadata((double)(5d)));
+                 new UIPropertyMetadata(5d));
             RadialMarginProperty = DependencyProperty.Register("RadialMargin", typeof(Thickness), typeof(ResizeChrome),
                  new UIPropertyMetadata(new Thickness(-1)));
             RadialValueProperty = DependencyProperty.Register("RadialValue", typeof(double), typeof(ResizeChrome),
-                 new UIPropertyMetadata((double)(2d)));
+                 new UIPropertyMetadata(2d));
             RadialStrokeThicknessProperty = DependencyProperty.Register("RadialStrokeThickness", typeof(double), typeof(ResizeChrome),
-                 new UIPropertyMetadata((double)(1d)));
+                 new UIPropertyMetadata(1d));
 
             // These are "not read yet" markers for the lazy properties below: null, -1 and a
             // default Thickness.
