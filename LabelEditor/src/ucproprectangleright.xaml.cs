@@ -75,9 +75,9 @@ namespace LabelEditor
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
 		{
-			this.chkInternalFill.IsChecked = new bool?(this.Item.InternalFill);
+			this.chkInternalFill.IsChecked = this.Item.InternalFill;
 			this.txtLineWidth.Text = MyLengthHelper.ToString(this.Item.LineWidth * 25.4 / 96);
-			this.chkReverseWhite.IsChecked = new bool?(this.Item.ReverseWhite);
+			this.chkReverseWhite.IsChecked = this.Item.ReverseWhite;
 			base.ContentIsChanged = false;
 		}
 	}

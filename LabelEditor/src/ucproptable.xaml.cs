@@ -70,7 +70,7 @@ namespace LabelEditor
 			this.txtRowCount.Text = this.Item.RowCount.ToString();
 			this.txtColumnCount.Text = this.Item.ColumnCount.ToString();
 			this.txtLineWidth.Text = MyLengthHelper.ToString(this.Item.LineWidth * 25.4 / 96);
-			this.chkReverseWhite.IsChecked = new bool?(this.Item.ReverseWhite);
+			this.chkReverseWhite.IsChecked = this.Item.ReverseWhite;
 			base.ContentIsChanged = false;
 		}
 	}

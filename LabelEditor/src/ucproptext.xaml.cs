@@ -124,17 +124,17 @@ namespace LabelEditor
 			{
 				case TextLineMode.MultiLine:
 				{
-					this.lineModeMultiLine.IsChecked = new bool?(true);
+					this.lineModeMultiLine.IsChecked = true;
 					break;
 				}
 				case TextLineMode.Couplet:
 				{
-					this.lineModeCouplet.IsChecked = new bool?(true);
+					this.lineModeCouplet.IsChecked = true;
 					break;
 				}
 				default:
 				{
-					this.lineModeSingleLine.IsChecked = new bool?(true);
+					this.lineModeSingleLine.IsChecked = true;
 					break;
 				}
 			}
@@ -147,7 +147,7 @@ namespace LabelEditor
 				this.lblLineSpaceLength.IsEnabled = true;
 				this.txtLineSpaceLength.Text = MyLengthHelper.ToString(this.Item.LineSpaceLength * 25.4 / 96);
 			}
-			this.chkReverseWhite.IsChecked = new bool?(this.Item.FontBlackWhiteColor);
+			this.chkReverseWhite.IsChecked = this.Item.FontBlackWhiteColor;
 			base.ContentIsChanged = false;
 		}
 
