@@ -31,19 +31,19 @@ namespace LabelEditor
 
 		public override UcPPChangeType AcceptChanges(ref Size? preferSize)
 		{
-			UcPPChangeType pPChangeType;
+			UcPPChangeType changeType;
 			if (base.ContentIsChanged)
 			{
 				this.Item.InternalFill = this.chkInternalFill.IsChecked.Value;
 				this.Item.LineWidth = this.txtLineWidth.GetLength() * 96 / 25.4;
 				this.Item.ReverseWhite = this.chkReverseWhite.IsChecked.Value;
-				pPChangeType = UcPPChangeType.General;
+				changeType = UcPPChangeType.General;
 			}
 			else
 			{
-				pPChangeType = UcPPChangeType.None;
+				changeType = UcPPChangeType.None;
 			}
-			return pPChangeType;
+			return changeType;
 		}
 
 		private void chkInternalFill_Checked(object sender, RoutedEventArgs e)

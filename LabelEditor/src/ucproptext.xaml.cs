@@ -32,7 +32,7 @@ namespace LabelEditor
 
 		public override UcPPChangeType AcceptChanges(ref Size? preferSize)
 		{
-			UcPPChangeType pPChangeType;
+			UcPPChangeType changeType;
 			if (base.ContentIsChanged)
 			{
 				if (this.lineModeSingleLine.IsChecked.Value)
@@ -55,13 +55,13 @@ namespace LabelEditor
 					this.Item.LineSpaceLength = this.txtLineSpaceLength.GetLength() * 96 / 25.4;
 				}
 				this.Item.FontBlackWhiteColor = this.chkReverseWhite.IsChecked.Value;
-				pPChangeType = UcPPChangeType.OwnerCalc;
+				changeType = UcPPChangeType.OwnerCalc;
 			}
 			else
 			{
-				pPChangeType = UcPPChangeType.None;
+				changeType = UcPPChangeType.None;
 			}
-			return pPChangeType;
+			return changeType;
 		}
 
 		private void cboLineSpaceMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
