@@ -1,19 +1,9 @@
 namespace LabelEditor
 {
-	using LabelEditor;
 	using LabelEditor.Objects;
 	using System;
-	using System.CodeDom.Compiler;
-	using System.ComponentModel;
-	using System.Diagnostics;
-	using System.Diagnostics.CodeAnalysis;
 	using System.Windows;
-	using System.Windows.Automation;
 	using System.Windows.Controls;
-	using System.Windows.Markup;
-	using System.Windows.Media.Animation;
-	using System.Windows.Media.Effects;
-	using System.Windows.Media.TextFormatting;
 
 	public partial class ucproprectangleleft : UcPropertyPage
 	{
