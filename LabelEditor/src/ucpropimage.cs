@@ -151,8 +151,8 @@ namespace LabelEditor
             this.ditherParamW.Visibility = Visibility.Collapsed;
             if (radioBlackWhite.IsChecked == true)
             {
-                Int32 v1 = (Int32)Math.Floor(this.blackwhiteValue.Value);
-                Item.UpdateVisualCacheBlackWhite(v1, true);
+                Int32 threshold = (Int32)Math.Floor(this.blackwhiteValue.Value);
+                Item.UpdateVisualCacheBlackWhite(threshold, true);
                 ContentIsChanged = true;
                 blackwhiteValue.Visibility = Visibility.Visible;
                 this.chkReverseWhite.Visibility = Visibility.Visible;
@@ -160,10 +160,10 @@ namespace LabelEditor
             }
             if (this.radioDither.IsChecked == true)
             {
-                Int32 a = (System.Int32)Math.Floor(this.DitherUValue.Value);
-                Int32 b = (Int32)Math.Floor(this.DitherNValue.Value);
+                Int32 ditherConst = (Int32)Math.Floor(this.DitherUValue.Value);
+                Int32 ditherTimes = (Int32)Math.Floor(this.DitherNValue.Value);
                 // The N value goes first and the U value second.
-                Item.UpdateVisualCacheDither(b, a, true);
+                Item.UpdateVisualCacheDither(ditherTimes, ditherConst, true);
                 ContentIsChanged = true;
                 this.ditherParamW.Visibility = Visibility.Visible;
                 this.chkReverseWhite.Visibility = Visibility.Visible;
@@ -178,8 +178,8 @@ namespace LabelEditor
         {
             if (radioBlackWhite.IsChecked == true)
             {
-                Int32 v1 = (Int32)Math.Floor(this.blackwhiteValue.Value);
-                Item.UpdateVisualCacheBlackWhite(v1, true);
+                Int32 threshold = (Int32)Math.Floor(this.blackwhiteValue.Value);
+                Item.UpdateVisualCacheBlackWhite(threshold, true);
                 ContentIsChanged = true;
                 return;
             }
@@ -199,9 +199,9 @@ namespace LabelEditor
         {
             if (this.radioDither.IsChecked == true)
             {
-                Int32 a = (System.Int32)Math.Floor(this.DitherUValue.Value);
-                Int32 b = (Int32)Math.Floor(this.DitherNValue.Value);
-                Item.UpdateVisualCacheDither(b, a, true);
+                Int32 ditherConst = (Int32)Math.Floor(this.DitherUValue.Value);
+                Int32 ditherTimes = (Int32)Math.Floor(this.DitherNValue.Value);
+                Item.UpdateVisualCacheDither(ditherTimes, ditherConst, true);
                 ContentIsChanged = true;
                 return;
             }
