@@ -71,10 +71,10 @@ namespace LabelEditor
             textb.Dispatcher.Invoke(new Action(() => { textb1.Text = txt; }));//更新UI线程
         }
 
-        public void SetNumColorAndTitle(string txt, System.Windows.Media.Brush fountColor)
+        public void SetNumColorAndTitle(string txt, System.Windows.Media.Brush fontColor)
         {
             stepNumTxt = txt;
-            textb.Dispatcher.Invoke(new Action(() => { textb.Text = txt; textb.Foreground = fountColor; }));//更新UI线程
+            textb.Dispatcher.Invoke(new Action(() => { textb.Text = txt; textb.Foreground = fontColor; }));//更新UI线程
         }
 
         /// <summary>
@@ -146,13 +146,13 @@ namespace LabelEditor
                 this.DragMove();
         }
 
-        int i = 0;
+        int clickCount = 0;
         private void TitleBar_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            i++;
+            clickCount++;
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = new TimeSpan(0, 0, 0, 0, 300);
-            timer.Tick += (s, e1) => { timer.IsEnabled = false; i = 0; };
+            timer.Tick += (s, e1) => { timer.IsEnabled = false; clickCount = 0; };
             timer.IsEnabled = true;
 
 
@@ -161,16 +161,16 @@ namespace LabelEditor
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            List<PrintLoading> priceEditorMenuSetList = new List<PrintLoading>();
+            List<PrintLoading> loadingWindows = new List<PrintLoading>();
             foreach (System.Windows.Window window in Application.Current.Windows)
             {
                 if (window is PrintLoading)
                 {
-                    priceEditorMenuSetList.Add((PrintLoading)window);
+                    loadingWindows.Add((PrintLoading)window);
                 }
             }
 
-            foreach (PrintLoading item in priceEditorMenuSetList)
+            foreach (PrintLoading item in loadingWindows)
             {
                 if (this != item)
                 {
