@@ -237,10 +237,10 @@ namespace LabelEditor
                 {
                     try
                     {
-                        string str = item.Tag as string;
-                        if (!string.IsNullOrEmpty(str))
+                        string format = item.Tag as string;
+                        if (!string.IsNullOrEmpty(format))
                         {
-                            item.DataContext = now.ToString(str);
+                            item.DataContext = now.ToString(format);
                         }
                     }
                     catch
@@ -258,10 +258,10 @@ namespace LabelEditor
                 {
                     try
                     {
-                        string str = item.Tag as string;
-                        if (!string.IsNullOrEmpty(str))
+                        string format = item.Tag as string;
+                        if (!string.IsNullOrEmpty(format))
                         {
-                            item.DataContext = now.ToString(str);
+                            item.DataContext = now.ToString(format);
                         }
                     }
                     catch
@@ -419,21 +419,21 @@ namespace LabelEditor
                     // isMultiLineChecked. Saving and restoring it keeps the user's own last choice
                     // rather than the forced one. Text that holds a line break always forces the
                     // box on.
-                    bool? tempObj = isMultiLineChecked;
+                    bool? lastChoice = isMultiLineChecked;
 
                     if (txtShownData.Text.IndexOfAny(new char[] { '\r', '\n' }) >= 0)
                         chkMultiLine.IsChecked = true;
                     else
                     {
-                        if (tempObj != null)
-                            chkMultiLine.IsChecked = tempObj;
+                        if (lastChoice != null)
+                            chkMultiLine.IsChecked = lastChoice;
                         else
                             chkMultiLine.IsChecked = false;
                     }
                     txtShownData.AcceptsReturn = chkMultiLine.IsChecked.Value;
 
                     // XxxChecked event has just caused isMultiLineChecked property changed.
-                    isMultiLineChecked = tempObj;
+                    isMultiLineChecked = lastChoice;
                 }
 
                 // IsMultiLineChecked is not reset
