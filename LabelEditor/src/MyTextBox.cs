@@ -20,7 +20,7 @@ namespace LabelEditor
     /// </summary>
     public class MyTextBox : TextBox
     {
-        protected Style GetPopPosttion()
+        protected Style GetPopStyle()
         {
             // Any enum value outside the style table falls back to the entry at index 2.
             int idx = (int)_PopPostition;
@@ -29,7 +29,7 @@ namespace LabelEditor
             return styles[idx];
         }
         /// <summary>
-        /// Index order must match the numeric values of emunPopPosition, because GetPopPosttion
+        /// Index order must match the numeric values of emunPopPosition, because GetPopStyle
         /// indexes this array with the cast enum. These resources are read once, when the type is
         /// first used, so Application.Current must already hold them.
         /// </summary>
@@ -261,7 +261,7 @@ namespace LabelEditor
                     _showPopTxt.StaysOpen = true;
                     // Overrides the Right placement set above with the configured position.
                     _showPopTxt.Placement = GetPlacementMode();
-                    ((Label)_showPopTxt.Child).Style = GetPopPosttion();
+                    ((Label)_showPopTxt.Child).Style = GetPopStyle();
                     StackPanel panel = (StackPanel)((Label)_showPopTxt.Child).Content;
                     TextBlock tb = CommonLibrary.Comm.WpfHelper.GetAllChildsElementOne<TextBlock>(panel);
                     if (tb != null)

@@ -64,7 +64,7 @@ namespace LabelEditor
         /// <summary>
         /// Out-of-range enum values fall back to the entry at index 2 rather than throwing.
         /// </summary>
-        protected Style GetPopPosttion()
+        protected Style GetPopStyle()
         {
             int i = (int)_PopPostition;
             if (i < 0 || i >= styles.Length) return styles[2];
@@ -97,7 +97,7 @@ namespace LabelEditor
                     _showPopTxt.StaysOpen = true;
                     // This placement overrides the one set a few lines above.
                     _showPopTxt.Placement = GetPlacementMode();
-                    ((Label)_showPopTxt.Child).Style = GetPopPosttion();
+                    ((Label)_showPopTxt.Child).Style = GetPopStyle();
                     // Expects the popup's child to be a Label whose content is a StackPanel; any
                     // other layout fails the cast.
                     TextBlock tex = CommonLibrary.Comm.WpfHelper.GetAllChildsElementOne<TextBlock>((StackPanel)((Label)_showPopTxt.Child).Content);
