@@ -15,7 +15,7 @@ namespace LabelEditor
 		private static MyFontSize _myFontSize = null;
 		private static ArrayList _s_AllFontSize = null;
 		/// <summary>
-		/// Built lazily as a copy of s_AllFontSize_temp so custom sizes can be appended without
+		/// Built lazily as a copy of s_FixedFontSizes so custom sizes can be appended without
 		/// touching the fixed table.
 		/// </summary>
 		private static ArrayList s_AllFontSize
@@ -25,7 +25,7 @@ namespace LabelEditor
 				if (_s_AllFontSize == null)
 				{
 					_s_AllFontSize = new ArrayList();
-					_s_AllFontSize.AddRange(s_AllFontSize_temp);
+					_s_AllFontSize.AddRange(s_FixedFontSizes);
 				}
 				return _s_AllFontSize;
 			}
@@ -39,7 +39,7 @@ namespace LabelEditor
 		/// example 10.5 as "小二" and "10.5"), and the size-to-index map keeps only the first, named,
 		/// entry.
 		/// </summary>
-		private static FontSizeDesc[] s_AllFontSize_temp = new FontSizeDesc[]{	new FontSizeDesc(54, "特号"), new FontSizeDesc(42, "初号"), new FontSizeDesc(36, "小初"), 
+		private static FontSizeDesc[] s_FixedFontSizes = new FontSizeDesc[]{	new FontSizeDesc(54, "特号"), new FontSizeDesc(42, "初号"), new FontSizeDesc(36, "小初"), 
 			new FontSizeDesc(15.5, "一号"), new FontSizeDesc(14, "小一"), new FontSizeDesc(11.5, "二号"), 
 			new FontSizeDesc(10.5, "小二"), new FontSizeDesc(10, "三号"), new FontSizeDesc(9.5, "小三"), 
 			new FontSizeDesc(9, "四号"), new FontSizeDesc(8.5, "小四"), new FontSizeDesc(8, "五号"), 
@@ -173,7 +173,7 @@ namespace LabelEditor
 			}
 			FontSizeDesc desc = new FontSizeDesc(fontSize, fontSize.ToString("f0"));
 			// Walks from the end so RemoveAt never shifts an index still to be visited.
-			for (int iIndex = s_AllFontSize.Count; iIndex > s_AllFontSize_temp.Length; iIndex--)
+			for (int iIndex = s_AllFontSize.Count; iIndex > s_FixedFontSizes.Length; iIndex--)
 			{
 				s_AllFontSize.RemoveAt(iIndex - 1);
 			}
@@ -190,7 +190,7 @@ namespace LabelEditor
 		{
 			if (myFontSize != null)
 			{
-				int nIndex = s_AllFontSize_temp.Length;
+				int nIndex = s_FixedFontSizes.Length;
 				string str = "";
 				string strSplit = "";
 				while (nIndex < myFontSize.Items.Count)
@@ -241,7 +241,7 @@ namespace LabelEditor
 					string allRemove = "";
 					string strSplit = "";
 					int iIndex = myFontSize.Items.Count;
-					while (iIndex > s_AllFontSize_temp.Length)
+					while (iIndex > s_FixedFontSizes.Length)
 					{
 						if (myFontSize.Items[iIndex - 1] is FontSizeDesc)
 						{
