@@ -58,11 +58,11 @@ namespace LabelEditor
                     strRect = string.Format("{0}", (long)(x + 0.5));
 					break;
                 case TSDL.Digital_1:
-                    long digital_0_4 = (long)(x * 10 + 0.5);
-                    if (digital_0_4 % 10 == 0)
-                        strRect = string.Format("{0}", digital_0_4 / 10);
+                    long digital_1 = (long)(x * 10 + 0.5);
+                    if (digital_1 % 10 == 0)
+                        strRect = string.Format("{0}", digital_1 / 10);
                     else
-                        strRect = string.Format("{0}.{1}", digital_0_4 / 10, digital_0_4 % 10);
+                        strRect = string.Format("{0}.{1}", digital_1 / 10, digital_1 % 10);
 					break;
                 default:
                     long digital_2 = (long)(x * 100 + 0.5);
