@@ -170,7 +170,7 @@ namespace LabelEditor
                             // Thumbnails are built synchronously per PNG, so the first open with
                             // an empty cache writes one JPEG for every file.
                             string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
-                            item.nFilePath = path;
+                            item.ThumbnailPath = path;
                             item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
                             xLogoListView.xItemsList.Items.Add(item);
                         }
@@ -195,7 +195,7 @@ namespace LabelEditor
                     {
                         UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
                         string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
-                        item.nFilePath = path;
+                        item.ThumbnailPath = path;
                         item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
 
                         xSymbolListView.xItemsList.Items.Add(item);
@@ -218,7 +218,7 @@ namespace LabelEditor
                     {
                         UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
                         string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
-                        item.nFilePath = path;
+                        item.ThumbnailPath = path;
                         item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
 
                         xDecorationListView.xItemsList.Items.Add(item);
@@ -318,7 +318,7 @@ namespace LabelEditor
                 {
                     UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
                     string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
-                    item.nFilePath = path;
+                    item.ThumbnailPath = path;
                     item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
                     xLogoListView.xItemsList.Items.Add(item);
                 }
@@ -358,7 +358,7 @@ namespace LabelEditor
                 {
                     UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
                     string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
-                    item.nFilePath = path;
+                    item.ThumbnailPath = path;
                     item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
                     xSymbolListView.xItemsList.Items.Add(item);
                 }
@@ -393,7 +393,7 @@ namespace LabelEditor
                 {
                     UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
                     string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
-                    item.nFilePath = path;
+                    item.ThumbnailPath = path;
                     item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
 
                     xDecorationListView.xItemsList.Items.Add(item);

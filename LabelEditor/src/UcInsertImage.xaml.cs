@@ -13,12 +13,12 @@ namespace LabelEditor
     public partial class UcInsertImage : UserControl
     {
         /// <summary>
-        /// A picture of the gallery: FilePath is the picture itself, nFilePath its thumbnail.
+        /// A picture of the gallery: FilePath is the picture itself, ThumbnailPath its thumbnail.
         /// </summary>
         public class ListItemClass
         {
             public string FilePath { get; set; }
-            public string nFilePath { get; set; }
+            public string ThumbnailPath { get; set; }
 
             /// <summary>
             /// The thumbnail read into memory, so the cached file is not kept open; null when
@@ -28,12 +28,12 @@ namespace LabelEditor
             {
                 get
                 {
-                    if (string.IsNullOrEmpty(nFilePath) || !File.Exists(nFilePath))
+                    if (string.IsNullOrEmpty(ThumbnailPath) || !File.Exists(ThumbnailPath))
                         return null;
                     BitmapImage image = new BitmapImage();
                     image.BeginInit();
                     image.CacheOption = BitmapCacheOption.OnLoad;
-                    image.UriSource = new Uri(nFilePath);
+                    image.UriSource = new Uri(ThumbnailPath);
                     image.EndInit();
                     return image;
                 }
