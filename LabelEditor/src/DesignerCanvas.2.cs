@@ -490,7 +490,7 @@ namespace LabelEditor
                 foreach (AsynPrintItemCache cache in asbPtPrint.itemCaches)
                 {
                     cache.StartCacheFiles();
-                    asbPtPrint.ptliading.StepNum2();
+                    asbPtPrint.ptliading.RestoreStepText();
 
                     // This short pause between pages spaces out the file work.
                     System.Threading.Thread.Sleep(100);

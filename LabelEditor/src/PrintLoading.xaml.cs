@@ -34,7 +34,7 @@ namespace LabelEditor
         public void StepNum(string txt, int num)
         {
             this.step = num;
-            // stepNumTxt caches the formatted text so StepNum2 can later restore it after StepNum1
+            // stepNumTxt caches the formatted text so RestoreStepText can later restore it after ShowText
             // overwrites the label.
             stepNumTxt = string.Format(txt, step);
 
@@ -49,14 +49,14 @@ namespace LabelEditor
             StepNum(txt, step);
         }
 
-        public void StepNum1(string txt)
+        public void ShowText(string txt)
         {
             // This writes textb directly, so it must be called on the UI thread, unlike the
             // Invoke-based setters.
             textb.Text = txt;
         }
 
-        public void StepNum2()
+        public void RestoreStepText()
         {
             // Nothing is restored until StepNum or SetNumColorAndTitle has set stepNumTxt.
             if(stepNumTxt != "")
