@@ -1,19 +1,9 @@
 namespace LabelEditor
 {
-	using LabelEditor;
 	using LabelEditor.Objects;
 	using System;
-	using System.CodeDom.Compiler;
-	using System.ComponentModel;
-	using System.Diagnostics;
-	using System.Diagnostics.CodeAnalysis;
 	using System.Windows;
-	using System.Windows.Automation;
 	using System.Windows.Controls;
-	using System.Windows.Markup;
-	using System.Windows.Media.Animation;
-	using System.Windows.Media.Effects;
-	using System.Windows.Media.TextFormatting;
 
 	public partial class ucproprectangleright : UcPropertyPage
 	{
@@ -31,19 +21,19 @@ namespace LabelEditor
 
 		public override UcPPChangeType AcceptChanges(ref Size? preferSize)
 		{
-			UcPPChangeType pPChangeType;
+			UcPPChangeType changeType;
 			if (base.ContentIsChanged)
 			{
 				this.Item.InternalFill = this.chkInternalFill.IsChecked.Value;
 				this.Item.LineWidth = this.txtLineWidth.GetLength() * 96 / 25.4;
 				this.Item.ReverseWhite = this.chkReverseWhite.IsChecked.Value;
-				pPChangeType = UcPPChangeType.General;
+				changeType = UcPPChangeType.General;
 			}
 			else
 			{
-				pPChangeType = UcPPChangeType.None;
+				changeType = UcPPChangeType.None;
 			}
-			return pPChangeType;
+			return changeType;
 		}
 
 		private void chkInternalFill_Checked(object sender, RoutedEventArgs e)
@@ -75,9 +65,9 @@ namespace LabelEditor
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
 		{
-			this.chkInternalFill.IsChecked = new bool?(this.Item.InternalFill);
+			this.chkInternalFill.IsChecked = this.Item.InternalFill;
 			this.txtLineWidth.Text = MyLengthHelper.ToString(this.Item.LineWidth * 25.4 / 96);
-			this.chkReverseWhite.IsChecked = new bool?(this.Item.ReverseWhite);
+			this.chkReverseWhite.IsChecked = this.Item.ReverseWhite;
 			base.ContentIsChanged = false;
 		}
 	}

@@ -1,19 +1,9 @@
 namespace LabelEditor
 {
-	using LabelEditor;
 	using LabelEditor.Objects;
 	using System;
-	using System.CodeDom.Compiler;
-	using System.ComponentModel;
-	using System.Diagnostics;
-	using System.Diagnostics.CodeAnalysis;
 	using System.Windows;
-	using System.Windows.Automation;
 	using System.Windows.Controls;
-	using System.Windows.Markup;
-	using System.Windows.Media.Animation;
-	using System.Windows.Media.Effects;
-	using System.Windows.Media.TextFormatting;
 
 	public partial class UcPropTable : UcPropertyPage
 	{
@@ -31,20 +21,20 @@ namespace LabelEditor
 
 		public override UcPPChangeType AcceptChanges(ref Size? preferSize)
 		{
-			UcPPChangeType pPChangeType;
+			UcPPChangeType changeType;
 			if (base.ContentIsChanged)
 			{
 				this.Item.RowCount = this.txtRowCount.GetInteger();
 				this.Item.ColumnCount = this.txtColumnCount.GetInteger();
 				this.Item.LineWidth = this.txtLineWidth.GetLength() * 96 / 25.4;
 				this.Item.ReverseWhite = this.chkReverseWhite.IsChecked.Value;
-				pPChangeType = UcPPChangeType.General;
+				changeType = UcPPChangeType.General;
 			}
 			else
 			{
-				pPChangeType = UcPPChangeType.None;
+				changeType = UcPPChangeType.None;
 			}
-			return pPChangeType;
+			return changeType;
 		}
 
 		private void chkReverseWhite_Checked(object sender, RoutedEventArgs e)
@@ -70,7 +60,7 @@ namespace LabelEditor
 			this.txtRowCount.Text = this.Item.RowCount.ToString();
 			this.txtColumnCount.Text = this.Item.ColumnCount.ToString();
 			this.txtLineWidth.Text = MyLengthHelper.ToString(this.Item.LineWidth * 25.4 / 96);
-			this.chkReverseWhite.IsChecked = new bool?(this.Item.ReverseWhite);
+			this.chkReverseWhite.IsChecked = this.Item.ReverseWhite;
 			base.ContentIsChanged = false;
 		}
 	}

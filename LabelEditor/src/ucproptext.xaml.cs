@@ -1,20 +1,10 @@
 namespace LabelEditor
 {
 	using Beldator.Helpers;
-	using LabelEditor;
 	using LabelEditor.Objects;
 	using System;
-	using System.CodeDom.Compiler;
-	using System.ComponentModel;
-	using System.Diagnostics;
-	using System.Diagnostics.CodeAnalysis;
 	using System.Windows;
-	using System.Windows.Automation;
 	using System.Windows.Controls;
-	using System.Windows.Markup;
-	using System.Windows.Media.Animation;
-	using System.Windows.Media.Effects;
-	using System.Windows.Media.TextFormatting;
 
 	public partial class UcPropText : UcPropertyPage
 	{
@@ -32,7 +22,7 @@ namespace LabelEditor
 
 		public override UcPPChangeType AcceptChanges(ref Size? preferSize)
 		{
-			UcPPChangeType pPChangeType;
+			UcPPChangeType changeType;
 			if (base.ContentIsChanged)
 			{
 				if (this.lineModeSingleLine.IsChecked.Value)
@@ -55,13 +45,13 @@ namespace LabelEditor
 					this.Item.LineSpaceLength = this.txtLineSpaceLength.GetLength() * 96 / 25.4;
 				}
 				this.Item.FontBlackWhiteColor = this.chkReverseWhite.IsChecked.Value;
-				pPChangeType = UcPPChangeType.OwnerCalc;
+				changeType = UcPPChangeType.OwnerCalc;
 			}
 			else
 			{
-				pPChangeType = UcPPChangeType.None;
+				changeType = UcPPChangeType.None;
 			}
-			return pPChangeType;
+			return changeType;
 		}
 
 		private void cboLineSpaceMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -124,17 +114,17 @@ namespace LabelEditor
 			{
 				case TextLineMode.MultiLine:
 				{
-					this.lineModeMultiLine.IsChecked = new bool?(true);
+					this.lineModeMultiLine.IsChecked = true;
 					break;
 				}
 				case TextLineMode.Couplet:
 				{
-					this.lineModeCouplet.IsChecked = new bool?(true);
+					this.lineModeCouplet.IsChecked = true;
 					break;
 				}
 				default:
 				{
-					this.lineModeSingleLine.IsChecked = new bool?(true);
+					this.lineModeSingleLine.IsChecked = true;
 					break;
 				}
 			}
@@ -147,7 +137,7 @@ namespace LabelEditor
 				this.lblLineSpaceLength.IsEnabled = true;
 				this.txtLineSpaceLength.Text = MyLengthHelper.ToString(this.Item.LineSpaceLength * 25.4 / 96);
 			}
-			this.chkReverseWhite.IsChecked = new bool?(this.Item.FontBlackWhiteColor);
+			this.chkReverseWhite.IsChecked = this.Item.FontBlackWhiteColor;
 			base.ContentIsChanged = false;
 		}
 
