@@ -329,15 +329,15 @@ namespace LabelEditor
             // rewritten as the bag-relative name.
             if (ConnectionString.AbsoluteName != "")
             {
-                string TempFile = FileName.GetAbsoluteFileName(OpenFileCacheTempPath, ConnectionString.AbsoluteName);
-                string RelativeName = CommonLibrary.Comm.FileBagHelp.CopyFile(SavePath, TempFile);
-                if (RelativeName != "")
+                string cachedFile = FileName.GetAbsoluteFileName(OpenFileCacheTempPath, ConnectionString.AbsoluteName);
+                string bagName = CommonLibrary.Comm.FileBagHelp.CopyFile(SavePath, cachedFile);
+                if (bagName != "")
                 {
-                    ConnectionString.AbsoluteName = RelativeName;
-                    ConnectionString.RelativeName = RelativeName;
+                    ConnectionString.AbsoluteName = bagName;
+                    ConnectionString.RelativeName = bagName;
                     // A text source's table is its file, which may have been copied under a free name.
                     if (ExternalDataType == ExternalDataType.Text && DataTableDesc != null)
-                        DataTableDesc = new TableDesc(new TableName(TableType.Table, RelativeName.TrimStart('\\')), DataTableDesc.Fields);
+                        DataTableDesc = new TableDesc(new TableName(TableType.Table, bagName.TrimStart('\\')), DataTableDesc.Fields);
                 }
             }
         }
@@ -429,16 +429,16 @@ namespace LabelEditor
                 if (string.IsNullOrEmpty(fileName) || DataTableDesc == null || DataTableDesc.Name == null || string.IsNullOrEmpty(DataTableDesc.Name.Name)) return null;
 
                 int totalRows = DataTotalRows;
-                // frontmove keeps the requested start, because the fetch may move startRow
+                // requestedStart keeps the start asked for, because the fetch may move startRow
                 // backward.
-                int frontmove = startRow;
+                int requestedStart = startRow;
                 DataTable nextTable = FetchData(ExternalDataType, fileName, DataTableDesc.Name, ref startRow, maxRows, null, null, ref totalRows);
                 if (nextTable != null)
                 {
                     // When the fetch moved the start back, the extra leading rows are dropped so
                     // row 0 of the result is the requested row. For example, if 500 was asked and
                     // 400 returned, 100 rows are removed.
-                    while (startRow < frontmove)
+                    while (startRow < requestedStart)
                     {
                         nextTable.Rows.RemoveAt(0);
                         startRow++;
@@ -779,7 +779,7 @@ namespace LabelEditor
 
         public static DataTable FetchDataDriver(ExternalDataType dataType, string connectionString, TableName tableName, ref int startRow, int maxRows, ODBCSourceTypeDesc sourceTypeDesc, ArrayList dataTables, ref int totalRows)
         {
-            string tt = "";
+            string trace = "";
             if (dataType == ExternalDataType.None) return null;
             if (string.IsNullOrEmpty(connectionString)) return null;
 
@@ -789,7 +789,7 @@ namespace LabelEditor
                 System.Data.Odbc.OdbcConnection odbcConn = null;
                 try
                 {
-                    string RelativeName, Extension;
+                    string folder, extension;
                     switch (dataType)
                     {
                         case ExternalDataType.Excel:
@@ -815,14 +815,14 @@ namespace LabelEditor
                             {
                                 // The text driver treats the folder as the database and each file
                                 // as a table. The extension list limits which files it lists.
-                                RelativeName = FileName.GetFilePath(connectionString);
-                                Extension = Path.GetExtension(connectionString);
+                                folder = FileName.GetFilePath(connectionString);
+                                extension = Path.GetExtension(connectionString);
                                 // With no extension every file is allowed. Otherwise the leading
                                 // dot is removed, as the driver expects it.
-                                if (string.IsNullOrEmpty(Extension)) { Extension = "*"; }
-                                else if (Extension[0] == '.') { Extension = Extension.Substring(1); }
-                                odbcConn = OpenOdbcConnection(string.Format("Driver={{{0}}};DefaultDir={1};Extensions={2};FIL=text;", "Microsoft Text Driver (*.txt, *.csv)", RelativeName, Extension))
-                                    ?? OpenOdbcConnection(string.Format("Driver={{{0}}};DefaultDir={1};Extensions={2};FIL=text;", "Microsoft Access Text Driver (*.txt, *.csv)", RelativeName, Extension));
+                                if (string.IsNullOrEmpty(extension)) { extension = "*"; }
+                                else if (extension[0] == '.') { extension = extension.Substring(1); }
+                                odbcConn = OpenOdbcConnection(string.Format("Driver={{{0}}};DefaultDir={1};Extensions={2};FIL=text;", "Microsoft Text Driver (*.txt, *.csv)", folder, extension))
+                                    ?? OpenOdbcConnection(string.Format("Driver={{{0}}};DefaultDir={1};Extensions={2};FIL=text;", "Microsoft Access Text Driver (*.txt, *.csv)", folder, extension));
                             }
                             break;
                         case ExternalDataType.ODBC:
@@ -859,35 +859,35 @@ namespace LabelEditor
                         {
                             sourceTypeDesc.Database = odbcConn.Database;
                             sourceTypeDesc.DataSource = odbcConn.DataSource;
-                            tt = "1-";
+                            trace = "1-";
                         }
                     }
 
                     if (dataTables != null)
                     {
-                        bool exists0 = true;
+                        bool listSchemaTables = true;
                         switch (dataType)
                         {
                             case ExternalDataType.Text:
                                 dataTables.Add(new TableName(TableType.Table, Path.GetFileName(connectionString)));
-                                exists0 = false;
+                                listSchemaTables = false;
                                 break;
                             case ExternalDataType.ODBC:
                                 // This catalog query only works on SQL Server. On other servers it
                                 // fails and returns null, and the generic schema listing below is
                                 // used instead.
-                                DataTable dataReader = OpenOdbcReaderTable(odbcConn, "select name, type_desc from sys.all_objects where is_ms_shipped = 0 and (type_desc like '%TABLE%' or type_desc like '%VIEW%')");
-                                if (dataReader != null) {
-                                    foreach (DataRow dr in dataReader.Rows)
+                                DataTable catalog = OpenOdbcReaderTable(odbcConn, "select name, type_desc from sys.all_objects where is_ms_shipped = 0 and (type_desc like '%TABLE%' or type_desc like '%VIEW%')");
+                                if (catalog != null) {
+                                    foreach (DataRow dr in catalog.Rows)
                                     {
-                                        bool exists1 = dr["type_desc"].ToString().IndexOf("VIEW", StringComparison.OrdinalIgnoreCase) >= 0;
-                                        dataTables.Add(new TableName(exists1 ? TableType.View : TableType.Table, dr["name"].ToString()));
+                                        bool isView = dr["type_desc"].ToString().IndexOf("VIEW", StringComparison.OrdinalIgnoreCase) >= 0;
+                                        dataTables.Add(new TableName(isView ? TableType.View : TableType.Table, dr["name"].ToString()));
                                     }
-                                    exists0 = false;
+                                    listSchemaTables = false;
                                 }
                                 break;
                         }
-                        if (exists0)
+                        if (listSchemaTables)
                         {
                             try
                             {
@@ -902,7 +902,7 @@ namespace LabelEditor
                                         // report a TABLE_TYPE column.
                                         if (tableType < 0 || !isAccess || string.Compare(dr[tableType].ToString(), "SYSTEM TABLE", true) != 0)
                                         {
-                                            tt += "2-";
+                                            trace += "2-";
                                             dataTables.Add(new TableName(TableType.Table, dr["TABLE_NAME"].ToString()));
                                         }
                                     }
@@ -915,7 +915,7 @@ namespace LabelEditor
                                 DataTable viewStruct = odbcConn.GetSchema("Views");
                                 if (viewStruct != null && viewStruct.Rows.Count > 0)
                                 {
-                                    tt += "3-";
+                                    trace += "3-";
                                     foreach (DataRow dr in viewStruct.Rows)
                                     {
                                         dataTables.Add(new TableName(TableType.View, dr["TABLE_NAME"].ToString()));
@@ -929,14 +929,14 @@ namespace LabelEditor
                         // backward so the removals do not shift indexes still to be visited.
                         if (dataTables.Count > 0 && odbcConn.DataSource.StartsWith("EXCEL", StringComparison.OrdinalIgnoreCase))
                         {
-                            tt += "4-";
+                            trace += "4-";
                             for (int i = dataTables.Count - 1; i >= 0; i--)
                             {
-                                string temp = (dataTables[i] as TableName).Name;
-                                tt += "-" + temp;
-                                if (temp.StartsWith("Sheet", StringComparison.OrdinalIgnoreCase))
+                                string sheetName = (dataTables[i] as TableName).Name;
+                                trace += "-" + sheetName;
+                                if (sheetName.StartsWith("Sheet", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    int? scalarValue = ExecuteOdbcScalar(odbcConn, "select count(*) from " + QuoteTableName(temp) + ";");
+                                    int? scalarValue = ExecuteOdbcScalar(odbcConn, "select count(*) from " + QuoteTableName(sheetName) + ";");
                                     if (!scalarValue.HasValue || scalarValue.Value <= 0) dataTables.RemoveAt(i);
                                 }
                             }
@@ -952,7 +952,7 @@ namespace LabelEditor
                         return new DataTable();
                     }
 
-                    tt += "5-tableName=" + tableName.Name;
+                    trace += "5-tableName=" + tableName.Name;
 
                     int? rowCountResult = ExecuteOdbcScalar(odbcConn, "select count(*) from " + QuoteTableName(tableName.Name) + ";");
                     // When counting the named table fails, a listing caller gets the first listed
@@ -975,7 +975,7 @@ namespace LabelEditor
                             return null;
                         }
                     }
-                    tt += "6-";
+                    trace += "6-";
                     totalRows = rowCountResult.Value;
 
                     // As in the other readers, the start is moved back so the window is full when
@@ -983,24 +983,24 @@ namespace LabelEditor
                     if (startRow > totalRows - maxRows)
                         startRow = Math.Max(0, totalRows - maxRows);
 
-                    DataTable dataTable1 = new DataTable(tableName.Name);
-                    using (var dataAdapter1 = new System.Data.Odbc.OdbcDataAdapter("select * from " + QuoteTableName(tableName.Name) + ";", odbcConn))
+                    DataTable table = new DataTable(tableName.Name);
+                    using (var dataAdapter = new System.Data.Odbc.OdbcDataAdapter("select * from " + QuoteTableName(tableName.Name) + ";", odbcConn))
                     {
                         // Fill skips startRow rows on the client, so reading far into the table
                         // still scans from its start.
-                        dataAdapter1.Fill(startRow, maxRows, dataTable1);
+                        dataAdapter.Fill(startRow, maxRows, table);
                     }
 
-                    tt += "61-dataTable1=" + dataTable1.Rows.Count + "sql = select * from \"" + tableName.Name + "\";";
+                    trace += "61-dataTable1=" + table.Rows.Count + "sql = select * from \"" + tableName.Name + "\";";
                     // The text driver guesses column types. Any column read as non-string, or
                     // without an entry in schema.ini, is set to Char Width 255 and the rows are
                     // read again, so values load as text. Later reads find the entries and skip
                     // the second read.
-                    if (odbcConn.DataSource.StartsWith("TEXT", StringComparison.OrdinalIgnoreCase) && dataTable1.Columns != null && dataTable1.Columns.Count > 0)
+                    if (odbcConn.DataSource.StartsWith("TEXT", StringComparison.OrdinalIgnoreCase) && table.Columns != null && table.Columns.Count > 0)
                     {
                         bool schemaChanged = false;
                         IniFile schemaIni = new IniFile(FileName.GetSafePath(odbcConn.Database) + "schema.ini");
-                        foreach (DataColumn dc in dataTable1.Columns)
+                        foreach (DataColumn dc in table.Columns)
                         {
                             string key = string.Format("Col{0}", dc.Ordinal + 1);
                             if (dc.DataType != typeof(string) || string.IsNullOrEmpty(schemaIni.GetValueS(tableName.Name, key)))
@@ -1009,19 +1009,19 @@ namespace LabelEditor
                                 schemaIni.SetValue(tableName.Name, key, string.Format("{0} Char Width 255", dc.ColumnName));
                             }
                         }
-                        tt += "7-";
+                        trace += "7-";
                         if (schemaChanged)
                         {
-                            dataTable1 = new DataTable(tableName.Name);
-                            using (var dataAdapter1 = new System.Data.Odbc.OdbcDataAdapter("select * from " + QuoteTableName(tableName.Name) + ";", odbcConn))
+                            table = new DataTable(tableName.Name);
+                            using (var dataAdapter = new System.Data.Odbc.OdbcDataAdapter("select * from " + QuoteTableName(tableName.Name) + ";", odbcConn))
                             {
-                                dataAdapter1.Fill(startRow, maxRows, dataTable1);
+                                dataAdapter.Fill(startRow, maxRows, table);
                             }
                         }
                     }
 
-                    tt += "8-";
-                    return dataTable1;
+                    trace += "8-";
+                    return table;
                 }
                 catch (Exception)
                 {
@@ -1153,9 +1153,9 @@ namespace LabelEditor
             {
                 using (System.Data.Odbc.OdbcDataAdapter odbcDataAdapter = new System.Data.Odbc.OdbcDataAdapter(readerQuery, connection))
                 {
-                    DataTable Therdtable = new DataTable();
-                    odbcDataAdapter.Fill(Therdtable);
-                    return Therdtable;
+                    DataTable table = new DataTable();
+                    odbcDataAdapter.Fill(table);
+                    return table;
                 }
             }
             catch { return null; }
@@ -1165,11 +1165,11 @@ namespace LabelEditor
         /// Returns the scalar as an int, or null when the query fails, returns nothing, or the
         /// result is not an integer.
         /// </summary>
-        private static int? ExecuteOdbcScalar(System.Data.Odbc.OdbcConnection connection, string scalar)
+        private static int? ExecuteOdbcScalar(System.Data.Odbc.OdbcConnection connection, string query)
         {
             try
             {
-                object value = new System.Data.Odbc.OdbcCommand(scalar, connection).ExecuteScalar();
+                object value = new System.Data.Odbc.OdbcCommand(query, connection).ExecuteScalar();
                 if (value == null) return null;
                 int scalarValue = 0;
                 if (!int.TryParse(value.ToString(), out scalarValue)) return null;
