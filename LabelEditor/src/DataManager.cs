@@ -1043,7 +1043,7 @@ namespace LabelEditor
             }
         }
 
-        public static DataTable FetchData11(ExternalDataType dataType, string connectionString, TableName tableName, ref int startRow, int maxRows, ODBCSourceTypeDesc sourceTypeDesc, ArrayList dataTables, ref int totalRows)
+        public static DataTable FetchDataInteropWithoutHeader(ExternalDataType dataType, string connectionString, TableName tableName, ref int startRow, int maxRows, ODBCSourceTypeDesc sourceTypeDesc, ArrayList dataTables, ref int totalRows)
         {
             if (tableName == null) return new DataTable();
 

@@ -1,5 +1,5 @@
 // Stand-in for the Excel interop assembly (Microsoft.Office.Interop.Excel), through which
-// DataManager.FetchDataInterop and FetchData11 (006) drive Excel over COM. Excel is a host
+// DataManager.FetchDataInterop and FetchDataInteropWithoutHeader (LabelEditor) drive Excel over COM. Excel is a host
 // program that is not there: these are only the members those callers use, as interfaces that
 // nothing implements. The callers make the Application through COM by Excel's class id: with no
 // Excel that fails as an unregistered class (COMException 0x80040154; Mono has no COM and fails

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native Milelix.ODBCSelector.dll, the maker's ODBC data source picker that
- * LabelEditor.ODBCSelector.SelectODBC (006 ODBCSelector.cs) calls through DZODBCSelector.
+ * LabelEditor.ODBCSelector.SelectODBC (LabelEditor ODBCSelector.cs) calls through DZODBCSelector.
  * Written from that caller. There is no dialog: the connection string the user gives in the
  * environment variable LABEL_ODBC_CONNECTION (e.g. "DSN=labels;UID=me;PWD=secret" or
  * "Driver={PostgreSQL Unicode};Server=127.0.0.1;Database=labels;") is the one chosen.

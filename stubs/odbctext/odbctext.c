@@ -1,6 +1,6 @@
 /*
  * Stand-in for Windows' ODBC text driver, "Microsoft Text Driver (*.txt, *.csv)", which
- * DataManager.FetchDataDriver (006) opens for a text data source: a folder is the database
+ * DataManager.FetchDataDriver (LabelEditor) opens for a text data source: a folder is the database
  * (DefaultDir=), each comma-separated file in it a table, read through unixODBC.
  * Written from that caller. It runs the two statements the caller sends,
  *   select count(*) from "file";   and   select * from "file";
