@@ -60,7 +60,7 @@ namespace LabelEditor
         /// not exist. A name stored in a file called "exis" beside the image makes every image in
         /// that folder share one subfolder under CacheTemp in the current directory.
         /// </summary>
-        public string ProjectFileToImage1(string fileName)
+        public string ImageFileToThumbnail(string fileName)
         {
             if (File.Exists(fileName))
             {
@@ -91,35 +91,35 @@ namespace LabelEditor
 
                 string filename = Path.GetFileName(fileName);
                 FileInfo fileInfo = new FileInfo(fileName);
-                string time = fileInfo.CreationTime.ToString("yyyyMMddHHmmssfff");
-                string time2 = fileInfo.LastWriteTime.ToString("yyyyMMddHHmmssfff");
+                string createdTime = fileInfo.CreationTime.ToString("yyyyMMddHHmmssfff");
+                string writtenTime = fileInfo.LastWriteTime.ToString("yyyyMMddHHmmssfff");
 
                 // The creation and last-write times give 17 digits each. For logo.png, the cache
                 // file is named from those 34 digits followed by "logo.jpg". Editing or replacing
                 // the source changes the name, so a new thumbnail is built.
-                string ideded = time + time2 + filename;
+                string cacheName = createdTime + writtenTime + filename;
 
                 string toPath = Environment.CurrentDirectory + "\\CacheTemp\\" + directory + "\\";
 
-                string ss = Path.GetFileNameWithoutExtension(ideded) + ".jpg";
+                string thumbnailName = Path.GetFileNameWithoutExtension(cacheName) + ".jpg";
 
 
                 // A cached file is trusted by name alone. The source is decoded again only on a
                 // cache miss.
-                if (!File.Exists(toPath + ss))
+                if (!File.Exists(toPath + thumbnailName))
                 {
                     if (!Directory.Exists(toPath))
                     {
                         Directory.CreateDirectory(toPath);
                     }
-                    // GetThumbnailfile writes the thumbnail to toPath + ss, and its return value
-                    // is passed through as the thumbnail path.
-                    return CommonLibrary.Comm.ImageUtils.GetThumbnailfile(new Bitmap(fileName), 100, 100, toPath + ss, 20);
+                    // GetThumbnailfile writes the thumbnail to toPath + thumbnailName, and its return
+                    // value is passed through as the thumbnail path.
+                    return CommonLibrary.Comm.ImageUtils.GetThumbnailfile(new Bitmap(fileName), 100, 100, toPath + thumbnailName, 20);
 
                 }
                 else
                 {
-                    return toPath + ss;
+                    return toPath + thumbnailName;
                 }
 
 
@@ -169,7 +169,7 @@ namespace LabelEditor
                             UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
                             // Thumbnails are built synchronously per PNG, so the first open with
                             // an empty cache writes one JPEG for every file.
-                            string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
+                            string path = ImageFileToThumbnail(AppDomain.CurrentDomain.BaseDirectory + file);
                             item.nFilePath = path;
                             item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
                             xLogoListView.xItemsList.Items.Add(item);
@@ -194,7 +194,7 @@ namespace LabelEditor
                     foreach (string file in Directory.GetFileSystemEntries(folder, "*.png"))
                     {
                         UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
-                        string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
+                        string path = ImageFileToThumbnail(AppDomain.CurrentDomain.BaseDirectory + file);
                         item.nFilePath = path;
                         item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
 
@@ -217,7 +217,7 @@ namespace LabelEditor
                     foreach (string file in Directory.GetFileSystemEntries(folder, "*.png"))
                     {
                         UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
-                        string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
+                        string path = ImageFileToThumbnail(AppDomain.CurrentDomain.BaseDirectory + file);
                         item.nFilePath = path;
                         item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
 
@@ -317,7 +317,7 @@ namespace LabelEditor
                 foreach (string file in Directory.GetFileSystemEntries(folderPath + "\\Logo\\" + xLogoListView.xGroupList.SelectedItem.ToString(), "*.png"))
                 {
                     UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
-                    string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
+                    string path = ImageFileToThumbnail(AppDomain.CurrentDomain.BaseDirectory + file);
                     item.nFilePath = path;
                     item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
                     xLogoListView.xItemsList.Items.Add(item);
@@ -357,7 +357,7 @@ namespace LabelEditor
                 foreach (string file in Directory.GetFileSystemEntries(folderPath + "\\Symbol\\" + xSymbolListView.xGroupList.SelectedItem.ToString(), "*.png"))
                 {
                     UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
-                    string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
+                    string path = ImageFileToThumbnail(AppDomain.CurrentDomain.BaseDirectory + file);
                     item.nFilePath = path;
                     item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
                     xSymbolListView.xItemsList.Items.Add(item);
@@ -392,7 +392,7 @@ namespace LabelEditor
                 foreach (string file in Directory.GetFileSystemEntries(folderPath + "\\Decoration\\" + xDecorationListView.xGroupList.SelectedItem.ToString(), "*.png"))
                 {
                     UcInsertImage.ListItemClass item = new UcInsertImage.ListItemClass();
-                    string path = ProjectFileToImage1(AppDomain.CurrentDomain.BaseDirectory + file);
+                    string path = ImageFileToThumbnail(AppDomain.CurrentDomain.BaseDirectory + file);
                     item.nFilePath = path;
                     item.FilePath = AppDomain.CurrentDomain.BaseDirectory + file;
 

@@ -214,12 +214,12 @@ namespace LabelEditor
 
                 // The rendered bitmap is cloned before it is returned. The collections below then
                 // run right after each render.
-                ImageSource img1 = renderbitmap.Clone();
+                ImageSource image = renderbitmap.Clone();
 
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
                 GC.Collect();
-                return img1;
+                return image;
             }
         }
 
@@ -227,7 +227,7 @@ namespace LabelEditor
         /// Returns the path of a cached 480x300 jpg thumbnail for a .wdf file, rendering it only
         /// when the cache entry is missing or stale. The cache table is updated in place.
         /// </summary>
-        public string ProjectFileToImage1(string fileName,ref Hashtable modifyha)
+        public string ProjectFileToThumbnail(string fileName,ref Hashtable thumbnailTable)
         {
             var dir = Path.GetDirectoryName(fileName);
             string guid = "";
@@ -268,24 +268,24 @@ namespace LabelEditor
             // Cache entries are keyed by the .wdf file name alone and hold an ArrayList of [jpg
             // file name, time the thumbnail was rendered]. An entry of any other shape is ignored
             // and the thumbnail is rendered again.
-            if (modifyha != null && modifyha.Contains(fn))
+            if (thumbnailTable != null && thumbnailTable.Contains(fn))
             {
-                if (modifyha[fn] is ArrayList)
+                if (thumbnailTable[fn] is ArrayList)
                 {
-                    ArrayList value = (ArrayList)modifyha[fn];
+                    ArrayList value = (ArrayList)thumbnailTable[fn];
                
                     if (value.Count == 2)
                     {
-                        DateTime dtFile = CommonLibrary.Comm.Conversion.ToDate(value[1], DateTime.MinValue);
+                        DateTime renderedAt = CommonLibrary.Comm.Conversion.ToDate(value[1], DateTime.MinValue);
                         jpgStr = value[0].ToString();
                         if (File.Exists(diStr + jpgStr))
                         {
                             FileInfo fi = new FileInfo(fileName);
-                            DateTime dtTaH = fi.LastWriteTime;
+                            DateTime lastWrite = fi.LastWriteTime;
                             // The cached jpg is reused only while it still exists and was rendered
                             // no earlier than the template's last write time. Editing the template
                             // makes it newer, so the thumbnail is rebuilt.
-                            if (dtFile >= dtTaH)
+                            if (renderedAt >= lastWrite)
                             {
                                 return diStr + jpgStr;
                             }
@@ -444,9 +444,9 @@ namespace LabelEditor
 
                 // The table arrives by ref so a null table can be created here and handed back to
                 // the caller for saving.
-                if (modifyha == null)
+                if (thumbnailTable == null)
                 {
-                    modifyha = new Hashtable();
+                    thumbnailTable = new Hashtable();
                 }
 
                 ArrayList value = new ArrayList();
@@ -455,13 +455,13 @@ namespace LabelEditor
                 // check above compares against.
                 value.Add(System.DateTime.Now);
 
-                if (modifyha.Contains(fn))
+                if (thumbnailTable.Contains(fn))
                 {
-                    modifyha[fn] = value;
+                    thumbnailTable[fn] = value;
                 }
                 else
                 {
-                    modifyha.Add(fn, value);
+                    thumbnailTable.Add(fn, value);
                 }
 
                 renderbitmap = null;
@@ -536,18 +536,18 @@ namespace LabelEditor
 
                 // One thumbnail table per group folder is loaded once, filled while every .wdf
                 // file is processed, then saved once at the end.
-                Hashtable thumbnaiHa = IOHelper.GetHashTableByDat(filePath);
+                Hashtable thumbnailTable = IOHelper.GetHashTableByDat(filePath);
                 foreach (string newFile in Directory.GetFileSystemEntries(fold, "*.wdf"))
                 {
                     ListItemClass item = new ListItemClass();
-                    item.ImageFileName = ProjectFileToImage1(newFile,ref thumbnaiHa);
+                    item.ImageFileName = ProjectFileToThumbnail(newFile,ref thumbnailTable);
                     item.Name = System.IO.Path.GetFileName(newFile);
                     item.FilePath = newFile;
 
                     xTemplateItemsList.Items.Add(item);
                 }
 
-                IOHelper.SaveHashTableByDat(filePath, thumbnaiHa);
+                IOHelper.SaveHashTableByDat(filePath, thumbnailTable);
 
             }
         }

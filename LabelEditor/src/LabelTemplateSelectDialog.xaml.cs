@@ -65,7 +65,7 @@ namespace LabelEditor
                     foreach (var file in filelist)
                     {
                         ListItemClass listItemClass = new ListItemClass();
-                        listItemClass.ImageFileName = ProjectFileToImage1(file, ref hashtable);
+                        listItemClass.ImageFileName = ProjectFileToThumbnail(file, ref hashtable);
                         listItemClass.Name = System.IO.Path.GetFileName(file);
                         listItemClass.FilePath = file;
                         xTemplateItemsList.Items.Add(listItemClass);
@@ -86,8 +86,8 @@ namespace LabelEditor
                         System.Windows.MessageBox.Show(code);
                         return;
                     }
-                    object obj = apiLink.GetDataValue<ArrayList>("", null);
-                    foreach (var item in obj as ArrayList)
+                    ArrayList templates = apiLink.GetDataValue<ArrayList>("", null);
+                    foreach (var item in templates)
                     {
                         var imgItemArray = ApiDictionaryHelp.GetDicTionary(item);
                         if (imgItemArray != null)
@@ -221,7 +221,7 @@ namespace LabelEditor
 
         private void Root_Load()
         {
-            ObservableCollection<ParentItem> obj = new ObservableCollection<ParentItem>();
+            ObservableCollection<ParentItem> roots = new ObservableCollection<ParentItem>();
             ObservableCollection<BaseItem> localNote = new ObservableCollection<BaseItem>();
             var folder =  Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName +
 				(System.Globalization.CultureInfo.CurrentCulture.Name.Equals("en-US") ? "\\TemplateEN" : "\\Template");
@@ -237,25 +237,25 @@ namespace LabelEditor
                 });
             }
 			}
-            obj.Add(new LocalFileNote()
+            roots.Add(new LocalFileNote()
             {
                 child = localNote
             });
-            obj.Add(PublicCategory);//公共模板
-            obj.Add(PrivateCategory);//私有模板
+            roots.Add(PublicCategory);//公共模板
+            roots.Add(PrivateCategory);//私有模板
 
             //设置更新
-            ObservableCollection<BaseItem> set = new ObservableCollection<BaseItem>()
+            ObservableCollection<BaseItem> setupChildren = new ObservableCollection<BaseItem>()
 			{
 				new setupForUpdateNode()
             };
-            obj.Add(new setupNode()
+            roots.Add(new setupNode()
             {
-                child = set,
+                child = setupChildren,
                 IsExpanded = true
             });
 
-            treeView.ItemsSource = obj;
+            treeView.ItemsSource = roots;
         }
 
         public void publicCategoryNoteExpandedEvent(bool IsExpanded, BaseItem itemObj)
@@ -273,15 +273,15 @@ namespace LabelEditor
                     ObservableCollection<BaseItem> child = new ObservableCollection<BaseItem>();
                     for (int j = 0; j < childlist.Count; j++)
                     {
-                        Dictionary<string, object> temp2 = ApiDictionaryHelp.GetDicTionary(childlist[j]);
+                        Dictionary<string, object> category = ApiDictionaryHelp.GetDicTionary(childlist[j]);
 
                         publicCategoryNote note2 = new publicCategoryNote()
                         {
-                            name = Conversion.ToString(temp2["classification_name"], ""),
-                            classification_id = Conversion.ToInt(temp2["classification_id"], -1),
-                            parent_id = Conversion.ToInt(temp2["parent_id"], -1)
+                            name = Conversion.ToString(category["classification_name"], ""),
+                            classification_id = Conversion.ToInt(category["classification_id"], -1),
+                            parent_id = Conversion.ToInt(category["parent_id"], -1)
                         };
-                        if (temp2["children"] != null && temp2["children"] is ArrayList && ((ArrayList)temp2["children"]).Count > 0)
+                        if (category["children"] != null && category["children"] is ArrayList && ((ArrayList)category["children"]).Count > 0)
                         {
                             note2.child = new ObservableCollection<BaseItem>()
                             {
@@ -304,17 +304,17 @@ namespace LabelEditor
             {
                 for (int i = 0; i < sublist.Count; i++)
                 {
-                    Dictionary<string, object> temp = ApiDictionaryHelp.GetDicTionary(sublist[i]);
-                    int id = Conversion.ToInt(temp["classification_id"], -1);
-                    if (temp["children"] != null && temp["children"] is ArrayList && ((ArrayList)temp["children"]).Count > 0)
+                    Dictionary<string, object> category = ApiDictionaryHelp.GetDicTionary(sublist[i]);
+                    int id = Conversion.ToInt(category["classification_id"], -1);
+                    if (category["children"] != null && category["children"] is ArrayList && ((ArrayList)category["children"]).Count > 0)
                     {
                         if (id == findid)
                         {
-                            return (ArrayList)temp["children"];
+                            return (ArrayList)category["children"];
                         }
                         else
                         {
-                            var child = publicCategoryNoteFindChildById(findid, (ArrayList)temp["children"]);
+                            var child = publicCategoryNoteFindChildById(findid, (ArrayList)category["children"]);
                             if (child != null)
                             {
                                 return child;
@@ -331,23 +331,23 @@ namespace LabelEditor
             if (PublicCategory.jsonobj == null)
             {
 
-                ApiDictionary obj = new ApiDictionary(ApiLink.getPublicCategory());
-                ArrayList temp = obj.GetDataValue<ArrayList>("", null);
+                ApiDictionary apiLink = new ApiDictionary(ApiLink.getPublicCategory());
+                ArrayList categories = apiLink.GetDataValue<ArrayList>("", null);
                 // 请求失败或无数据：保留加载中节点，下次展开再取
-                if (temp == null)
+                if (categories == null)
                     return;
                 ObservableCollection<BaseItem> child = new ObservableCollection<BaseItem>();
-                for (int i = 0; i < temp.Count; i++)
+                for (int i = 0; i < categories.Count; i++)
                 {
-                    Dictionary<string, object> temp2 = obj.GetDicTionary(temp[i]);
+                    Dictionary<string, object> category = apiLink.GetDicTionary(categories[i]);
 
                     publicCategoryNote note = new publicCategoryNote()
                     {
-                        name = Conversion.ToString(temp2["classification_name"], ""),
-                        classification_id = Conversion.ToInt(temp2["classification_id"], -1),
-                        parent_id = Conversion.ToInt(temp2["parent_id"], -1)
+                        name = Conversion.ToString(category["classification_name"], ""),
+                        classification_id = Conversion.ToInt(category["classification_id"], -1),
+                        parent_id = Conversion.ToInt(category["parent_id"], -1)
                     };
-                    if (temp2["children"] != null && temp2["children"] is ArrayList)
+                    if (category["children"] != null && category["children"] is ArrayList)
                     {
                         note.child = new ObservableCollection<BaseItem>()
                         {
@@ -360,7 +360,7 @@ namespace LabelEditor
                     child.Add(note);
                 }
                 PublicCategory.child = child;
-                PublicCategory.jsonobj = temp;
+                PublicCategory.jsonobj = categories;
             }
         }
 
@@ -372,7 +372,7 @@ namespace LabelEditor
         /// </summary>
         /// <param name="fileName"></param>
         /// <returns></returns>
-        public string ProjectFileToImage1(string fileName, ref Hashtable modifyha)
+        public string ProjectFileToThumbnail(string fileName, ref Hashtable thumbnailTable)
         {
             string mainfolder = System.IO.Path.GetDirectoryName(fileName);
             string checkfile = mainfolder + "\\exis";
@@ -401,13 +401,13 @@ namespace LabelEditor
                 Directory.CreateDirectory(folder);
             }
 
-            if (modifyha != null && modifyha.Contains(shortname) && modifyha[shortname] is ArrayList)
+            if (thumbnailTable != null && thumbnailTable.Contains(shortname) && thumbnailTable[shortname] is ArrayList)
             {
-                ArrayList arr = (ArrayList)modifyha[shortname];
-                if (arr.Count == 2)
+                ArrayList entry = (ArrayList)thumbnailTable[shortname];
+                if (entry.Count == 2)
                 {
-                    DateTime cachedatetime = Conversion.ToDate(arr[1], DateTime.MinValue);
-                    tagfilename = arr[0].ToString();
+                    DateTime cachedatetime = Conversion.ToDate(entry[1], DateTime.MinValue);
+                    tagfilename = entry[0].ToString();
                     if (File.Exists(folder + tagfilename))
                     {
                         FileInfo fi = new FileInfo(fileName);
@@ -420,9 +420,9 @@ namespace LabelEditor
                 }
             }
 
-            System.Windows.Controls.Canvas _card = new System.Windows.Controls.Canvas();
-            _card.Background = System.Windows.Media.Brushes.White;
-            using (var ci = new OverrideBusyCursor())
+            System.Windows.Controls.Canvas canvas = new System.Windows.Controls.Canvas();
+            canvas.Background = System.Windows.Media.Brushes.White;
+            using (var busyCursor = new OverrideBusyCursor())
             {
                 if (!System.IO.File.Exists(fileName))
                     return null;
@@ -430,7 +430,7 @@ namespace LabelEditor
                 ArrayList objs = null;
 
                 LabelProperty lbprop = null;
-                DataManager datafile = null;
+                DataManager dataManager = null;
                 try
                 {
                         using (System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(new System.IO.StreamReader(fileName)))
@@ -449,22 +449,22 @@ namespace LabelEditor
                                 }
                                 else if (item is DataManager)
                                 {
-                                    if (datafile != null)
+                                    if (dataManager != null)
                                         throw new InvalidDataException();
-                                    datafile = item as DataManager;
+                                    dataManager = item as DataManager;
                                 }
                             }
                         }
                 }
                 catch (System.Windows.Markup.XamlParseException ex)
                 {
-                    ci.Dispose();
+                    busyCursor.Dispose();
                     MyMessageBox.Show(this, string.Format((string)Application.Current.Resources["LoadFileParseError"], ex.LineNumber, ex.LinePosition), MessageBoxButton.OK, MessageBoxImage.Error);
                     return null;
                 }
                 catch (Exception)
                 {
-                    ci.Dispose();
+                    busyCursor.Dispose();
                     MyMessageBox.Show(this, (string)Application.Current.Resources["LoadFileUnknownError"], MessageBoxButton.OK, MessageBoxImage.Error);
                     return null;
                 }
@@ -472,9 +472,9 @@ namespace LabelEditor
                 // 无LabelProperty时与打开文件一样用缺省属性
                 if (lbprop == null)
                     lbprop = new LabelProperty();
-                _card.Width = lbprop.LabelWidth * 300.0 / 25.4;
-                _card.Height = lbprop.LabelHeight * 300.0 / 25.4;
-                _card.SnapsToDevicePixels = true;
+                canvas.Width = lbprop.LabelWidth * 300.0 / 25.4;
+                canvas.Height = lbprop.LabelHeight * 300.0 / 25.4;
+                canvas.SnapsToDevicePixels = true;
 
                 foreach (object obj in objs)
                 {
@@ -496,7 +496,7 @@ namespace LabelEditor
                             if (content is IOpenAsBag)
                                 ((IOpenAsBag)content).SetSuperFileNameForOpenBag(mainfolder);
 
-                            _card.Children.Add(designerItem);
+                            canvas.Children.Add(designerItem);
                             content.EndInit();
                             designerItem.UpdateLayout();
                         }
@@ -508,7 +508,7 @@ namespace LabelEditor
                 vb.Stretch = Stretch.Fill;
                 vb.Width = 480;
                 vb.Height = 300;
-                vb.Child = _card;
+                vb.Child = canvas;
 
                 var rtb = new RenderTargetBitmap((int)vb.Width, (int)vb.Height, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
 
@@ -532,18 +532,18 @@ namespace LabelEditor
                 ImageUtils.SaveBitmap(rtb, folder + tagfilename, 10, false);
                 rtb = null;
 
-                if (modifyha == null)
-                    modifyha = new Hashtable();
-                ArrayList ctemp = new ArrayList();
-                ctemp.Add(tagfilename);
-                ctemp.Add(DateTime.Now);
-                if (modifyha.Contains(shortname))
+                if (thumbnailTable == null)
+                    thumbnailTable = new Hashtable();
+                ArrayList entry = new ArrayList();
+                entry.Add(tagfilename);
+                entry.Add(DateTime.Now);
+                if (thumbnailTable.Contains(shortname))
                 {
-                    modifyha[shortname] = ctemp;
+                    thumbnailTable[shortname] = entry;
                 }
                 else
                 {
-                    modifyha.Add(shortname, ctemp);
+                    thumbnailTable.Add(shortname, entry);
                 }
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
