@@ -52,7 +52,7 @@ namespace LabelEditor
 
         public static readonly DependencyProperty ValueProperty =
             DependencyProperty.Register("Value", typeof(double), typeof(DecimalUpDown),
-                (PropertyMetadata)new UIPropertyMetadata(0.0, new PropertyChangedCallback(OnInterValueChanged)));
+                new UIPropertyMetadata(0.0, new PropertyChangedCallback(OnInterValueChanged)));
 
         [Category("Numeric"), Browsable(true), EditorBrowsable(EditorBrowsableState.Always)]
         [Description("当前值。")]
@@ -64,7 +64,7 @@ namespace LabelEditor
 
         public static readonly DependencyProperty ChangeStepProperty =
             DependencyProperty.Register("ChangeStep", typeof(int), typeof(DecimalUpDown),
-                (PropertyMetadata)new UIPropertyMetadata(1, new PropertyChangedCallback(OnFormatChanged)));
+                new UIPropertyMetadata(1, new PropertyChangedCallback(OnFormatChanged)));
 
         [Category("Numeric"), Browsable(true), EditorBrowsable(EditorBrowsableState.Always)]
         [Description("走一步的步长。")]
@@ -80,7 +80,7 @@ namespace LabelEditor
         /// </summary>
         public static readonly DependencyProperty MinValueProperty =
            DependencyProperty.Register("MinValue", typeof(double), typeof(DecimalUpDown),
-               (PropertyMetadata)new UIPropertyMetadata(0.0, new PropertyChangedCallback(OnFormatChanged)));
+               new UIPropertyMetadata(0.0, new PropertyChangedCallback(OnFormatChanged)));
         [Category("Numeric"), Browsable(true), EditorBrowsable(EditorBrowsableState.Always)]
         [Description("最小值。")]
         public double MinValue
@@ -92,7 +92,7 @@ namespace LabelEditor
 
         public static readonly DependencyProperty UnitProperty =
                DependencyProperty.Register("Unit", typeof(string), typeof(DecimalUpDown),
-                   (PropertyMetadata)new UIPropertyMetadata("", new PropertyChangedCallback(OnFormatChanged)));
+                   new UIPropertyMetadata("", new PropertyChangedCallback(OnFormatChanged)));
         [Category("Numeric"), Browsable(true), EditorBrowsable(EditorBrowsableState.Always)]
         [Description("單位。")]
         public string Unit
@@ -103,7 +103,7 @@ namespace LabelEditor
 
         public static readonly DependencyProperty MaxValueProperty =
           DependencyProperty.Register("MaxValue", typeof(double), typeof(DecimalUpDown),
-              (PropertyMetadata)new UIPropertyMetadata(9999.0, new PropertyChangedCallback(OnFormatChanged)));
+              new UIPropertyMetadata(9999.0, new PropertyChangedCallback(OnFormatChanged)));
         [Category("Numeric"), Browsable(true), EditorBrowsable(EditorBrowsableState.Always)]
         [Description("最大值。")]
         public double MaxValue
@@ -114,7 +114,7 @@ namespace LabelEditor
 
         public static readonly DependencyProperty DecimalDigitsProperty =
           DependencyProperty.Register("DecimalDigits", typeof(int), typeof(DecimalUpDown),
-              (PropertyMetadata)new UIPropertyMetadata(0, new PropertyChangedCallback(OnFormatChanged)));
+              new UIPropertyMetadata(0, new PropertyChangedCallback(OnFormatChanged)));
         [Category("Numeric"), Browsable(true), EditorBrowsable(EditorBrowsableState.Always)]
         [Description("小数位数。")]
         public int DecimalDigits
@@ -134,7 +134,7 @@ namespace LabelEditor
             // The 0.1 away from zero keeps truncation to long in ValueToString from losing a unit to
             // floating error: 12.34 * 100 is 1233.99…, becomes 1234.09, and shows as "12.34".
             // Without decimal digits nothing is truncated, so nothing is added.
-            set { this.Value = (double)(value * Math.Pow(10, this.DecimalDigits) + (this.DecimalDigits > 0 ? (value < 0 ? -0.1 : 0.1) : 0)); }
+            set { this.Value = value * Math.Pow(10, this.DecimalDigits) + (this.DecimalDigits > 0 ? (value < 0 ? -0.1 : 0.1) : 0); }
         }
 
         /// <summary>
@@ -275,11 +275,11 @@ namespace LabelEditor
             }
             // Scales typed text into stored units, for example "1.5" with 2 digits gives 150, plus
             // 0.1 away from zero for the same truncation reason as RealValue.
-            for (double num = (double)this.DecimalDigits; num > 0.0; num -= 1.0)
+            for (double num = this.DecimalDigits; num > 0.0; num -= 1.0)
             {
                 result *= 10.0;
             }
-            value = (double)(result + (result < 0 ? -0.1 : 0.1));
+            value = result + (result < 0 ? -0.1 : 0.1);
             return true;
         }
 
