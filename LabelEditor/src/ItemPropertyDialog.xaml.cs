@@ -45,7 +45,7 @@ namespace LabelEditor
         {
             // Both flags start true, so a data type not listed here always passes.
             bool shownDataLengthIsRight = true;
-            bool txtShownData = true;
+            bool shownDataEnabled = true;
             switch (ucPropData.cboDataType.GetSelectedTag<DataType>())
             {
                 case DataType.Const:
@@ -55,14 +55,14 @@ namespace LabelEditor
                         &&this.item!=null&&this.item.Content!=null&&this.item.Content is LabelEditor.Objects.Barcode1DEncoding)
                     {
                         shownDataLengthIsRight = false;
-                        txtShownData = true;
+                        shownDataEnabled = true;
                     }
 
                     break;
                 case DataType.Database:
                     if (ucPropData.cboFieldName.Items == null || ucPropData.cboFieldName.Items.Count <= 0 || !ucPropData.cboFieldName.IsEnabled || ucPropData.cboFieldName.SelectedIndex < 0)
                     {
-                        txtShownData = shownDataLengthIsRight = false;
+                        shownDataEnabled = shownDataLengthIsRight = false;
                         ucPropData.lblErr.Content = Application.Current.Resources["noneData"].ToString();
                     }
                     break;
@@ -73,13 +73,13 @@ namespace LabelEditor
                         || !ucPropData.cboVariableName.IsEnabled || ucPropData.cboVariableName.SelectedIndex < 0
                         || ((ComboBoxItem)ucPropData.cboVariableName.SelectedItem).DataContext.ToString() == Application.Current.Resources["None"].ToString())
                     {
-                        txtShownData = shownDataLengthIsRight = false;
+                        shownDataEnabled = shownDataLengthIsRight = false;
                         ucPropData.lblErr.Content = Application.Current.Resources["noneData"].ToString();
                     }
                     break;
             }
 
-            ucPropData.txtShownData.IsEnabled =txtShownData;
+            ucPropData.txtShownData.IsEnabled =shownDataEnabled;
             if (!shownDataLengthIsRight)
             {
                 ucPropData.lblErr.Visibility = System.Windows.Visibility.Visible;
@@ -286,8 +286,8 @@ namespace LabelEditor
 
 
 
-                         bool   isNaN = Regex.IsMatch(shownData, charPattern);
-                        if (!isNaN)
+                         bool   isValid = Regex.IsMatch(shownData, charPattern);
+                        if (!isValid)
                         {
                             propData.lblErr.Content = Application.Current.Resources["inputDataIscharNumner"].ToString();
                             propData.lblErr.Visibility = System.Windows.Visibility.Visible;
