@@ -373,9 +373,9 @@ namespace LabelEditor
                 {
                     //  +0.1 here is to trim down those really close to zero.
                     this.txtLabelWidth.Text = MyLengthHelper.ToString(Math.Round(
-                        (double)backgroundImage.PixelWidth / ImageFileDpiX * 25.4 + 0.1));
+                        backgroundImage.PixelWidth / ImageFileDpiX * 25.4 + 0.1));
                     this.txtLabelHeight.Text = MyLengthHelper.ToString(Math.Round(
-                        (double)backgroundImage.PixelHeight / ImageFileDpiY * 25.4 + 0.1));
+                        backgroundImage.PixelHeight / ImageFileDpiY * 25.4 + 0.1));
                 }
             }
             catch
@@ -485,21 +485,20 @@ namespace LabelEditor
         /// not feed back. Text that is not a positive integer is ignored. For example, with a
         /// stored size of 100x50, typing 60 for the width sets the height to floor(30.0) = 30.
         /// </summary>
-        private void content_TextChanged1(object sender, TextChangedEventArgs e)
+        private void size_TextChanged(object sender, TextChangedEventArgs e)
         {
             this.contentChanged = true;
 
 
             if (this.isScaleCh.IsChecked == true)
             {
-                MyTextBox obj1 = (MyTextBox)e.Source;
-                MyTextBox obj2 = (MyTextBox)e.Source;
+                MyTextBox textBox = (MyTextBox)e.Source;
 
                 double widthTmp = 0;
                 double heightTmp = 0;
-                if (this.txtLabelWidth.IsFocused && obj1.Name == this.txtLabelWidth.Name)
+                if (this.txtLabelWidth.IsFocused && textBox.Name == this.txtLabelWidth.Name)
                 {
-                    widthTmp = CommonLibrary.Comm.Conversion.ToInt(obj1.Text, -1);
+                    widthTmp = CommonLibrary.Comm.Conversion.ToInt(textBox.Text, -1);
                     if (widthTmp > 0)
                     {
                         heightTmp = Math.Floor(widthTmp / this.labelProperty.LabelWidth * this.labelProperty.LabelHeight);
@@ -509,9 +508,9 @@ namespace LabelEditor
                 }
                 else
                 {
-                    if (this.txtLabelHeight.IsFocused && obj1.Name == this.txtLabelHeight.Name)
+                    if (this.txtLabelHeight.IsFocused && textBox.Name == this.txtLabelHeight.Name)
                     {
-                        heightTmp = CommonLibrary.Comm.Conversion.ToInt(obj1.Text, -1);
+                        heightTmp = CommonLibrary.Comm.Conversion.ToInt(textBox.Text, -1);
                         if (heightTmp > 0)
                         {
                             widthTmp = Math.Floor(heightTmp / this.labelProperty.LabelHeight * this.labelProperty.LabelWidth);
@@ -543,7 +542,7 @@ namespace LabelEditor
                 return;
             }
 
-            this.content_TextChanged1(sender, e);
+            this.size_TextChanged(sender, e);
 
             // This does not downgrade state 2, which would drop the pending size reset from a new
             // image.
