@@ -440,7 +440,7 @@ namespace LabelEditor
                         jpgStr = Path.GetFileNameWithoutExtension(fn) + System.DateTime.Now.ToString("yyyyMMddHHmmssffff") + ".jpg";
                     }
                 }
-                ImageUtils.SaveBitmap(renderbitmap as BitmapSource,diStr + jpgStr, 10, false);
+                ImageUtils.SaveBitmap(renderbitmap,diStr + jpgStr, 10, false);
 
                 // The table arrives by ref so a null table can be created here and handed back to
                 // the caller for saving.
