@@ -354,9 +354,9 @@ namespace LabelEditor
         }
         public bool CacheData(int startRow, int maxRows)
         {
-            // info stays null on every early return, so the finally block then stops any file
-            // watcher.
-            string info = null;
+            // watchedFile stays null on every early return, so the finally block then stops any
+            // file watcher.
+            string watchedFile = null;
             try
             {
                 if (ExternalDataType == ExternalDataType.None) return false;
@@ -370,7 +370,7 @@ namespace LabelEditor
                 // the window ends at the last row, and sets the real row count.
                 DataTable newTable = FetchData(ExternalDataType, fileName, DataTableDesc.Name, ref startRow, maxRows, sourceTypeDesc, null, ref totalRows);
                 // For files this is the file path, which the finally block watches for changes.
-                info = sourceTypeDesc.Database;
+                watchedFile = sourceTypeDesc.Database;
                 if (newTable == null) return false;
 
                 ArrayList fields = new ArrayList();
@@ -413,7 +413,7 @@ namespace LabelEditor
             {
                 // The watcher is restarted on every call, even on failure. A null or empty path
                 // removes it.
-                StartFileWatcher(info);
+                StartFileWatcher(watchedFile);
             }
         }
 
