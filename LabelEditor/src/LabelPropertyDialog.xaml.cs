@@ -271,9 +271,9 @@ namespace LabelEditor
 
                 // TimeSpan takes seconds and milliseconds separately. For example, 2500 becomes 2
                 // s + 500 ms, and 10 becomes 0 s + 10 ms.
-                int milliseconds1 = milliseconds % 1000;
+                int millisecondPart = milliseconds % 1000;
                 int seconds = milliseconds / 1000;
-                this.previewTimer.Interval = new TimeSpan(0, 0, 0, seconds, milliseconds1);
+                this.previewTimer.Interval = new TimeSpan(0, 0, 0, seconds, millisecondPart);
                 this.previewTimer.Start();
             }
         }
