@@ -596,9 +596,9 @@ namespace LabelEditor
             {
                 value = MinZoomRate;
             }
-            else if (value > 5.0)
+            else if (value > MaxZoomRate)
             {
-                value = 5.0;
+                value = MaxZoomRate;
             }
             // Truncates to two decimals so later equality checks and the zoom grid compare stable
             // values. For example, 1.2399 becomes 1.23.
@@ -643,7 +643,7 @@ namespace LabelEditor
 
         public void ViewZoomInExecuted()
         {
-            if (ViewZoomRate < 5.0 - 0.001)
+            if (ViewZoomRate < MaxZoomRate - 0.001)
             {
                 bool isChanged = false;
                 double currentZoom = ViewZoomRate;
@@ -681,7 +681,7 @@ namespace LabelEditor
 
         private void ViewZoomIn_Enabled(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = ViewZoomRate < 5.0 - 0.001;
+            e.CanExecute = ViewZoomRate < MaxZoomRate - 0.001;
         }
 
         private void ViewZoomOut_Executed(object sender, ExecutedRoutedEventArgs e)
