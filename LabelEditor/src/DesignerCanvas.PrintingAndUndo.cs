@@ -70,15 +70,15 @@ namespace LabelEditor
 
         private void PtPrint(PrintJobSetting jobSetting)
         {
-            string savepath = DateTime.Now.ToString();
+            string startTime = DateTime.Now.ToString();
             lastPrintJobSetting = jobSetting;
-            using (var DoNothing = new OverrideBusyCursor(false))
+            using (new OverrideBusyCursor(false))
             {
                 var displayItemsView = new ArrayList();
-                foreach (var desinner in this.Children)
+                foreach (var child in this.Children)
                 {
-                    if (desinner is DesignerItem && (desinner as DesignerItem).IsPrint)
-                        displayItemsView.Add(desinner);
+                    if (child is DesignerItem && (child as DesignerItem).IsPrint)
+                        displayItemsView.Add(child);
                 }
                 // This holds the surface's own items. After printing, the values that were
                 // advanced are copied back into them by index, which only works when the cloned
@@ -102,7 +102,7 @@ namespace LabelEditor
 
                 // The current data row is saved as the value to restore later. A value of -1 means
                 // there is no data source or no cached rows, and every row step below is skipped.
-                int thecurrentno = (theDataManager != null && theDataManager.CacheCount > 0) ? theDataManager.CurrentRow : -1;
+                int savedRow = (theDataManager != null && theDataManager.CacheCount > 0) ? theDataManager.CurrentRow : -1;
 
                 List<PrintItemCache> itemCaches = null;
 
@@ -111,14 +111,14 @@ namespace LabelEditor
                     jobSetting.PrinterSetting.ChangePrintParameters(false);
                     // The progress window belongs to this window, so it stays above it.
                     jobSetting.PtPrintFactory.ParentWindow = Window.GetWindow(this);
-                    double thecurrentdpiX = jobSetting.PtPrintFactory.GetAsbPtPrint(false).getDpiX(this);
-                    double thecurrentdpiY = jobSetting.PtPrintFactory.GetAsbPtPrint(false).getDpiY(this);
+                    double dpiX = jobSetting.PtPrintFactory.GetAsbPtPrint(false).getDpiX(this);
+                    double dpiY = jobSetting.PtPrintFactory.GetAsbPtPrint(false).getDpiY(this);
 
-                    SetLabelDpi(thecurrentdpiX, thecurrentdpiY);
+                    SetLabelDpi(dpiX, dpiY);
                     // Undo logging is turned off while the print pass drives data rows and serial
                     // numbers forward, so none of those changes land in the undo chain.
                     EnableLogUndoInfo(false);
-                    if (thecurrentno >= 0)
+                    if (savedRow >= 0)
                     {
                         // StartRecNo counts from 1 while the data manager counts from 0. Rows are
                         // cached for all pages first, so the MoveNext calls below stay inside the
@@ -126,15 +126,15 @@ namespace LabelEditor
                         theDataManager.EnsureCache(jobSetting.StartRecNo - 1, jobSetting.JobPages);
                         theDataManager.MoveTo(jobSetting.StartRecNo - 1);
                     }
-                    PixelAlignScaler ps = new PixelAlignScaler(null, thecurrentdpiX, thecurrentdpiY, labelProperty.PrintLandscape);
+                    PixelAlignScaler printScaler = new PixelAlignScaler(null, dpiX, dpiY, labelProperty.PrintLandscape);
 
 
                     itemCaches = new List<PrintItemCache>();
                     // Page images are cached only when more than one page is printed.
-                    bool iscache = (jobSetting.JobPages > 1);
+                    bool cachePages = (jobSetting.JobPages > 1);
                     DataPropertylist.Clear();
 
-                    for (int ncp = 0; ncp < jobSetting.JobPages; ncp++)
+                    for (int page = 0; page < jobSetting.JobPages; page++)
                     {
                         SystemInfo.NotifyChangeSync();
                         // Every page is rendered from a new clone of the previous page's items, so
@@ -150,24 +150,24 @@ namespace LabelEditor
                         foreach (DesignerItem itemView in displayItemsView)
                         {
                             SetSize(itemView, itemView.Width, itemView.Height);
-                            Control cp = itemView.Content as Control;
-                            if (cp != null)
+                            Control control = itemView.Content as Control;
+                            if (control != null)
                             {
                                 // BeginInit and EndInit bracket the scaler change and the data
                                 // refresh so the control is set up once, after it joins the page
                                 // canvas. The content is cast to PixelAlignControl without a
                                 // check, so any Control content must be of that type.
-                                cp.BeginInit();
-                                (cp as PixelAlignControl).PixelAlignScaler = ps;
-                                if (cp is IItemData)
+                                control.BeginInit();
+                                (control as PixelAlignControl).PixelAlignScaler = printScaler;
+                                if (control is IItemData)
                                 {
-                                    var itemData1 = GetItemData(itemView);
-                                    if (itemData1 != null)
-                                        itemData1.UpdateInfoType();
+                                    var itemData = GetItemData(itemView);
+                                    if (itemData != null)
+                                        itemData.UpdateInfoType();
                                 }
-                                if (cp is ObjectTable)
+                                if (control is ObjectTable)
                                 {
-                                    foreach (ObjectTableCell cell in (cp as ObjectTable).Cells)
+                                    foreach (ObjectTableCell cell in (control as ObjectTable).Cells)
                                     {
                                         DesignerItem itemcell = cell.Parent as DesignerItem ?? new DesignerItem() { Content = cell };
                                         DataProperty itemData = GetItemData(itemcell);
@@ -179,12 +179,12 @@ namespace LabelEditor
 
                                 }
 
-                                if (cp is IOpenAsBag && InitialiseOpenCacheTempPath != "")
-                                    ((IOpenAsBag)cp).SetSuperFileNameForOpenBag(InitialiseOpenCacheTempPath);
+                                if (control is IOpenAsBag && InitialiseOpenCacheTempPath != "")
+                                    ((IOpenAsBag)control).SetSuperFileNameForOpenBag(InitialiseOpenCacheTempPath);
 
                                 itemView.IsSelected = false;
                                 canvas.Children.Add(itemView);
-                                cp.EndInit();
+                                control.EndInit();
                                 // Data is applied after EndInit and after the item joins the
                                 // canvas, then layout is forced so the page is measured before it
                                 // is turned into XAML.
@@ -195,9 +195,9 @@ namespace LabelEditor
                         // Advancing only happens between pages, unless the advanced values are to
                         // be saved. In that case the last page also advances, so the saved state
                         // is the next value to print.
-                        if (jobSetting.SaveInfoAfterPrint || (ncp + 1) < jobSetting.JobPages)
+                        if (jobSetting.SaveInfoAfterPrint || (page + 1) < jobSetting.JobPages)
                         {
-                            if (thecurrentno >= 0)
+                            if (savedRow >= 0)
                             {
                                 foreach (DesignerItem itemView in displayItemsView)
                                 {
@@ -285,10 +285,10 @@ namespace LabelEditor
                         string printImgStr = ItemsToXamlContent(GetPrintItems(canvas));
                         AsynPrintItemCache itemCache = new AsynPrintItemCache(jobSetting.PtPrintFactory.GetAsbPtPrint(false), printImgStr, angle, labelProperty)
                         {
-                            IsCache = iscache,
+                            IsCache = cachePages,
                             CanvasWidth = this.Width,
                             CanvasHeight = this.Height,
-                            PixelAlignScaler = ps
+                            PixelAlignScaler = printScaler
                         };
                         // The row is read after the advance above: once this page is sent, the
                         // designer moves to it (MovedataM), so the last page leaves it on the next
@@ -304,18 +304,18 @@ namespace LabelEditor
                         if (HasSequenceData)
                         {
                             // The page index stands in for the serial step count of this page.
-                            itemCache.SequenceDataN = ncp;
+                            itemCache.SequenceDataN = page;
                         }
                         itemCaches.Add(itemCache);
                     }
-                    // With save on, the current row is not put back, because thecurrentno is
+                    // With save on, the current row is not put back, because savedRow is
                     // cleared. The advanced values are copied from the clones to the surface
                     // items, and the undo log is switched back on so this copy can be undone.
                     if (jobSetting.SaveInfoAfterPrint)
                     {
                         //get changed data;
                         EnableLogUndoInfo(true);
-                        thecurrentno = -1;
+                        savedRow = -1;
                         // Values are copied back only when the item counts match, because clones
                         // are matched to the originals by position.
                         if (printItemsView.Count == displayItemsView.Count)
@@ -372,10 +372,10 @@ namespace LabelEditor
                             }
                         }
                     }
-                    else if (thecurrentno >= 0)
+                    else if (savedRow >= 0)
                     {
-                        theDataManager.MoveTo(thecurrentno);
-                        thecurrentno = -1;
+                        theDataManager.MoveTo(savedRow);
+                        savedRow = -1;
                         SystemInfo.NotifyChange(InfoChangeType.DatabaseData);
                     }
                     if (itemCaches.Count > 0)
@@ -393,7 +393,7 @@ namespace LabelEditor
                         {
                             MessageBox.Show((string)Application.Current.Resources["PrintError"]);
                         }
-                        System.Console.WriteLine("打印触发==========================================================" + savepath);
+                        System.Console.WriteLine("打印触发==========================================================" + startTime);
 
                         // Cache files are produced on a background STA thread, since WPF rendering
                         // needs an STA apartment. Being a background thread, it does not keep the
@@ -424,9 +424,9 @@ namespace LabelEditor
                 {
                     // This is reached with a non-negative value only when an exception came before
                     // the restore above. It puts the user's row back after a failed print.
-                    if (thecurrentno >= 0)
+                    if (savedRow >= 0)
                     {
-                        theDataManager.MoveTo(thecurrentno);
+                        theDataManager.MoveTo(savedRow);
                         SystemInfo.NotifyChange(InfoChangeType.DatabaseData);
                     }
 
