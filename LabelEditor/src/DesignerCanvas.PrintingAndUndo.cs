@@ -504,10 +504,8 @@ namespace LabelEditor
 
         public void Save3(PageContent surface)
         {
-            RenderTargetBitmap rtb = new RenderTargetBitmap((int)(377), (int)(226), 96, 96, PixelFormats.Pbgra32);
+            RenderTargetBitmap rtb = new RenderTargetBitmap(377, 226, 96, 96, PixelFormats.Pbgra32);
             rtb.Render(surface);
-
-            string ext2 = Path.GetExtension(@"d:\xxx3.png").ToLower();
 
             BitmapEncoder encoder = new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(rtb));
@@ -523,8 +521,6 @@ namespace LabelEditor
         {
             RenderTargetBitmap rtb = new RenderTargetBitmap((int)(surface.Width), (int)(surface.Height), 96, 96, PixelFormats.Pbgra32);
             rtb.Render(surface);
-
-            string ext2 = Path.GetExtension(@"d:\xxx2.png").ToLower();
 
             BitmapEncoder encoder = new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(rtb));
@@ -608,7 +604,6 @@ namespace LabelEditor
         /// </summary>
         public static BitmapSource CreateBitmapEle(FrameworkElement canvas, int MaxWidth = -1, int MaxHeight = -1, bool isClear = false)
         {
-            int row = (int)canvas.Height;
             RenderTargetBitmap rtb;
 
             rtb = new RenderTargetBitmap((int)(canvas.Width), (int)(canvas.Height), 96, 96, PixelFormats.Pbgra32);
@@ -649,8 +644,6 @@ namespace LabelEditor
         {
             RenderTargetBitmap rtb = new RenderTargetBitmap((int)(surface.Width), (int)(surface.Height), 96, 96, PixelFormats.Pbgra32);
             rtb.Render(surface);
-
-            string ext2 = Path.GetExtension(@"test.bmp").ToLower();
 
             BitmapEncoder encoder = new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(rtb));
