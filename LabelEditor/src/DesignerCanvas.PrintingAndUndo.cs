@@ -547,11 +547,11 @@ namespace LabelEditor
             // full-height strip.
             splitHeight = splitHeight < canvas.Height ? splitHeight : canvas.Height;
 
-            Canvas c1 = new Canvas();
-            c1.Background = Brushes.White;
-            c1.Width = canvas.Width;
-            c1.Height = splitHeight;
-            c1.Children.Add(canvas);
+            Canvas host = new Canvas();
+            host.Background = Brushes.White;
+            host.Width = canvas.Width;
+            host.Height = splitHeight;
+            host.Children.Add(canvas);
 
             // Example: a height of 2500 with strips of 1000 gives 2 full strips and a last one of
             // 500. A height of 2000 gives 2 strips and no third, since lastheight is 0 and the
@@ -559,7 +559,7 @@ namespace LabelEditor
             int times = (int)Math.Floor(canvas.Height / splitHeight);
             int lastheight = (int)Math.Floor(canvas.Height % splitHeight);
 
-            List<String> BitmapFilePath = new List<string>();
+            List<String> filePaths = new List<string>();
 
             for (int i = 0; i <= times; i++)
             {
@@ -570,7 +570,7 @@ namespace LabelEditor
                         break;
                     }
 
-                    c1.Height = lastheight;
+                    host.Height = lastheight;
 
                     Canvas.SetLeft(canvas, 0);
                     // The content is moved up by i strips so the fixed-size host canvas shows
@@ -584,17 +584,17 @@ namespace LabelEditor
                     Canvas.SetTop(canvas, (-i) * splitHeight);
                 }
 
-                BitmapSource bitmapImage = CreateBitmapEle(c1, MaxWidth, MaxHeight, false);
+                BitmapSource bitmapImage = CreateBitmapEle(host, MaxWidth, MaxHeight, false);
 
                 // Each strip gets a file named with a new GUID under filePath. The names come back
                 // in order from top to bottom.
                 string savepath = filePath.TrimEnd(new char[] { '\\' }) + "\\" + Guid.NewGuid().ToString();
                 CommonLibrary.Comm.ImageUtils.SaveBitmap(bitmapImage, savepath, 30, true);
 
-                BitmapFilePath.Add(savepath);
+                filePaths.Add(savepath);
             }
 
-            return BitmapFilePath.ToArray();
+            return filePaths.ToArray();
         }
 
         /// <summary>
