@@ -194,8 +194,8 @@ namespace LabelEditor
                     {
                         if (MyLocalPrinters.IsPT3100P(labelProperty.PrinterName) || labelProperty.PrinterName.Equals("PT-3100P"))
                         {
-                            double d1 = 0.00;
-                            double d2 = 0.00;
+                            double marginY = 0.00;
+                            double marginX = 0.00;
 
                             if (labelProperty.PrintDirection == PrintDirection.Horizontal || labelProperty.PrintDirection == PrintDirection.Rotate180)   // part 1
                             {
@@ -205,39 +205,39 @@ namespace LabelEditor
 
                                     #region - 6mm -
                                     case printers.PT3100P.TapeSizeEnum._6mm:
-                                        d1 = ((labelProperty.LabelHeight - 4) / 2.00) * 96 / 25.4;
+                                        marginY = ((labelProperty.LabelHeight - 4) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #region - 9mm -
                                     case printers.PT3100P.TapeSizeEnum._9mm:
-                                        d1 = ((labelProperty.LabelHeight - 7) / 2.00) * 96 / 25.4;
+                                        marginY = ((labelProperty.LabelHeight - 7) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #region - 12mm -
                                     case printers.PT3100P.TapeSizeEnum._12mm:
-                                        d1 = ((labelProperty.LabelHeight - 10) / 2.00) * 96 / 25.4;
+                                        marginY = ((labelProperty.LabelHeight - 10) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #region - 18mm -
                                     case printers.PT3100P.TapeSizeEnum._18mm:
                                     default:
-                                        d1 = ((labelProperty.LabelHeight - 14) / 2.00) * 96 / 25.4;
+                                        marginY = ((labelProperty.LabelHeight - 14) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #region - 24mm -
                                     case printers.PT3100P.TapeSizeEnum._24mm:
-                                        d1 = ((labelProperty.LabelHeight - 18) / 2.00) * 96 / 25.4;
+                                        marginY = ((labelProperty.LabelHeight - 18) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #endregion
                                 }
 
-                                d2 = (labelProperty.GapLength * 96) / 25.4;
+                                marginX = (labelProperty.GapLength * 96) / 25.4;
 
-                                Canvas.SetTop(PrintBoundary, d1 - 0.3);
-                                Canvas.SetLeft(PrintBoundary, d2 - 0.3);
-                                PrintBoundary.Width = Width - (2 * d2) + 0.6;
-                                PrintBoundary.Height = Height - (2 * d1) + 0.6;
+                                Canvas.SetTop(PrintBoundary, marginY - 0.3);
+                                Canvas.SetLeft(PrintBoundary, marginX - 0.3);
+                                PrintBoundary.Width = Width - (2 * marginX) + 0.6;
+                                PrintBoundary.Height = Height - (2 * marginY) + 0.6;
                             }
                             else
                             {
@@ -247,39 +247,39 @@ namespace LabelEditor
 
                                     #region - 6mm -
                                     case printers.PT3100P.TapeSizeEnum._6mm:
-                                        d2 = ((labelProperty.LabelWidth - 4) / 2.00) * 96 / 25.4;
+                                        marginX = ((labelProperty.LabelWidth - 4) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #region - 9mm -
                                     case printers.PT3100P.TapeSizeEnum._9mm:
-                                        d2 = ((labelProperty.LabelWidth - 7) / 2.00) * 96 / 25.4;
+                                        marginX = ((labelProperty.LabelWidth - 7) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #region - 12mm -
                                     case printers.PT3100P.TapeSizeEnum._12mm:
-                                        d2 = ((labelProperty.LabelWidth - 10) / 2.00) * 96 / 25.4;
+                                        marginX = ((labelProperty.LabelWidth - 10) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #region - 18mm -
                                     case printers.PT3100P.TapeSizeEnum._18mm:
                                     default:
-                                        d2 = ((labelProperty.LabelWidth - 14) / 2.00) * 96 / 25.4;
+                                        marginX = ((labelProperty.LabelWidth - 14) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #region - 24mm -
                                     case printers.PT3100P.TapeSizeEnum._24mm:
-                                        d2 = ((labelProperty.LabelWidth - 18) / 2.00) * 96 / 25.4;
+                                        marginX = ((labelProperty.LabelWidth - 18) / 2.00) * 96 / 25.4;
                                         break;
                                     #endregion
                                     #endregion
                                 }
 
-                                d1 = (labelProperty.GapLength * 96) / 25.4;
+                                marginY = (labelProperty.GapLength * 96) / 25.4;
 
-                                Canvas.SetTop(PrintBoundary, d1 - 0.3);
-                                Canvas.SetLeft(PrintBoundary, d2 - 0.3);
-                                PrintBoundary.Width = Width - (2 * d2) + 0.6;
-                                PrintBoundary.Height = Height - (2 * d1) + 0.6;
+                                Canvas.SetTop(PrintBoundary, marginY - 0.3);
+                                Canvas.SetLeft(PrintBoundary, marginX - 0.3);
+                                PrintBoundary.Width = Width - (2 * marginX) + 0.6;
+                                PrintBoundary.Height = Height - (2 * marginY) + 0.6;
                             }
                             PrintBoundary.Visibility = Visibility.Visible;
                         }
@@ -492,11 +492,11 @@ namespace LabelEditor
         {
             try
             {
-                object obj = format != null ? Clipboard.GetData(format) : Clipboard.GetData(DataFormats.UnicodeText)
+                object data = format != null ? Clipboard.GetData(format) : Clipboard.GetData(DataFormats.UnicodeText)
                     ?? Clipboard.GetData(DataFormats.Text);
-                if (obj == null)
+                if (data == null)
                     return false;
-                value = obj.ToString();
+                value = data.ToString();
                 return !string.IsNullOrEmpty(value);
             }
             catch
@@ -510,9 +510,9 @@ namespace LabelEditor
         /// </summary>
         public static void SetClipboardItems(string data)
         {
-            DataObject obj = new DataObject(data);
-            obj.SetData(ItemsFormat, data);
-            Clipboard.SetDataObject(obj);
+            DataObject dataObject = new DataObject(data);
+            dataObject.SetData(ItemsFormat, data);
+            Clipboard.SetDataObject(dataObject);
         }
 
         public static string ItemsToXamlContent(ArrayList items)
