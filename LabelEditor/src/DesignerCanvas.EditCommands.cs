@@ -170,7 +170,7 @@ namespace LabelEditor
         {
             try
             {
-                using (var o = new OverrideBusyCursor())
+                using (new OverrideBusyCursor())
                 {
                     RefreshLabelTypeBackgroundImage();
                     if (RefreshLabelDpi())
@@ -550,7 +550,7 @@ namespace LabelEditor
 
         private void Paste_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            using (var o = new OverrideBusyCursor())
+            using (new OverrideBusyCursor())
             {
                 string data = string.Empty;
                 if (GetClipboardText(ref data, InPlaceEdit ? null : ItemsFormat))
@@ -600,7 +600,7 @@ namespace LabelEditor
 
         private void Copy_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            using (var o = new OverrideBusyCursor())
+            using (new OverrideBusyCursor())
             {
                 if (InPlaceEdit)
                     inPlaceTextBox.Copy();
@@ -699,7 +699,6 @@ namespace LabelEditor
                         }
                         selectedCell.Width = theFirstSelectedCell.Width;
                         selectedCell.Height = theFirstSelectedCell.Height;
-                        Point rc = specifiedTable.GetFirstSelectedCell().Location;
                         Canvas.SetTop(selectedCell, Canvas.GetTop((this.SelectedItems[0] as DesignerItem)) + theFirstSelectedCell.Location.Y);
                         Canvas.SetLeft(selectedCell, Canvas.GetLeft((this.SelectedItems[0] as DesignerItem)) + theFirstSelectedCell.Location.X);
                         

@@ -220,7 +220,6 @@ namespace LabelEditor
                 if (item.Content is IFontSize2)
                 {
                     IFontSize2 fs = item.Content as IFontSize2;
-                    object context = item.Content;
                     Size? size = null;
 
                     // SetFontSize may hand back a new size through the ref argument. When it does,
