@@ -811,12 +811,12 @@ namespace LabelEditor
             Object_Enabled(e, ObjectType.Barcode2D);
         }
 
-        private void Objectleft_Executed(object sender, ExecutedRoutedEventArgs e)
+        private void ObjectLeftArrow_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             CurrentObject = ObjectType.leftArrow;
         }
 
-        private void Objectleft_Enabled(object sender, CanExecuteRoutedEventArgs e)
+        private void ObjectLeftArrow_Enabled(object sender, CanExecuteRoutedEventArgs e)
         {
             Object_Enabled(e, ObjectType.leftArrow);
         }
@@ -831,12 +831,12 @@ namespace LabelEditor
             Object_Enabled(e, ObjectType.arch);
         }
 
-        private void Objectarchright_Executed(object sender, ExecutedRoutedEventArgs e)
+        private void ObjectRightArrow_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             CurrentObject = ObjectType.rightArrow;
         }
 
-        private void Objectarchright_Enabled(object sender, CanExecuteRoutedEventArgs e)
+        private void ObjectRightArrow_Enabled(object sender, CanExecuteRoutedEventArgs e)
         {
             Object_Enabled(e, ObjectType.rightArrow);
         }

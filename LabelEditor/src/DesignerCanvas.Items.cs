@@ -87,8 +87,8 @@ namespace LabelEditor
             BindCommand(EditLock, EditLock_Executed, EditLock_Enabled);
             BindCommand(ObjectBarcode1D, ObjectBarcode1D_Executed, ObjectBarcode1D_Enabled);
             BindCommand(ObjectBarcode2D, ObjectBarcode2D_Executed, ObjectBarcode2D_Enabled);
-            BindCommand(leftArrow, Objectleft_Executed, Objectleft_Enabled);
-            BindCommand(rightArrow, Objectarchright_Executed, Objectarchright_Enabled);
+            BindCommand(leftArrow, ObjectLeftArrow_Executed, ObjectLeftArrow_Enabled);
+            BindCommand(rightArrow, ObjectRightArrow_Executed, ObjectRightArrow_Enabled);
             BindCommand(Objectarch, Objectarch_Executed, Objectarch_Enabled);
             BindCommand(ObjectarchArc, Objectarch_Executed, Objectarch_Enabled);
             BindCommand(ObjectSelect, ObjectSelect_Executed, ObjectSelect_Enabled);
