@@ -21,17 +21,17 @@ namespace LabelEditor
                 return;
 
             // 获取原控件
-            CommandComboBox s = cp.Source;
+            CommandComboBox source = cp.Source;
 
-            if (s != null)
+            if (source != null)
             {
                 // 获取字体
-                MyFontFamily fontFamily = s.SelectedItem as MyFontFamily;
+                MyFontFamily fontFamily = source.SelectedItem as MyFontFamily;
                 // The "-" entries only separate the list.
                 if (fontFamily != null && fontFamily.Source != "-")
                 {
                     // 获取目标字体
-                    FontFamily fontFamilyt = fontFamily.FontFamily;
+                    FontFamily targetFamily = fontFamily.FontFamily;
 
                     // 遍历原控件所有目标
                     foreach (DesignerItem item in this.SelectedItems)
@@ -48,16 +48,16 @@ namespace LabelEditor
                                 if (content is ObjectTable)
                                 {
                                     // 检验选中的单元格
-                                    ObjectTableCell ot = (content as ObjectTable).GetFirstSelectedCell();
+                                    ObjectTableCell cell = (content as ObjectTable).GetFirstSelectedCell();
                                     // With no selected cell, the table is left unchanged. Only the
                                     // first selected cell is changed even if more are selected.
-                                    if (ot != null)
-                                        ot.FontFamily = fontFamilyt;
+                                    if (cell != null)
+                                        cell.FontFamily = targetFamily;
                                 }
                                 // 普通目标
                                 else
                                 {
-                                    (content as Control).FontFamily = fontFamilyt;
+                                    (content as Control).FontFamily = targetFamily;
                                 }
 
                                 // 规范位置
@@ -107,9 +107,9 @@ namespace LabelEditor
 
                 if (control is ObjectTable)
                 {
-                    ObjectTableCell ot = (control as ObjectTable).GetFirstSelectedCell();
-                    if (ot != null)
-                        fontList.SelectedItem = MyFontFamily.GetMyFontFamily(ot.FontFamily.Source);
+                    ObjectTableCell cell = (control as ObjectTable).GetFirstSelectedCell();
+                    if (cell != null)
+                        fontList.SelectedItem = MyFontFamily.GetMyFontFamily(cell.FontFamily.Source);
                 }
                 else
                 {
@@ -177,19 +177,19 @@ namespace LabelEditor
                 else if (item.Content is ObjectTable)
                 {
                     // 表格
-                    ObjectTable ot = item.Content as ObjectTable;
+                    ObjectTable table = item.Content as ObjectTable;
 
                     // 检验选中的单元格
-                    ObjectTableCell ot_c = ot.GetFirstSelectedCell();
+                    ObjectTableCell cell = table.GetFirstSelectedCell();
                     // With no selected cell, the font is applied to the table control itself,
                     // which differs from FontList_Executed, where the table is skipped.
-                    if (ot_c != null)
+                    if (cell != null)
                     {
                         // 设置字体
-                        ot_c.FontFamily = fontFamily;
+                        cell.FontFamily = fontFamily;
                         // Changing a cell's font does not redraw the table by itself, so the table
                         // is refreshed explicitly.
-                        ot.Refresh();
+                        table.Refresh();
                     }
                     else
                     {
@@ -667,17 +667,17 @@ namespace LabelEditor
             if (SelectedItems.Count > 0)
             {
                 // 找到最上层
-                ArrayList l = XamlContentToItems(ItemsToXamlContent(GetPrintItems()));
-                if (l == null)
+                ArrayList printItems = XamlContentToItems(ItemsToXamlContent(GetPrintItems()));
+                if (printItems == null)
                 {
-                    l = new ArrayList();
+                    printItems = new ArrayList();
                 }
 
                 // Starting at -1 means an empty list gives maxZIndex -1, and selected items then
                 // go to z index 0. Every selected unlocked item gets the same value, so their
                 // order among themselves after the move is left to the panel.
                 int maxZIndex = -1;
-                foreach (DesignerItem item in l)
+                foreach (DesignerItem item in printItems)
                 {
                     // 比较
                     int z = Panel.GetZIndex(item);
@@ -713,17 +713,17 @@ namespace LabelEditor
             if (SelectedItems.Count > 0)
             {
                 // 找到最下层
-                ArrayList l = XamlContentToItems(ItemsToXamlContent(GetPrintItems()));
-                if (l == null)
+                ArrayList printItems = XamlContentToItems(ItemsToXamlContent(GetPrintItems()));
+                if (printItems == null)
                 {
-                    l = new ArrayList();
+                    printItems = new ArrayList();
                 }
 
                 // minZIndex starts at int.MaxValue, so with no items the loop leaves it there and
                 // minZCount at 0. Any selected item then moves to int.MaxValue - 1.
                 int minZIndex = int.MaxValue;
                 int minZCount = 0;
-                foreach (DesignerItem item in l)
+                foreach (DesignerItem item in printItems)
                 {
                     // 比较
                     int z = Panel.GetZIndex(item);
