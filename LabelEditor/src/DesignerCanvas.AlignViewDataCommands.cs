@@ -227,13 +227,13 @@ namespace LabelEditor
 
             if (firstItem != null)
             {
-                double x1 = Canvas.GetTop(firstItem);
+                double y1 = Canvas.GetTop(firstItem);
 
                 foreach (DesignerItem item in SelectedItems)
                 {
                     if (item != firstItem)
                     {
-                        SetTop(item, x1);
+                        SetTop(item, y1);
                     }
                 }
 
@@ -395,14 +395,14 @@ namespace LabelEditor
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         private static int ItemHorizontalCenterComparer(DesignerItem item1, DesignerItem item2)
         {
-            double y1 = item1.CenterHorizontal;
-            double y2 = item2.CenterHorizontal;
+            double x1 = item1.CenterHorizontal;
+            double x2 = item2.CenterHorizontal;
 
-            if (y1 > y2)
+            if (x1 > x2)
             {
                 return 1;
             }
-            else if (y1 < y2)
+            else if (x1 < x2)
             {
                 return -1;
             }
