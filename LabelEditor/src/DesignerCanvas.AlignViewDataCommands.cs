@@ -227,13 +227,13 @@ namespace LabelEditor
 
             if (firstItem != null)
             {
-                double x1 = Canvas.GetTop(firstItem);
+                double y1 = Canvas.GetTop(firstItem);
 
                 foreach (DesignerItem item in SelectedItems)
                 {
                     if (item != firstItem)
                     {
-                        SetTop(item, x1);
+                        SetTop(item, y1);
                     }
                 }
 
@@ -395,14 +395,14 @@ namespace LabelEditor
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         private static int ItemHorizontalCenterComparer(DesignerItem item1, DesignerItem item2)
         {
-            double y1 = item1.CenterHorizontal;
-            double y2 = item2.CenterHorizontal;
+            double x1 = item1.CenterHorizontal;
+            double x2 = item2.CenterHorizontal;
 
-            if (y1 > y2)
+            if (x1 > x2)
             {
                 return 1;
             }
-            else if (y1 < y2)
+            else if (x1 < x2)
             {
                 return -1;
             }
@@ -596,9 +596,9 @@ namespace LabelEditor
             {
                 value = MinZoomRate;
             }
-            else if (value > 5.0)
+            else if (value > MaxZoomRate)
             {
-                value = 5.0;
+                value = MaxZoomRate;
             }
             // Truncates to two decimals so later equality checks and the zoom grid compare stable
             // values. For example, 1.2399 becomes 1.23.
@@ -643,7 +643,7 @@ namespace LabelEditor
 
         public void ViewZoomInExecuted()
         {
-            if (ViewZoomRate < 5.0 - 0.001)
+            if (ViewZoomRate < MaxZoomRate - 0.001)
             {
                 bool isChanged = false;
                 double currentZoom = ViewZoomRate;
@@ -681,7 +681,7 @@ namespace LabelEditor
 
         private void ViewZoomIn_Enabled(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = ViewZoomRate < 5.0 - 0.001;
+            e.CanExecute = ViewZoomRate < MaxZoomRate - 0.001;
         }
 
         private void ViewZoomOut_Executed(object sender, ExecutedRoutedEventArgs e)
