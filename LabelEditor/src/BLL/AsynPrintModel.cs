@@ -75,8 +75,8 @@ namespace LabelEditor.BLL
                             item.UpdateLayout();
                         }
                     }
-                    _canvasT.Measure(new System.Windows.Size((int)_canvasT.Width, (int)(int)_canvasT.Height));
-                    _canvasT.Arrange(new Rect(new System.Windows.Size((int)(int)_canvasT.Width, (int)(int)_canvasT.Height)));
+                    _canvasT.Measure(new System.Windows.Size((int)_canvasT.Width, (int)_canvasT.Height));
+                    _canvasT.Arrange(new Rect(new System.Windows.Size((int)_canvasT.Width, (int)_canvasT.Height)));
                     _canvasT.InvalidateArrange();
                     _canvasT.InvalidateMeasure();
                     _canvasT.UpdateLayout();

@@ -76,8 +76,8 @@ namespace LabelEditor.BLL
             {
                 canvas2.Width = ((PrintMaxWidth > num2) ? PrintMaxWidth : num2);
                 canvas2.Height = num;
-                viewbox.Width = num2 - (double)this.spacew;
-                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Width = num2 - this.spacew;
+                viewbox.Height = num - this.spaceh;
                 viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
@@ -85,32 +85,32 @@ namespace LabelEditor.BLL
                     // one is pushed to the bottom instead.
                     if (num2 - PrintMaxWidth > 0.0)
                     {
-                        viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew);
-                        viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh);
+                        viewbox.SetValue(Canvas.LeftProperty, this.spacew);
+                        viewbox.SetValue(Canvas.TopProperty, this.spaceh);
                     }
                     else
                     {
-                        viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew);
+                        viewbox.SetValue(Canvas.LeftProperty, this.spacew);
                         viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height);
                     }
                 }
                 else if (num2 - PrintMaxWidth > 0.0)
                 {
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
-                    viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh / 2.0);
+                    viewbox.SetValue(Canvas.TopProperty, this.spaceh / 2.0);
                 }
                 else
                 {
                     // Upright and narrower, it is pushed to the bottom-right corner inside the
                     // margins.
-                    viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width - (double)this.spacew);
-                    viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height - (double)this.spaceh);
+                    viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width - this.spacew);
+                    viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height - this.spaceh);
                 }
             }
             else
             {
-                viewbox.Width = num2 - (double)this.spacew;
-                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Width = num2 - this.spacew;
+                viewbox.Height = num - this.spaceh;
                 viewbox.Child = canvas;
                 if (PrintMaxWidth > num2)
                 {
@@ -128,20 +128,20 @@ namespace LabelEditor.BLL
                     }
                     else
                     {
-                        viewbox.SetValue(Canvas.TopProperty, num3 - viewbox.Height - (double)this.spaceh);
-                        viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew);
+                        viewbox.SetValue(Canvas.TopProperty, num3 - viewbox.Height - this.spaceh);
+                        viewbox.SetValue(Canvas.LeftProperty, this.spacew);
                     }
                 }
                 else if (num - PrintMaxWidth > 0.0)
                 {
-                    viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew / 2.0);
-                    viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh);
+                    viewbox.SetValue(Canvas.LeftProperty, this.spacew / 2.0);
+                    viewbox.SetValue(Canvas.TopProperty, this.spaceh);
                 }
                 else
                 {
-                    viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh);
+                    viewbox.SetValue(Canvas.TopProperty, this.spaceh);
                     // Otherwise it is pushed against the right edge inside the margin.
-                    viewbox.SetValue(Canvas.LeftProperty, num2 - viewbox.Width - (double)this.spacew);
+                    viewbox.SetValue(Canvas.LeftProperty, num2 - viewbox.Width - this.spacew);
                 }
                 canvas2.Width = num2;
                 canvas2.Height = num3;

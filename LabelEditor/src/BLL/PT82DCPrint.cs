@@ -96,26 +96,26 @@ namespace LabelEditor.BLL
                 // white.
                 canvas2.Width = ((PrintMaxWidth > num2) ? PrintMaxWidth : num2);
                 canvas2.Height = num;
-                viewbox.Width = num2 - (double)this.spacew;
-                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Width = num2 - this.spacew;
+                viewbox.Height = num - this.spaceh;
                 viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // Upside down, the label is pushed against the right edge, leaving half the
                     // horizontal margin there.
-                    viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width - (double)this.spacew / 2.0);
-                    viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh / 2.0);
+                    viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width - this.spacew / 2.0);
+                    viewbox.SetValue(Canvas.TopProperty, this.spaceh / 2.0);
                 }
                 else
                 {
-                    viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew / 2.0);
-                    viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh / 2.0);
+                    viewbox.SetValue(Canvas.LeftProperty, this.spacew / 2.0);
+                    viewbox.SetValue(Canvas.TopProperty, this.spaceh / 2.0);
                 }
             }
             else
             {
-                viewbox.Width = num2 - (double)this.spacew;
-                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Width = num2 - this.spacew;
+                viewbox.Height = num - this.spaceh;
                 viewbox.Child = canvas;
                 if (PrintMaxWidth > num2)
                 {
@@ -127,7 +127,7 @@ namespace LabelEditor.BLL
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
                     viewbox.SetValue(Canvas.TopProperty, 0.0);
-                    viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew);
+                    viewbox.SetValue(Canvas.LeftProperty, this.spacew);
                 }
                 else
                 {
@@ -164,15 +164,15 @@ namespace LabelEditor.BLL
             {
                 canvas2.Width = ((PrintMaxWidth > num2) ? PrintMaxWidth : num2);
                 canvas2.Height = num;
-                viewbox.Width = num2 - (double)this.spacew;
-                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Width = num2 - this.spacew;
+                viewbox.Height = num - this.spaceh;
                 viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // Upside down, the full vertical margin goes on top and the label is flush
                     // right.
                     viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width);
-                    viewbox.SetValue(Canvas.TopProperty, (double)this.spaceh);
+                    viewbox.SetValue(Canvas.TopProperty, this.spaceh);
                 }
                 else
                 {
@@ -182,8 +182,8 @@ namespace LabelEditor.BLL
             }
             else
             {
-                viewbox.Width = num2 - (double)this.spacew;
-                viewbox.Height = num - (double)this.spaceh;
+                viewbox.Width = num2 - this.spacew;
+                viewbox.Height = num - this.spaceh;
                 viewbox.Child = canvas;
                 if (PrintMaxWidth > num2)
                 {
@@ -193,7 +193,7 @@ namespace LabelEditor.BLL
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
                     viewbox.SetValue(Canvas.TopProperty, 0.0);
-                    viewbox.SetValue(Canvas.LeftProperty, (double)this.spacew);
+                    viewbox.SetValue(Canvas.LeftProperty, this.spacew);
                 }
                 else
                 {

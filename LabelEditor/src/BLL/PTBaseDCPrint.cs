@@ -661,7 +661,7 @@ namespace LabelEditor.BLL
                     }
                     else
                     {
-                        viewbox.SetValue(Canvas.TopProperty, (Double)(maxValue - viewbox.Height));
+                        viewbox.SetValue(Canvas.TopProperty, maxValue - viewbox.Height);
                         viewbox.SetValue(Canvas.LeftProperty, width - viewbox.Width);
                     }
                     virtualCanvas.Width = width;

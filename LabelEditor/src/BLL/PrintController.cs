@@ -94,7 +94,7 @@ namespace LabelEditor.BLL
 
                     if (caches == null || caches.Count <= 0 || caches.Count - 1 < idx)
                     {
-                        ((AsbPtPrint)ptPrint).PVHanleCmdTaskFinish = true;
+                        ptPrint.PVHanleCmdTaskFinish = true;
                         break;
                     }
 

@@ -216,7 +216,7 @@ namespace LabelEditor.BLL {
             int publicWidth = width; //一块区域宽度
             // Rows are read in blocks of 400; for height 1000, count becomes 3 with a remainder of
             // 200, and the extra pass is skipped when the remainder is 0.
-            int count = (int)Math.Floor((double)height / (double)publicHight); //块数
+            int count = (int)Math.Floor((double)height / publicHight); //块数
             int yuH = height % publicHight;  //取余高度
 
             count++;
@@ -319,7 +319,7 @@ namespace LabelEditor.BLL {
             int h = height;
             int w = width;
             // Width rounded down to a multiple of 8, e.g. 323 becomes 320.
-            int rowBytes = (int)(w - (w % 8));
+            int rowBytes = w - (w % 8);
             FileBytes.AddRange(ASCIIEncoding.ASCII.GetBytes("&WK&"));
             // Copies are clamped to 1..99 in the header.
             FileBytes.AddRange(ASCIIEncoding.ASCII.GetBytes(string.Format("&DY&{0}", Math.Min(99,Math.Max(1,Copies)))));

@@ -284,7 +284,7 @@ namespace LabelEditor.BLL
             // Rows are locked in bands of 400. For h=1000: p=2 full bands, p2=200, and p is bumped
             // to 3 for the remainder; when h is an exact multiple, the extra pass breaks out
             // immediately.
-            int p = (int)Math.Floor((double)h / (double)CutRowHeight);
+            int p = (int)Math.Floor((double)h / CutRowHeight);
             int p2 = h % CutRowHeight;
             p++;
             System.Drawing.Imaging.BitmapData bitmapdataMaster = null;

@@ -483,7 +483,7 @@ namespace LabelEditor.BLL
             width = w;
             height = h;
 
-            int w1 = (int)Math.Floor((double)w / 8.0);
+            int w1 = (int)Math.Floor(w / 8.0);
             int realH = h;
             // The local 400 is used here, not the CutCacheHeightpx property. The bitmap is locked
             // one 400-row band at a time.
