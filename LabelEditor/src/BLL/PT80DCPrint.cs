@@ -112,10 +112,6 @@ namespace LabelEditor.BLL
                 viewbox.Width = num2 - this.spacew;
                 viewbox.Height = num - this.spaceh;
                 viewbox.Child = canvas;
-                if (PrintMaxWidth > num2)
-                {
-                    _ = PrintMaxWidth;
-                }
                 double num3 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {

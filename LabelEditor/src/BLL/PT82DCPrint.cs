@@ -117,10 +117,6 @@ namespace LabelEditor.BLL
                 viewbox.Width = num2 - this.spacew;
                 viewbox.Height = num - this.spaceh;
                 viewbox.Child = canvas;
-                if (PrintMaxWidth > num2)
-                {
-                    _ = PrintMaxWidth;
-                }
                 // For sideways labels the label height runs across the head, so the bitmap height
                 // is at least the head width.
                 double num3 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
@@ -185,10 +181,6 @@ namespace LabelEditor.BLL
                 viewbox.Width = num2 - this.spacew;
                 viewbox.Height = num - this.spaceh;
                 viewbox.Child = canvas;
-                if (PrintMaxWidth > num2)
-                {
-                    _ = PrintMaxWidth;
-                }
                 double num3 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {

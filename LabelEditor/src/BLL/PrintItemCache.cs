@@ -27,7 +27,7 @@ namespace LabelEditor.BLL {
         /// </summary>
         public void MovedataM() {
             try {
-                if (canvas != null && canvas != null && DesignerCanvas.canvasKey == cavnvasKey) {
+                if (canvas != null && DesignerCanvas.canvasKey == cavnvasKey) {
                     var dataM = DesignerCanvas.theDataManager;
 
                     if (dataN >= 0 && dataKey != null && dataKey == dataM.dataKey && canvas != null) {

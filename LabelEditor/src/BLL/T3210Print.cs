@@ -375,14 +375,14 @@ namespace LabelEditor.BLL
         public override byte[] GetPrintImageCmd(string imagePath)
         {
             int width = 0; int height = 0;
-            byte[] arrbt = ImageToPrintContent(imagePath, ref width, ref height); ;
+            byte[] arrbt = ImageToPrintContent(imagePath, ref width, ref height);
             return BasePrintImageCmd(height, width, arrbt);
         }
 
         public override byte[] GetPrintImageCmd(string[] imagePaths)
         {
             int width = 0; int height = 0;
-            byte[] arrbt = ImageToPrintContent(imagePaths, ref width, ref height); ;
+            byte[] arrbt = ImageToPrintContent(imagePaths, ref width, ref height);
             return BasePrintImageCmd(height, width, arrbt);
         }
 
