@@ -28,69 +28,69 @@ namespace LabelEditor.BLL
             // With Fill the design is stretched, not letterboxed, to the label size minus spacew
             // and spaceh.
             viewbox.Stretch = Stretch.Fill;
-            Canvas canvas2 = new Canvas();
-            Viewbox viewbox2 = new Viewbox();
-            // For example, LabelHeight 30 gives num = 240.
-            double num = (labelProperty.LabelHeight * 8.0);
-            double num2 = (labelProperty.LabelWidth * 8.0);
-            canvas2.Background = new SolidColorBrush(Colors.White);
+            Canvas pageCanvas = new Canvas();
+            Viewbox pageViewbox = new Viewbox();
+            // For example, LabelHeight 30 gives heightDots = 240.
+            double heightDots = labelProperty.LabelHeight * 8.0;
+            double widthDots = labelProperty.LabelWidth * 8.0;
+            pageCanvas.Background = new SolidColorBrush(Colors.White);
             if ((labelProperty.PrintDirection == PrintDirection.Rotate0) || (labelProperty.PrintDirection == PrintDirection.Rotate180))
             {
                 // A label narrower than PrintMaxWidth still yields a page PrintMaxWidth wide; a
                 // wider label sets the width itself.
-                canvas2.Width = (PrintMaxWidth > num2) ? PrintMaxWidth : num2;
-                canvas2.Height = num;
-                viewbox.Width = num2 - spacew;
-                viewbox.Height = num - spaceh;
+                pageCanvas.Width = (PrintMaxWidth > widthDots) ? PrintMaxWidth : widthDots;
+                pageCanvas.Height = heightDots;
+                viewbox.Width = widthDots - spacew;
+                viewbox.Height = heightDots - spaceh;
                 viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // Zero difference counts as not wider and uses the else branch.
-                    if ((num2 - PrintMaxWidth) > 0.0)
+                    if ((widthDots - PrintMaxWidth) > 0.0)
                     {
                         viewbox.SetValue(Canvas.LeftProperty, spacew / 2.0);
-                        viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height);
+                        viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height);
                     }
                     else
                     {
                         // The bitmap is turned 180 degrees after this, so the offset mirrors the
                         // Rotate0 one and the label lands where it does.
                         viewbox.SetValue(Canvas.LeftProperty, spacew / 4.0);
-                        viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height);
+                        viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height);
                     }
                 }
-                else if ((num2 - PrintMaxWidth) > 0.0)
+                else if ((widthDots - PrintMaxWidth) > 0.0)
                 {
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
-                    viewbox.SetValue(Canvas.TopProperty, (canvas2.Height - viewbox.Height) - spaceh);
+                    viewbox.SetValue(Canvas.TopProperty, (pageCanvas.Height - viewbox.Height) - spaceh);
                 }
                 else
                 {
-                    viewbox.SetValue(Canvas.LeftProperty, (canvas2.Width - viewbox.Width) - (spacew / 4.0));
-                    viewbox.SetValue(Canvas.TopProperty, (canvas2.Height - viewbox.Height) - spaceh);
+                    viewbox.SetValue(Canvas.LeftProperty, (pageCanvas.Width - viewbox.Width) - (spacew / 4.0));
+                    viewbox.SetValue(Canvas.TopProperty, (pageCanvas.Height - viewbox.Height) - spaceh);
                 }
             }
             else
             {
-                viewbox.Width = num2 - spacew;
-                viewbox.Height = num - spaceh;
+                viewbox.Width = widthDots - spacew;
+                viewbox.Height = heightDots - spaceh;
                 viewbox.Child = canvas;
-                // With PrintMaxWidth 400 and num 240, the page height becomes 400.
-                double num4 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
+                // With PrintMaxWidth 400 and heightDots 240, the page height becomes 400.
+                double pageHeight = (PrintMaxWidth > heightDots) ? PrintMaxWidth : heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
-                    if (num > PrintMaxWidth)
+                    if (heightDots > PrintMaxWidth)
                     {
                         viewbox.SetValue(Canvas.TopProperty, 0.0);
                         viewbox.SetValue(Canvas.LeftProperty, spacew);
                     }
                     else
                     {
-                        viewbox.SetValue(Canvas.TopProperty, num4 - (viewbox.Height + (spaceh / 2.0)));
+                        viewbox.SetValue(Canvas.TopProperty, pageHeight - (viewbox.Height + (spaceh / 2.0)));
                         viewbox.SetValue(Canvas.LeftProperty, spacew);
                     }
                 }
-                else if ((num - PrintMaxWidth) > 0.0)
+                else if ((heightDots - PrintMaxWidth) > 0.0)
                 {
                     viewbox.SetValue(Canvas.TopProperty, spaceh);
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
@@ -100,15 +100,15 @@ namespace LabelEditor.BLL
                     viewbox.SetValue(Canvas.TopProperty, spaceh / 2.0);
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
                 }
-                canvas2.Width = num2;
-                canvas2.Height = num4;
+                pageCanvas.Width = widthDots;
+                pageCanvas.Height = pageHeight;
             }
-            canvas2.Children.Add(viewbox);
-            viewbox2.Child = canvas2;
-            // Equal to canvas2, so no extra scaling is applied before the bitmap is made.
-            viewbox2.Width = canvas2.Width;
-            viewbox2.Height = canvas2.Height;
-            return DesignerCanvas.CreateBitmap(viewbox2, -1, -1, false);
+            pageCanvas.Children.Add(viewbox);
+            pageViewbox.Child = pageCanvas;
+            // Equal to pageCanvas, so no extra scaling is applied before the bitmap is made.
+            pageViewbox.Width = pageCanvas.Width;
+            pageViewbox.Height = pageCanvas.Height;
+            return DesignerCanvas.CreateBitmap(pageViewbox, -1, -1, false);
         }
     }
 }

@@ -28,71 +28,71 @@ namespace LabelEditor.BLL
             // Fill ignores aspect ratio, so the design stretches to exactly the label size less
             // spacew and spaceh.
             viewbox.Stretch = Stretch.Fill;
-            Canvas canvas2 = new Canvas();
-            Viewbox viewbox2 = new Viewbox();
-            // Label size times 8; a label 50 wide gives num2 = 400.
-            double num = (labelProperty.LabelHeight * 8.0);
-            double num2 = (labelProperty.LabelWidth * 8.0);
-            canvas2.Background = new SolidColorBrush(Colors.White);
+            Canvas pageCanvas = new Canvas();
+            Viewbox pageViewbox = new Viewbox();
+            // Label size times 8; a label 50 wide gives widthDots = 400.
+            double heightDots = labelProperty.LabelHeight * 8.0;
+            double widthDots = labelProperty.LabelWidth * 8.0;
+            pageCanvas.Background = new SolidColorBrush(Colors.White);
             if ((labelProperty.PrintDirection == PrintDirection.Rotate0) || (labelProperty.PrintDirection == PrintDirection.Rotate180))
             {
-                // Only the width is widened: with PrintMaxWidth 400 and num2 300, the page is 400
-                // wide.
-                canvas2.Width = (PrintMaxWidth > num2) ? PrintMaxWidth : num2;
-                canvas2.Height = num;
-                viewbox.Width = num2 - spacew;
-                viewbox.Height = num - spaceh;
+                // Only the width is widened: with PrintMaxWidth 400 and widthDots 300, the page is
+                // 400 wide.
+                pageCanvas.Width = (PrintMaxWidth > widthDots) ? PrintMaxWidth : widthDots;
+                pageCanvas.Height = heightDots;
+                viewbox.Width = widthDots - spacew;
+                viewbox.Height = heightDots - spaceh;
                 viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // Strict comparison, so a label exactly PrintMaxWidth wide takes the else
                     // branch.
-                    if ((num2 - PrintMaxWidth) > 0.0)
+                    if ((widthDots - PrintMaxWidth) > 0.0)
                     {
                         viewbox.SetValue(Canvas.LeftProperty, spacew / 2.0);
-                        viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height);
+                        viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height);
                     }
                     else
                     {
                         // The bitmap is turned 180 degrees after this, so the offset mirrors the
                         // Rotate0 one and the label lands where it does.
                         viewbox.SetValue(Canvas.LeftProperty, spacew / 4.0);
-                        viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height);
+                        viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height);
                     }
                 }
-                else if ((num2 - PrintMaxWidth) > 0.0)
+                else if ((widthDots - PrintMaxWidth) > 0.0)
                 {
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
-                    viewbox.SetValue(Canvas.TopProperty, (canvas2.Height - viewbox.Height) - spaceh);
+                    viewbox.SetValue(Canvas.TopProperty, (pageCanvas.Height - viewbox.Height) - spaceh);
                 }
                 else
                 {
-                    viewbox.SetValue(Canvas.LeftProperty, (canvas2.Width - viewbox.Width) - (spacew / 4.0));
-                    viewbox.SetValue(Canvas.TopProperty, (canvas2.Height - viewbox.Height) - spaceh);
+                    viewbox.SetValue(Canvas.LeftProperty, (pageCanvas.Width - viewbox.Width) - (spacew / 4.0));
+                    viewbox.SetValue(Canvas.TopProperty, (pageCanvas.Height - viewbox.Height) - spaceh);
                 }
             }
             else
             {
-                viewbox.Width = num2 - spacew;
-                viewbox.Height = num - spaceh;
+                viewbox.Width = widthDots - spacew;
+                viewbox.Height = heightDots - spaceh;
                 viewbox.Child = canvas;
                 // For 90-degree directions the height is widened instead, and the width stays
-                // num2.
-                double num4 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
+                // widthDots.
+                double pageHeight = (PrintMaxWidth > heightDots) ? PrintMaxWidth : heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
-                    if (num > PrintMaxWidth)
+                    if (heightDots > PrintMaxWidth)
                     {
                         viewbox.SetValue(Canvas.TopProperty, 0.0);
                         viewbox.SetValue(Canvas.LeftProperty, spacew);
                     }
                     else
                     {
-                        viewbox.SetValue(Canvas.TopProperty, num4 - (viewbox.Height + (spaceh / 2.0)));
+                        viewbox.SetValue(Canvas.TopProperty, pageHeight - (viewbox.Height + (spaceh / 2.0)));
                         viewbox.SetValue(Canvas.LeftProperty, spacew);
                     }
                 }
-                else if ((num - PrintMaxWidth) > 0.0)
+                else if ((heightDots - PrintMaxWidth) > 0.0)
                 {
                     viewbox.SetValue(Canvas.TopProperty, spaceh);
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
@@ -102,15 +102,15 @@ namespace LabelEditor.BLL
                     viewbox.SetValue(Canvas.TopProperty, spaceh / 2.0);
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
                 }
-                canvas2.Width = num2;
-                canvas2.Height = num4;
+                pageCanvas.Width = widthDots;
+                pageCanvas.Height = pageHeight;
             }
-            canvas2.Children.Add(viewbox);
-            viewbox2.Child = canvas2;
-            // Matches canvas2, so the outer Viewbox scales 1:1 and sets the bitmap size.
-            viewbox2.Width = canvas2.Width;
-            viewbox2.Height = canvas2.Height;
-            return DesignerCanvas.CreateBitmap(viewbox2, -1, -1, false);
+            pageCanvas.Children.Add(viewbox);
+            pageViewbox.Child = pageCanvas;
+            // Matches pageCanvas, so the outer Viewbox scales 1:1 and sets the bitmap size.
+            pageViewbox.Width = pageCanvas.Width;
+            pageViewbox.Height = pageCanvas.Height;
+            return DesignerCanvas.CreateBitmap(pageViewbox, -1, -1, false);
         }
     }
 }

@@ -67,23 +67,23 @@ namespace LabelEditor.BLL
             Viewbox viewbox = new Viewbox();
             viewbox.StretchDirection = StretchDirection.Both;
             viewbox.Stretch = Stretch.Fill;
-            Canvas canvas2 = new Canvas();
-            Viewbox viewbox2 = new Viewbox();
-            double num = labelProperty.LabelHeight * 8.0;
-            double num2 = labelProperty.LabelWidth * 8.0;
-            canvas2.Background = new SolidColorBrush(Colors.White);
+            Canvas pageCanvas = new Canvas();
+            Viewbox pageViewbox = new Viewbox();
+            double heightDots = labelProperty.LabelHeight * 8.0;
+            double widthDots = labelProperty.LabelWidth * 8.0;
+            pageCanvas.Background = new SolidColorBrush(Colors.White);
             if (labelProperty.PrintDirection == PrintDirection.Rotate0 || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
-                canvas2.Width = ((PrintMaxWidth > num2) ? PrintMaxWidth : num2);
-                canvas2.Height = num;
-                viewbox.Width = num2 - this.spacew;
-                viewbox.Height = num - this.spaceh;
+                pageCanvas.Width = ((PrintMaxWidth > widthDots) ? PrintMaxWidth : widthDots);
+                pageCanvas.Height = heightDots;
+                viewbox.Width = widthDots - this.spacew;
+                viewbox.Height = heightDots - this.spaceh;
                 viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // A label wider than the head is placed at the horizontal margin; a narrower
                     // one is pushed to the bottom instead.
-                    if (num2 - PrintMaxWidth > 0.0)
+                    if (widthDots - PrintMaxWidth > 0.0)
                     {
                         viewbox.SetValue(Canvas.LeftProperty, this.spacew);
                         viewbox.SetValue(Canvas.TopProperty, this.spaceh);
@@ -91,10 +91,10 @@ namespace LabelEditor.BLL
                     else
                     {
                         viewbox.SetValue(Canvas.LeftProperty, this.spacew);
-                        viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height);
+                        viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height);
                     }
                 }
-                else if (num2 - PrintMaxWidth > 0.0)
+                else if (widthDots - PrintMaxWidth > 0.0)
                 {
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
                     viewbox.SetValue(Canvas.TopProperty, this.spaceh / 2.0);
@@ -103,32 +103,32 @@ namespace LabelEditor.BLL
                 {
                     // Upright and narrower, it is pushed to the bottom-right corner inside the
                     // margins.
-                    viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width - this.spacew);
-                    viewbox.SetValue(Canvas.TopProperty, canvas2.Height - viewbox.Height - this.spaceh);
+                    viewbox.SetValue(Canvas.LeftProperty, pageCanvas.Width - viewbox.Width - this.spacew);
+                    viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height - this.spaceh);
                 }
             }
             else
             {
-                viewbox.Width = num2 - this.spacew;
-                viewbox.Height = num - this.spaceh;
+                viewbox.Width = widthDots - this.spacew;
+                viewbox.Height = heightDots - this.spaceh;
                 viewbox.Child = canvas;
-                double num3 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
+                double pageHeight = (PrintMaxWidth > heightDots) ? PrintMaxWidth : heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
                     // Rotated left with a height over 576 dots the label starts at the origin;
                     // otherwise it sits at the bottom, inside the margins.
-                    if (num - PrintMaxWidth > 0.0)
+                    if (heightDots - PrintMaxWidth > 0.0)
                     {
                         viewbox.SetValue(Canvas.LeftProperty, 0.0);
                         viewbox.SetValue(Canvas.TopProperty, 0.0);
                     }
                     else
                     {
-                        viewbox.SetValue(Canvas.TopProperty, num3 - viewbox.Height - this.spaceh);
+                        viewbox.SetValue(Canvas.TopProperty, pageHeight - viewbox.Height - this.spaceh);
                         viewbox.SetValue(Canvas.LeftProperty, this.spacew);
                     }
                 }
-                else if (num - PrintMaxWidth > 0.0)
+                else if (heightDots - PrintMaxWidth > 0.0)
                 {
                     viewbox.SetValue(Canvas.LeftProperty, this.spacew / 2.0);
                     viewbox.SetValue(Canvas.TopProperty, this.spaceh);
@@ -137,18 +137,18 @@ namespace LabelEditor.BLL
                 {
                     viewbox.SetValue(Canvas.TopProperty, this.spaceh);
                     // Otherwise it is pushed against the right edge inside the margin.
-                    viewbox.SetValue(Canvas.LeftProperty, num2 - viewbox.Width - this.spacew);
+                    viewbox.SetValue(Canvas.LeftProperty, widthDots - viewbox.Width - this.spacew);
                 }
-                canvas2.Width = num2;
-                canvas2.Height = num3;
+                pageCanvas.Width = widthDots;
+                pageCanvas.Height = pageHeight;
             }
-            canvas2.Children.Add(viewbox);
-            viewbox2.Child = canvas2;
-            viewbox2.Width = canvas2.Width;
-            viewbox2.Height = canvas2.Height;
+            pageCanvas.Children.Add(viewbox);
+            pageViewbox.Child = pageCanvas;
+            pageViewbox.Width = pageCanvas.Width;
+            pageViewbox.Height = pageCanvas.Height;
             // Unlike the other model, no target width is passed, so the bitmap keeps the canvas
             // size and wide labels are not scaled to 576 dots.
-            return DesignerCanvas.CreateBitmap(viewbox2, -1.0, -1.0, false);
+            return DesignerCanvas.CreateBitmap(pageViewbox, -1.0, -1.0, false);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace LabelEditor.BLL
 
         public override BitmapSource CroppedBitmap(LablePropertyCache labelProperty, Canvas canvas)
         {
-            bool flag = true;
+            bool olderFirmware = true;
             // With an empty version string the older layout is used.
             if (this._type.Version != "")
             {
@@ -57,16 +57,16 @@ namespace LabelEditor.BLL
                 string version = System.Text.RegularExpressions.Regex.Replace(this._type.Version, @"[a-zA-Z]", "");
                 // Underscores are removed before splitting on dots, so for example "3_01.411" and
                 // "3.01.411" both give the parts 3, 01 and 411.
-                string[] array = System.Text.RegularExpressions.Regex.Replace(version, "_", "").Split('.');
+                string[] parts = System.Text.RegularExpressions.Regex.Replace(version, "_", "").Split('.');
                 // The parts are compared as numbers in order, major, then minor, then build: a
                 // version above 3.1.411 selects the newer layout; fewer than three parts keeps the
                 // older one.
-                if (array.Length >= 3 && (Conversion.ToInt(array[0], 0) > 3 || Conversion.ToInt(array[0], 0) == 3 && (Conversion.ToInt(array[1], 0) > 1 || Conversion.ToInt(array[1], 0) == 1 && Conversion.ToInt(array[2], 0) > 411)))
+                if (parts.Length >= 3 && (Conversion.ToInt(parts[0], 0) > 3 || Conversion.ToInt(parts[0], 0) == 3 && (Conversion.ToInt(parts[1], 0) > 1 || Conversion.ToInt(parts[1], 0) == 1 && Conversion.ToInt(parts[2], 0) > 411)))
                 {
-                    flag = false;
+                    olderFirmware = false;
                 }
             }
-            if (flag)
+            if (olderFirmware)
             {
                 return this.CroppedBitmap1(labelProperty, canvas);
             }
@@ -83,27 +83,27 @@ namespace LabelEditor.BLL
             Viewbox viewbox = new Viewbox();
             viewbox.StretchDirection = StretchDirection.Both;
             viewbox.Stretch = Stretch.Fill;
-            Canvas canvas2 = new Canvas();
-            Viewbox viewbox2 = new Viewbox();
+            Canvas pageCanvas = new Canvas();
+            Viewbox pageViewbox = new Viewbox();
             // Label millimetres times 8 gives dots, so a 72 mm wide label is 576 dots, exactly the
             // head width.
-            double num = labelProperty.LabelHeight * 8.0;
-            double num2 = labelProperty.LabelWidth * 8.0;
-            canvas2.Background = new SolidColorBrush(Colors.White);
+            double heightDots = labelProperty.LabelHeight * 8.0;
+            double widthDots = labelProperty.LabelWidth * 8.0;
+            pageCanvas.Background = new SolidColorBrush(Colors.White);
             if (labelProperty.PrintDirection == PrintDirection.Rotate0 || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
                 // The bitmap is never narrower than the head, so narrow labels are padded with
                 // white.
-                canvas2.Width = ((PrintMaxWidth > num2) ? PrintMaxWidth : num2);
-                canvas2.Height = num;
-                viewbox.Width = num2 - this.spacew;
-                viewbox.Height = num - this.spaceh;
+                pageCanvas.Width = ((PrintMaxWidth > widthDots) ? PrintMaxWidth : widthDots);
+                pageCanvas.Height = heightDots;
+                viewbox.Width = widthDots - this.spacew;
+                viewbox.Height = heightDots - this.spaceh;
                 viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // Upside down, the label is pushed against the right edge, leaving half the
                     // horizontal margin there.
-                    viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width - this.spacew / 2.0);
+                    viewbox.SetValue(Canvas.LeftProperty, pageCanvas.Width - viewbox.Width - this.spacew / 2.0);
                     viewbox.SetValue(Canvas.TopProperty, this.spaceh / 2.0);
                 }
                 else
@@ -114,12 +114,12 @@ namespace LabelEditor.BLL
             }
             else
             {
-                viewbox.Width = num2 - this.spacew;
-                viewbox.Height = num - this.spaceh;
+                viewbox.Width = widthDots - this.spacew;
+                viewbox.Height = heightDots - this.spaceh;
                 viewbox.Child = canvas;
                 // For sideways labels the label height runs across the head, so the bitmap height
                 // is at least the head width.
-                double num3 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
+                double pageHeight = (PrintMaxWidth > heightDots) ? PrintMaxWidth : heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
                     viewbox.SetValue(Canvas.TopProperty, 0.0);
@@ -128,18 +128,18 @@ namespace LabelEditor.BLL
                 else
                 {
                     // Rotated right, the label sits at the bottom of the padded area.
-                    viewbox.SetValue(Canvas.TopProperty, num3 - viewbox.Height);
+                    viewbox.SetValue(Canvas.TopProperty, pageHeight - viewbox.Height);
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
                 }
-                canvas2.Width = num2;
-                canvas2.Height = num3;
+                pageCanvas.Width = widthDots;
+                pageCanvas.Height = pageHeight;
             }
-            canvas2.Children.Add(viewbox);
-            viewbox2.Child = canvas2;
-            viewbox2.Width = canvas2.Width;
-            viewbox2.Height = canvas2.Height;
+            pageCanvas.Children.Add(viewbox);
+            pageViewbox.Child = pageCanvas;
+            pageViewbox.Width = pageCanvas.Width;
+            pageViewbox.Height = pageCanvas.Height;
             // Renders at the head width, so wider labels are scaled down to fit.
-            return DesignerCanvas.CreateBitmap(viewbox2, PrintMaxWidth, -1.0, false);
+            return DesignerCanvas.CreateBitmap(pageViewbox, PrintMaxWidth, -1.0, false);
         }
 
         /// <summary>
@@ -151,23 +151,23 @@ namespace LabelEditor.BLL
             Viewbox viewbox = new Viewbox();
             viewbox.StretchDirection = StretchDirection.Both;
             viewbox.Stretch = Stretch.Fill;
-            Canvas canvas2 = new Canvas();
-            Viewbox viewbox2 = new Viewbox();
-            double num = labelProperty.LabelHeight * 8.0;
-            double num2 = labelProperty.LabelWidth * 8.0;
-            canvas2.Background = new SolidColorBrush(Colors.White);
+            Canvas pageCanvas = new Canvas();
+            Viewbox pageViewbox = new Viewbox();
+            double heightDots = labelProperty.LabelHeight * 8.0;
+            double widthDots = labelProperty.LabelWidth * 8.0;
+            pageCanvas.Background = new SolidColorBrush(Colors.White);
             if (labelProperty.PrintDirection == PrintDirection.Rotate0 || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
-                canvas2.Width = ((PrintMaxWidth > num2) ? PrintMaxWidth : num2);
-                canvas2.Height = num;
-                viewbox.Width = num2 - this.spacew;
-                viewbox.Height = num - this.spaceh;
+                pageCanvas.Width = ((PrintMaxWidth > widthDots) ? PrintMaxWidth : widthDots);
+                pageCanvas.Height = heightDots;
+                viewbox.Width = widthDots - this.spacew;
+                viewbox.Height = heightDots - this.spaceh;
                 viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // Upside down, the full vertical margin goes on top and the label is flush
                     // right.
-                    viewbox.SetValue(Canvas.LeftProperty, canvas2.Width - viewbox.Width);
+                    viewbox.SetValue(Canvas.LeftProperty, pageCanvas.Width - viewbox.Width);
                     viewbox.SetValue(Canvas.TopProperty, this.spaceh);
                 }
                 else
@@ -178,10 +178,10 @@ namespace LabelEditor.BLL
             }
             else
             {
-                viewbox.Width = num2 - this.spacew;
-                viewbox.Height = num - this.spaceh;
+                viewbox.Width = widthDots - this.spacew;
+                viewbox.Height = heightDots - this.spaceh;
                 viewbox.Child = canvas;
-                double num3 = (PrintMaxWidth > num) ? PrintMaxWidth : num;
+                double pageHeight = (PrintMaxWidth > heightDots) ? PrintMaxWidth : heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
                     viewbox.SetValue(Canvas.TopProperty, 0.0);
@@ -189,17 +189,17 @@ namespace LabelEditor.BLL
                 }
                 else
                 {
-                    viewbox.SetValue(Canvas.TopProperty, num3 - viewbox.Height);
+                    viewbox.SetValue(Canvas.TopProperty, pageHeight - viewbox.Height);
                     viewbox.SetValue(Canvas.LeftProperty, 0.0);
                 }
-                canvas2.Width = num2;
-                canvas2.Height = num3;
+                pageCanvas.Width = widthDots;
+                pageCanvas.Height = pageHeight;
             }
-            canvas2.Children.Add(viewbox);
-            viewbox2.Child = canvas2;
-            viewbox2.Width = canvas2.Width;
-            viewbox2.Height = canvas2.Height;
-            return DesignerCanvas.CreateBitmap(viewbox2, PrintMaxWidth, -1.0, false);
+            pageCanvas.Children.Add(viewbox);
+            pageViewbox.Child = pageCanvas;
+            pageViewbox.Width = pageCanvas.Width;
+            pageViewbox.Height = pageCanvas.Height;
+            return DesignerCanvas.CreateBitmap(pageViewbox, PrintMaxWidth, -1.0, false);
         }
     }
 }
