@@ -48,7 +48,7 @@ namespace LabelEditor.BLL
         /// </summary>
         public override BitmapSource CroppedBitmap(LablePropertyCache labelProperty, Canvas canvas)
         {
-            bool flag = true;
+            bool olderFirmware = true;
             if(_type.Version != "")
             {
                 string version = Regex.Replace(_type.Version, "[a-zA-Z]", "");
@@ -61,12 +61,12 @@ namespace LabelEditor.BLL
                     // so "2.5.0" keeps the older layouts and "3.10.0" selects CroppedBitmap3.
                     if(Conversion.ToInt(strings[0], 0) > 3 || Conversion.ToInt(strings[0], 0) == 3 && (Conversion.ToInt(strings[1], 0) > 1 || Conversion.ToInt(strings[1], 0) == 1 && Conversion.ToInt(strings[2], 0) > 411))
                     {
-                        flag = false;
+                        olderFirmware = false;
                     }
                 }
             }
 
-            if (flag)
+            if (olderFirmware)
             {
                 // 400 dots is 50 wide at 8 dots per unit. Wider labels use the fixed gap offset of
                 // layout 1; narrower ones use the offset of layout 2, which depends on the width.

@@ -34,9 +34,9 @@ namespace LabelEditor.BLL
         /// </summary>
         public AsbPtPrint CloneAsbPtPrint(List<PrintItemCache> _itemCaches)
         {
-            AsbPtPrint _aefaultprint = GetAsbPtPrint(true);
-            _aefaultprint.itemCaches = _itemCaches;
-            return _aefaultprint;
+            AsbPtPrint clone = GetAsbPtPrint(true);
+            clone.itemCaches = _itemCaches;
+            return clone;
         }
 
         private PaperGapType _PaperType = PaperGapType.Gap;

@@ -290,12 +290,12 @@ namespace LabelEditor.BLL {
                 }
                 string[] CacheFilesArry = new string[filePathArry.Length];
                 int i = 0;
-                foreach (string fileName2 in filePathArry) {
+                foreach (string stripPath in filePathArry) {
                     // A strip that did not land on disk leaves a null slot, so indexes still match
                     // strip order.
-                    if (File.Exists(fileName2)) {
-                        _fileSize += (int)(Math.Floor((double)(new FileInfo(fileName2).Length / 1024)));
-                        CacheFilesArry[i] = Path.GetFileName(fileName2);
+                    if (File.Exists(stripPath)) {
+                        _fileSize += (int)(Math.Floor((double)(new FileInfo(stripPath).Length / 1024)));
+                        CacheFilesArry[i] = Path.GetFileName(stripPath);
                     }
                     i++;
                 }

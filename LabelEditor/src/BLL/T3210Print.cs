@@ -292,7 +292,7 @@ namespace LabelEditor.BLL
             // repeat detection spans band boundaries.
             byte[] beforebt = new byte[oldRowByte];
             byte[] bt = new byte[oldRowByte];
-            uint num = 0;
+            uint repeatedRows = 0;
             for (int j = 0; j < p; j++)
             {
                 if (p - 1 == j)
@@ -342,14 +342,14 @@ namespace LabelEditor.BLL
                         // flushed as "&KH&0&    n&" before the next distinct row.
                         if (bt.SequenceEqual(beforebt) && i > 0 && i != RowByte - 1)
                         {
-                            num++;
+                            repeatedRows++;
                         }
                         else
                         {
-                            if (num > 0)
+                            if (repeatedRows > 0)
                             {
-                                printData.AddRange(System.Text.Encoding.ASCII.GetBytes(string.Format("&KH&0&    {0}&", num)));
-                                num = 0;
+                                printData.AddRange(System.Text.Encoding.ASCII.GetBytes(string.Format("&KH&0&    {0}&", repeatedRows)));
+                                repeatedRows = 0;
                             }
                             byte[] rleData = ToRleData(bt);
                             printData.AddRange(System.Text.Encoding.ASCII.GetBytes(string.Format("&HA&{0}&", rleData.Length)));
