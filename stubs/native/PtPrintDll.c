@@ -1,5 +1,5 @@
 /* Stand-in for PtPrintDll.dll, the vendor's USB transport of the PT/C-DC and T-series label printers
- * (006 BLL/PrintInterface.cs). The printers are devices: this writes every command sent to a printer
+ * (LabelEditor's BLL/PrintInterface.cs). The printers are devices: this writes every command sent to a printer
  * to a file instead (see spool.h), in the folder of its device path (vpath), and answers reads as an
  * idle printer with nothing to report: an empty, NUL-terminated reply. Same exports and calling
  * convention (stdcall, ANSI vpath, BOOL result) as the P/Invoke declarations. */

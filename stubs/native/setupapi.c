@@ -1,4 +1,4 @@
-/* Stand-in for Windows' setupapi.dll, through which 006 SelectPrintDevice lists the attached USB
+/* Stand-in for Windows' setupapi.dll, through which LabelEditor's SelectPrintDevice lists the attached USB
  * printers: the four functions it calls. The printers are devices: each sub-folder of the printer
  * stand-ins' spool folder (see spool.h) is one present device interface, its name the device path
  * (e.g. USB#VID_195F&PID_0001#1), whatever interface class is asked for. Same exports and calling
