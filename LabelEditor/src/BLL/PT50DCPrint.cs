@@ -43,25 +43,25 @@ namespace LabelEditor.BLL
             Canvas canvas1 = new Canvas();
             Viewbox viewbox = new Viewbox();
             // Label size is multiplied by 8: a 40 x 30 label gives 320 x 240.
-            double na_height = labelProperty.LabelHeight * 8;
-            double na_width = labelProperty.LabelWidth * 8;
+            double heightDots = labelProperty.LabelHeight * 8;
+            double widthDots = labelProperty.LabelWidth * 8;
             canvas1.Background = new SolidColorBrush(Colors.White);
             if (labelProperty.PrintDirection == PrintDirection.None || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
                 // The canvas is never narrower than PrintMaxWidth. A narrower label leaves white
                 // space, and the offsets below decide where that space falls.
-                canvas1.Width = PrintMaxWidth > na_width ? PrintMaxWidth : na_width;
-                canvas1.Height = na_height;
-                // na_width must be at least spacew and na_height at least spaceh, or setting
+                canvas1.Width = PrintMaxWidth > widthDots ? PrintMaxWidth : widthDots;
+                canvas1.Height = heightDots;
+                // widthDots must be at least spacew and heightDots at least spaceh, or setting
                 // Width/Height throws.
-                viewbox1.Width = (na_width - spacew);
-                viewbox1.Height = na_height - spaceh;
+                viewbox1.Width = (widthDots - spacew);
+                viewbox1.Height = heightDots - spaceh;
                 viewbox1.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // Strictly greater, so a label exactly PrintMaxWidth wide takes the else
                     // branch.
-                    if (na_width - PrintMaxWidth > 0)
+                    if (widthDots - PrintMaxWidth > 0)
                     {
                         viewbox1.SetValue(Canvas.LeftProperty, spacew / 2);
                         viewbox1.SetValue(Canvas.TopProperty, canvas1.Height - viewbox1.Height);
@@ -76,7 +76,7 @@ namespace LabelEditor.BLL
                 }
                 else
                 {
-                    if (na_width - PrintMaxWidth > 0)
+                    if (widthDots - PrintMaxWidth > 0)
                     {
                         viewbox1.SetValue(Canvas.LeftProperty, 0d);
                         // This evaluates to 0, since canvas1.Height - viewbox1.Height equals
@@ -93,15 +93,15 @@ namespace LabelEditor.BLL
             }
             else
             {
-                viewbox1.Width = (na_width - spacew);
-                viewbox1.Height = na_height - spaceh;
+                viewbox1.Width = (widthDots - spacew);
+                viewbox1.Height = heightDots - spaceh;
                 viewbox1.Child = canvas;
                 // In the 90-degree directions the PrintMaxWidth floor applies to the height, not
                 // the width.
-                double vHeight = PrintMaxWidth > na_height ? PrintMaxWidth : na_height;
+                double vHeight = PrintMaxWidth > heightDots ? PrintMaxWidth : heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
-                    if (na_height > PrintMaxWidth)
+                    if (heightDots > PrintMaxWidth)
                     {
                         viewbox1.SetValue(Canvas.TopProperty, 0d);
                         viewbox1.SetValue(Canvas.LeftProperty, spacew);
@@ -114,7 +114,7 @@ namespace LabelEditor.BLL
                 }
                 else
                 {
-                    if (na_height - PrintMaxWidth > 0)
+                    if (heightDots - PrintMaxWidth > 0)
                     {
                         viewbox1.SetValue(Canvas.TopProperty, spaceh);
                         viewbox1.SetValue(Canvas.LeftProperty, 0d);
@@ -125,7 +125,7 @@ namespace LabelEditor.BLL
                         viewbox1.SetValue(Canvas.LeftProperty, 0d);
                     }
                 }
-                canvas1.Width = na_width;
+                canvas1.Width = widthDots;
                 canvas1.Height = vHeight;
 
             }

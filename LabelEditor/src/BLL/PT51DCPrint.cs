@@ -43,26 +43,26 @@ namespace LabelEditor.BLL
             Canvas canvas1 = new Canvas();
             Viewbox viewbox = new Viewbox();
             // Label size is multiplied by 8: 50 x 30 gives 400 x 240.
-            double na_height = labelProperty.LabelHeight * 8;
-            double na_width = labelProperty.LabelWidth * 8;
+            double heightDots = labelProperty.LabelHeight * 8;
+            double widthDots = labelProperty.LabelWidth * 8;
             canvas1.Background = new SolidColorBrush(Colors.White);
             // Direction 0 and Rotate180 use the unrotated layout; every other direction uses the
             // rotated branch below.
             if (labelProperty.PrintDirection == 0 || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
                 // A label narrower than PrintMaxWidth still gets a canvas PrintMaxWidth wide.
-                canvas1.Width = PrintMaxWidth > na_width ? PrintMaxWidth : na_width;
-                canvas1.Height = na_height;
+                canvas1.Width = PrintMaxWidth > widthDots ? PrintMaxWidth : widthDots;
+                canvas1.Height = heightDots;
                 // Both sizes must stay non-negative, so the label must exceed spacew and spaceh.
-                viewbox1.Width = (na_width - spacew);
-                viewbox1.Height = na_height - spaceh;
+                viewbox1.Width = (widthDots - spacew);
+                viewbox1.Height = heightDots - spaceh;
                 viewbox1.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
-                    if (na_width - PrintMaxWidth > 0)
+                    if (widthDots - PrintMaxWidth > 0)
                     {
-                        // The label's right edge lands on na_width and its bottom edge on
-                        // na_height.
+                        // The label's right edge lands on widthDots and its bottom edge on
+                        // heightDots.
                         viewbox1.SetValue(Canvas.LeftProperty, spacew);
                         viewbox1.SetValue(Canvas.TopProperty, spaceh);
                     }
@@ -74,7 +74,7 @@ namespace LabelEditor.BLL
                 }
                 else
                 {
-                    if (na_width - PrintMaxWidth > 0)
+                    if (widthDots - PrintMaxWidth > 0)
                     {
                         viewbox1.SetValue(Canvas.LeftProperty, 0d);
                         viewbox1.SetValue(Canvas.TopProperty, 0d);
@@ -91,15 +91,15 @@ namespace LabelEditor.BLL
             }
             else
             {
-                viewbox1.Width = (na_width - spacew);
-                viewbox1.Height = na_height - spaceh;
+                viewbox1.Width = (widthDots - spacew);
+                viewbox1.Height = heightDots - spaceh;
                 viewbox1.Child = canvas;
                 // For 90-degree turns the PrintMaxWidth floor applies to the height.
-                double vHeight = PrintMaxWidth > na_height ? PrintMaxWidth : na_height;
+                double vHeight = PrintMaxWidth > heightDots ? PrintMaxWidth : heightDots;
                 // Any direction other than RotateLeft90 goes to the else branch.
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
-                    if (na_height - PrintMaxWidth > 0)
+                    if (heightDots - PrintMaxWidth > 0)
                     {
                         viewbox1.SetValue(Canvas.LeftProperty, spacew);
                         viewbox1.SetValue(Canvas.TopProperty, 0d);
@@ -112,7 +112,7 @@ namespace LabelEditor.BLL
                 }
                 else
                 {
-                    if (na_height - PrintMaxWidth > 0)
+                    if (heightDots - PrintMaxWidth > 0)
                     {
                         viewbox1.SetValue(Canvas.LeftProperty, 0d);
                         viewbox1.SetValue(Canvas.TopProperty, spaceh);
@@ -123,7 +123,7 @@ namespace LabelEditor.BLL
                         viewbox1.SetValue(Canvas.LeftProperty, 0d);
                     }
                 }
-                canvas1.Width = na_width;
+                canvas1.Width = widthDots;
                 canvas1.Height = vHeight;
             }
             canvas1.Children.Add(viewbox1);

@@ -42,24 +42,24 @@ namespace LabelEditor.BLL
             Canvas canvas1 = new Canvas();
             Viewbox viewbox = new Viewbox();
             // Label size is multiplied by 8: 60 x 40 gives 480 x 320.
-            double na_height = labelProperty.LabelHeight * 8;
-            double na_width = labelProperty.LabelWidth * 8;
+            double heightDots = labelProperty.LabelHeight * 8;
+            double widthDots = labelProperty.LabelWidth * 8;
             canvas1.Background = new SolidColorBrush(Colors.White);
             if (labelProperty.PrintDirection == PrintDirection.None || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
                 // Never narrower than PrintMaxWidth.
-                canvas1.Width = PrintMaxWidth > na_width ? PrintMaxWidth : na_width;
-                canvas1.Height = na_height;
+                canvas1.Width = PrintMaxWidth > widthDots ? PrintMaxWidth : widthDots;
+                canvas1.Height = heightDots;
                 // These go negative and WPF throws when the label is smaller than spacew or
                 // spaceh.
-                viewbox1.Width = (na_width - spacew);
-                viewbox1.Height = na_height - spaceh;
+                viewbox1.Width = (widthDots - spacew);
+                viewbox1.Height = heightDots - spaceh;
                 viewbox1.Child = canvas;
 
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // Strictly greater; equal widths take the else branch.
-                    if (na_width - PrintMaxWidth > 0)
+                    if (widthDots - PrintMaxWidth > 0)
                     {
                         // Flush with the right and bottom edges of a label-sized canvas.
                         viewbox1.SetValue(Canvas.LeftProperty, spacew);
@@ -77,7 +77,7 @@ namespace LabelEditor.BLL
                 }
                 else
                 {
-                    if (na_width - PrintMaxWidth > 0)
+                    if (widthDots - PrintMaxWidth > 0)
                     {
                         viewbox1.SetValue(Canvas.LeftProperty, 0d);
                         viewbox1.SetValue(Canvas.TopProperty, (spaceh / 2));
@@ -92,15 +92,15 @@ namespace LabelEditor.BLL
             }
             else
             {
-                viewbox1.Width = (na_width - spacew);
-                viewbox1.Height = na_height - spaceh;
+                viewbox1.Width = (widthDots - spacew);
+                viewbox1.Height = heightDots - spaceh;
                 viewbox1.Child = canvas;
 
                 // In the 90-degree directions the PrintMaxWidth floor applies to the height.
-                double vHeight = PrintMaxWidth > na_height ? PrintMaxWidth : na_height;
+                double vHeight = PrintMaxWidth > heightDots ? PrintMaxWidth : heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
-                    if (na_height - PrintMaxWidth > 0)
+                    if (heightDots - PrintMaxWidth > 0)
                     {
                         viewbox1.SetValue(Canvas.LeftProperty, 0d);
                         viewbox1.SetValue(Canvas.TopProperty, 0d);
@@ -113,7 +113,7 @@ namespace LabelEditor.BLL
                 }
                 else
                 {
-                    if (na_height - PrintMaxWidth > 0)
+                    if (heightDots - PrintMaxWidth > 0)
                     {
                         viewbox1.SetValue(Canvas.LeftProperty, (spacew / 2));
                         viewbox1.SetValue(Canvas.TopProperty, spaceh);
@@ -122,10 +122,10 @@ namespace LabelEditor.BLL
                     {
                         viewbox1.SetValue(Canvas.TopProperty, spaceh / 2);
                         // This reduces to spacew / 2.
-                        viewbox1.SetValue(Canvas.LeftProperty, (na_width - viewbox1.Width - spacew / 2));
+                        viewbox1.SetValue(Canvas.LeftProperty, (widthDots - viewbox1.Width - spacew / 2));
                     }
                 }
-                canvas1.Width = na_width;
+                canvas1.Width = widthDots;
                 canvas1.Height = vHeight;
 
             }

@@ -53,19 +53,19 @@ namespace LabelEditor.BLL
             Canvas canvas1 = new Canvas();
             Viewbox viewbox = new Viewbox();
             // Label size is multiplied by 8: 40 x 30 gives 320 x 240.
-            double na_height = labelProperty.LabelHeight * 8;
-            double na_width = labelProperty.LabelWidth * 8;
+            double heightDots = labelProperty.LabelHeight * 8;
+            double widthDots = labelProperty.LabelWidth * 8;
             canvas1.Background = new SolidColorBrush(Colors.White);
             if (labelProperty.PrintDirection == PrintDirection.None || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
 
                 // Negative if the label is smaller than spacew or spaceh, which makes WPF throw.
-                viewbox1.Width = (na_width - spacew);
-                viewbox1.Height = na_height - spaceh;
+                viewbox1.Width = (widthDots - spacew);
+                viewbox1.Height = heightDots - spaceh;
                 viewbox1.Child = canvas;
                 // Any part of a label wider than PrintMaxWidth lies outside the canvas bounds.
                 canvas1.Width = PrintMaxWidth;
-                canvas1.Height = na_height;
+                canvas1.Height = heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
 
@@ -85,12 +85,12 @@ namespace LabelEditor.BLL
             }
             else
             {
-                viewbox1.Width = na_width - spacew;
-                viewbox1.Height = na_height - spaceh;
+                viewbox1.Width = widthDots - spacew;
+                viewbox1.Height = heightDots - spaceh;
                 viewbox1.Child = canvas;
 
                 // For 90-degree turns the PrintMaxWidth floor applies to the height instead.
-                double vHeight = PrintMaxWidth > na_height ? PrintMaxWidth : na_height;
+                double vHeight = PrintMaxWidth > heightDots ? PrintMaxWidth : heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
 
@@ -103,10 +103,10 @@ namespace LabelEditor.BLL
                 {
 
                     viewbox1.SetValue(Canvas.TopProperty, (vHeight - viewbox1.Height));
-                    viewbox1.SetValue(Canvas.LeftProperty, (na_width - viewbox1.Width - spaceh));
+                    viewbox1.SetValue(Canvas.LeftProperty, (widthDots - viewbox1.Width - spaceh));
 
                 }
-                canvas1.Width = na_width;
+                canvas1.Width = widthDots;
 
                 canvas1.Height = vHeight;
             }
