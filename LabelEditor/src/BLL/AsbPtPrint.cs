@@ -267,7 +267,7 @@ namespace LabelEditor.BLL
             // The timestamp line is only a trace. Concatenating cmd prints the array type name,
             // not the bytes.
             Console.WriteLine("开始发送数据==========================================================" + DateTime.Now.ToString() + cmd);
-            bool _bool = PrintInterface.Send_Print_write_Cmd(cmd, this.VPath, (uint)cmd.Length);
+            bool sent = PrintInterface.Send_Print_write_Cmd(cmd, this.VPath, (uint)cmd.Length);
 
             // The pause happens only after the last packet, presumably to give the device time to
             // finish before the caller continues.
@@ -275,13 +275,12 @@ namespace LabelEditor.BLL
             {
                 System.Threading.Thread.Sleep(sleep);
             }
-            return _bool;
+            return sent;
         }
 
         public static bool DoCmdPrint(byte[] cmd, string vtPath)
         {
-            bool _bool = PrintInterface.Send_Print_write_Cmd(cmd, vtPath, (uint)cmd.Length);
-            return _bool;
+            return PrintInterface.Send_Print_write_Cmd(cmd, vtPath, (uint)cmd.Length);
         }
 
         /// <summary>
@@ -294,8 +293,8 @@ namespace LabelEditor.BLL
             try
             {
                 byte[] output = new byte[100];
-                bool _bool = PrintInterface.Send_Print_read_Cmd(cmd, this.VPath, (uint)cmd.Length, ref output[0]);
-                if (_bool)
+                bool ok = PrintInterface.Send_Print_read_Cmd(cmd, this.VPath, (uint)cmd.Length, ref output[0]);
+                if (ok)
                 {
                     readstr = System.Text.Encoding.Default.GetString(output, 0, output.Length);
                     readstr = readstr.Split('\0')[0];
@@ -315,8 +314,8 @@ namespace LabelEditor.BLL
             try
             {
                 byte[] output = new byte[100];
-                bool _bool = PrintInterface.Send_Print_read_Cmd1(cmd, this.VPath, (uint)cmd.Length, ref output[0], (uint)overtime);
-                if (_bool)
+                bool ok = PrintInterface.Send_Print_read_Cmd1(cmd, this.VPath, (uint)cmd.Length, ref output[0], (uint)overtime);
+                if (ok)
                 {
                     readstr = System.Text.Encoding.Default.GetString(output, 0, output.Length);
                     readstr = readstr.Split('\0')[0];

@@ -124,10 +124,10 @@ namespace LabelEditor.BLL
             // Only whole 24-dot bands are sent; any bottom rows beyond the last multiple of 24 are
             // dropped. Example: a 100-row image gives 4 bands (96 rows) and the last 4 rows are
             // not printed.
-            int raw = (int)Math.Floor(Height / 24.0);
+            int bands = (int)Math.Floor(Height / 24.0);
             System.Drawing.Imaging.BitmapData data = bmp.LockBits(new System.Drawing.Rectangle(0, 0, Width, Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
             byte* P = (byte*)(void*)data.Scan0;
-            for (int j = 0; j < raw; j++)
+            for (int j = 0; j < bands; j++)
             {
                 lb.AddRange(FF_LENGTH);
                 int offset = 0;
@@ -196,8 +196,8 @@ namespace LabelEditor.BLL
             lb.AddRange(PrintSpeed);
             lb.AddRange(CutPaperAndLocation);
 
-            int raw = (int)Math.Floor(Height / (1.0 * 24));
-            for (int j = 0; j < raw; j++)
+            int bands = (int)Math.Floor(Height / (1.0 * 24));
+            for (int j = 0; j < bands; j++)
             {
                 lb.AddRange(FF_LENGTH);
                 for (int i = 0; i < Width; i++)

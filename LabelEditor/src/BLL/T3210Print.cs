@@ -277,8 +277,8 @@ namespace LabelEditor.BLL
             int h = bmp.Height;
             // Floor division drops trailing pixels when the width is not a multiple of 8; a width
             // of 2083 yields 260 bytes, covering 2080 pixels.
-            int oldRowByte = (int)Math.Floor(w / 8.0);
-            int RowByte = h;//每次处理行数
+            int rowBytes = (int)Math.Floor(w / 8.0);
+            int bandRows = h;//每次处理行数
             int CutRowHeight = 400;
             int lw = w;
             // Rows are locked in bands of 400. For h=1000: p=2 full bands, p2=200, and p is bumped
@@ -290,15 +290,15 @@ namespace LabelEditor.BLL
             System.Drawing.Imaging.BitmapData bitmapdataMaster = null;
             // beforebt holds the last row actually emitted, and it persists across bands, so
             // repeat detection spans band boundaries.
-            byte[] beforebt = new byte[oldRowByte];
-            byte[] bt = new byte[oldRowByte];
+            byte[] beforebt = new byte[rowBytes];
+            byte[] bt = new byte[rowBytes];
             uint repeatedRows = 0;
             for (int j = 0; j < p; j++)
             {
                 if (p - 1 == j)
                 {
                     if (p2 > 0)
-                        RowByte = p2;
+                        bandRows = p2;
                     else { break; }
                     bitmapdataMaster = bmp.LockBits(
                 new System.Drawing.Rectangle(0, j * CutRowHeight, lw, p2),
@@ -307,7 +307,7 @@ namespace LabelEditor.BLL
                 }
                 else
                 {
-                    RowByte = CutRowHeight;
+                    bandRows = CutRowHeight;
                     bitmapdataMaster = bmp.LockBits(
                 new System.Drawing.Rectangle(0, j * CutRowHeight, lw, CutRowHeight),
                 System.Drawing.Imaging.ImageLockMode.ReadWrite,
@@ -317,11 +317,11 @@ namespace LabelEditor.BLL
                 {
                     byte* firstbytePtr = (byte*)(void*)bitmapdataMaster.Scan0;
 
-                    for (int i = 0; i < RowByte; i++)
+                    for (int i = 0; i < bandRows; i++)
                     {
                         int intRulenumber = 0;
-                        bt = new byte[oldRowByte];
-                        for (int k = 0; k < oldRowByte; k++)
+                        bt = new byte[rowBytes];
+                        for (int k = 0; k < rowBytes; k++)
                         {
                             int value = 0;
                             for (int n = 0; n < 8; n++)
@@ -340,7 +340,7 @@ namespace LabelEditor.BLL
                         // A repeated row is counted instead of sent, except the first and last
                         // rows of each band, which are always emitted. The pending count is
                         // flushed as "&KH&0&    n&" before the next distinct row.
-                        if (bt.SequenceEqual(beforebt) && i > 0 && i != RowByte - 1)
+                        if (bt.SequenceEqual(beforebt) && i > 0 && i != bandRows - 1)
                         {
                             repeatedRows++;
                         }
