@@ -33,69 +33,69 @@ namespace LabelEditor.BLL
         public override BitmapSource CroppedBitmap(LablePropertyCache labelProperty, Canvas canvas)
         {
             canvas.Background = new SolidColorBrush(Colors.White);
-            Viewbox viewbox1 = new Viewbox();
-            viewbox1.StretchDirection = StretchDirection.Both;
+            Viewbox viewbox = new Viewbox();
+            viewbox.StretchDirection = StretchDirection.Both;
             // Fill with Both scales the designed canvas to exactly the viewbox size, even if that
             // changes its aspect ratio.
-            viewbox1.Stretch = Stretch.Fill;
+            viewbox.Stretch = Stretch.Fill;
 
 
-            Canvas canvas1 = new Canvas();
-            Viewbox viewbox = new Viewbox();
+            Canvas pageCanvas = new Canvas();
+            Viewbox pageViewbox = new Viewbox();
             // Label size is multiplied by 8: a 40 x 30 label gives 320 x 240.
             double heightDots = labelProperty.LabelHeight * 8;
             double widthDots = labelProperty.LabelWidth * 8;
-            canvas1.Background = new SolidColorBrush(Colors.White);
+            pageCanvas.Background = new SolidColorBrush(Colors.White);
             if (labelProperty.PrintDirection == PrintDirection.None || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
                 // The canvas is never narrower than PrintMaxWidth. A narrower label leaves white
                 // space, and the offsets below decide where that space falls.
-                canvas1.Width = PrintMaxWidth > widthDots ? PrintMaxWidth : widthDots;
-                canvas1.Height = heightDots;
+                pageCanvas.Width = PrintMaxWidth > widthDots ? PrintMaxWidth : widthDots;
+                pageCanvas.Height = heightDots;
                 // widthDots must be at least spacew and heightDots at least spaceh, or setting
                 // Width/Height throws.
-                viewbox1.Width = (widthDots - spacew);
-                viewbox1.Height = heightDots - spaceh;
-                viewbox1.Child = canvas;
+                viewbox.Width = (widthDots - spacew);
+                viewbox.Height = heightDots - spaceh;
+                viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     // Strictly greater, so a label exactly PrintMaxWidth wide takes the else
                     // branch.
                     if (widthDots - PrintMaxWidth > 0)
                     {
-                        viewbox1.SetValue(Canvas.LeftProperty, spacew / 2);
-                        viewbox1.SetValue(Canvas.TopProperty, canvas1.Height - viewbox1.Height);
+                        viewbox.SetValue(Canvas.LeftProperty, spacew / 2);
+                        viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height);
                     }
                     else
                     {
                         // The bitmap is turned 180 degrees after this, so the offset mirrors the
                         // Rotate0 one and the label lands where it does.
-                        viewbox1.SetValue(Canvas.LeftProperty, spacew / 4);
-                        viewbox1.SetValue(Canvas.TopProperty, canvas1.Height - viewbox1.Height);
+                        viewbox.SetValue(Canvas.LeftProperty, spacew / 4);
+                        viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height);
                     }
                 }
                 else
                 {
                     if (widthDots - PrintMaxWidth > 0)
                     {
-                        viewbox1.SetValue(Canvas.LeftProperty, 0d);
-                        // This evaluates to 0, since canvas1.Height - viewbox1.Height equals
+                        viewbox.SetValue(Canvas.LeftProperty, 0d);
+                        // This evaluates to 0, since pageCanvas.Height - viewbox.Height equals
                         // spaceh.
-                        viewbox1.SetValue(Canvas.TopProperty, canvas1.Height - viewbox1.Height - spaceh);
+                        viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height - spaceh);
                     }
                     else
                     {
                         // e.g. width 576, label 400, spacew 16: 576 - 384 - 4 = 188.
-                        viewbox1.SetValue(Canvas.LeftProperty, canvas1.Width - viewbox1.Width - spacew / 4);
-                        viewbox1.SetValue(Canvas.TopProperty, canvas1.Height - viewbox1.Height - spaceh);
+                        viewbox.SetValue(Canvas.LeftProperty, pageCanvas.Width - viewbox.Width - spacew / 4);
+                        viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height - spaceh);
                     }
                 }
             }
             else
             {
-                viewbox1.Width = (widthDots - spacew);
-                viewbox1.Height = heightDots - spaceh;
-                viewbox1.Child = canvas;
+                viewbox.Width = (widthDots - spacew);
+                viewbox.Height = heightDots - spaceh;
+                viewbox.Child = canvas;
                 // In the 90-degree directions the PrintMaxWidth floor applies to the height, not
                 // the width.
                 double vHeight = PrintMaxWidth > heightDots ? PrintMaxWidth : heightDots;
@@ -103,38 +103,38 @@ namespace LabelEditor.BLL
                 {
                     if (heightDots > PrintMaxWidth)
                     {
-                        viewbox1.SetValue(Canvas.TopProperty, 0d);
-                        viewbox1.SetValue(Canvas.LeftProperty, spacew);
+                        viewbox.SetValue(Canvas.TopProperty, 0d);
+                        viewbox.SetValue(Canvas.LeftProperty, spacew);
                     }
                     else
                     {
-                        viewbox1.SetValue(Canvas.TopProperty, vHeight - viewbox1.Height - spaceh / 2);
-                        viewbox1.SetValue(Canvas.LeftProperty, spacew);
+                        viewbox.SetValue(Canvas.TopProperty, vHeight - viewbox.Height - spaceh / 2);
+                        viewbox.SetValue(Canvas.LeftProperty, spacew);
                     }
                 }
                 else
                 {
                     if (heightDots - PrintMaxWidth > 0)
                     {
-                        viewbox1.SetValue(Canvas.TopProperty, spaceh);
-                        viewbox1.SetValue(Canvas.LeftProperty, 0d);
+                        viewbox.SetValue(Canvas.TopProperty, spaceh);
+                        viewbox.SetValue(Canvas.LeftProperty, 0d);
                     }
                     else
                     {
-                        viewbox1.SetValue(Canvas.TopProperty, spaceh / 2);
-                        viewbox1.SetValue(Canvas.LeftProperty, 0d);
+                        viewbox.SetValue(Canvas.TopProperty, spaceh / 2);
+                        viewbox.SetValue(Canvas.LeftProperty, 0d);
                     }
                 }
-                canvas1.Width = widthDots;
-                canvas1.Height = vHeight;
+                pageCanvas.Width = widthDots;
+                pageCanvas.Height = vHeight;
 
             }
-            canvas1.Children.Add(viewbox1);
-            viewbox.Child = canvas1;
-            // The outer viewbox matches canvas1 exactly, so it adds no scaling.
-            viewbox.Width = canvas1.Width;
-            viewbox.Height = canvas1.Height;
-            return DesignerCanvas.CreateBitmap(viewbox, -1, -1, false);
+            pageCanvas.Children.Add(viewbox);
+            pageViewbox.Child = pageCanvas;
+            // The outer viewbox matches pageCanvas exactly, so it adds no scaling.
+            pageViewbox.Width = pageCanvas.Width;
+            pageViewbox.Height = pageCanvas.Height;
+            return DesignerCanvas.CreateBitmap(pageViewbox, -1, -1, false);
         }
     }
 }

@@ -33,67 +33,67 @@ namespace LabelEditor.BLL
         public override BitmapSource CroppedBitmap(LablePropertyCache labelProperty, Canvas canvas)
         {
             canvas.Background = new SolidColorBrush(Colors.White);
-            Viewbox viewbox1 = new Viewbox();
-            viewbox1.StretchDirection = StretchDirection.Both;
+            Viewbox viewbox = new Viewbox();
+            viewbox.StretchDirection = StretchDirection.Both;
             // The designed canvas is stretched to exactly the viewbox size, without keeping its
             // aspect ratio.
-            viewbox1.Stretch = Stretch.Fill;
+            viewbox.Stretch = Stretch.Fill;
 
 
-            Canvas canvas1 = new Canvas();
-            Viewbox viewbox = new Viewbox();
+            Canvas pageCanvas = new Canvas();
+            Viewbox pageViewbox = new Viewbox();
             // Label size is multiplied by 8: 50 x 30 gives 400 x 240.
             double heightDots = labelProperty.LabelHeight * 8;
             double widthDots = labelProperty.LabelWidth * 8;
-            canvas1.Background = new SolidColorBrush(Colors.White);
+            pageCanvas.Background = new SolidColorBrush(Colors.White);
             // Direction 0 and Rotate180 use the unrotated layout; every other direction uses the
             // rotated branch below.
             if (labelProperty.PrintDirection == 0 || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
                 // A label narrower than PrintMaxWidth still gets a canvas PrintMaxWidth wide.
-                canvas1.Width = PrintMaxWidth > widthDots ? PrintMaxWidth : widthDots;
-                canvas1.Height = heightDots;
+                pageCanvas.Width = PrintMaxWidth > widthDots ? PrintMaxWidth : widthDots;
+                pageCanvas.Height = heightDots;
                 // Both sizes must stay non-negative, so the label must exceed spacew and spaceh.
-                viewbox1.Width = (widthDots - spacew);
-                viewbox1.Height = heightDots - spaceh;
-                viewbox1.Child = canvas;
+                viewbox.Width = (widthDots - spacew);
+                viewbox.Height = heightDots - spaceh;
+                viewbox.Child = canvas;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
                     if (widthDots - PrintMaxWidth > 0)
                     {
                         // The label's right edge lands on widthDots and its bottom edge on
                         // heightDots.
-                        viewbox1.SetValue(Canvas.LeftProperty, spacew);
-                        viewbox1.SetValue(Canvas.TopProperty, spaceh);
+                        viewbox.SetValue(Canvas.LeftProperty, spacew);
+                        viewbox.SetValue(Canvas.TopProperty, spaceh);
                     }
                     else
                     {
-                        viewbox1.SetValue(Canvas.LeftProperty, spacew / 2);
-                        viewbox1.SetValue(Canvas.TopProperty, spaceh);
+                        viewbox.SetValue(Canvas.LeftProperty, spacew / 2);
+                        viewbox.SetValue(Canvas.TopProperty, spaceh);
                     }
                 }
                 else
                 {
                     if (widthDots - PrintMaxWidth > 0)
                     {
-                        viewbox1.SetValue(Canvas.LeftProperty, 0d);
-                        viewbox1.SetValue(Canvas.TopProperty, 0d);
+                        viewbox.SetValue(Canvas.LeftProperty, 0d);
+                        viewbox.SetValue(Canvas.TopProperty, 0d);
                     }
                     else
                     {
                         // Right-aligned on the printer-width canvas, leaving spacew/2: 576 - 384 -
                         // 8 = 184 for width 576, label 400, spacew 16.
-                        viewbox1.SetValue(Canvas.LeftProperty, (canvas1.Width - viewbox1.Width - spacew / 2));
+                        viewbox.SetValue(Canvas.LeftProperty, (pageCanvas.Width - viewbox.Width - spacew / 2));
                         // This evaluates to 0.
-                        viewbox1.SetValue(Canvas.TopProperty, (canvas1.Height - viewbox1.Height - spaceh));
+                        viewbox.SetValue(Canvas.TopProperty, (pageCanvas.Height - viewbox.Height - spaceh));
                     }
                 }
             }
             else
             {
-                viewbox1.Width = (widthDots - spacew);
-                viewbox1.Height = heightDots - spaceh;
-                viewbox1.Child = canvas;
+                viewbox.Width = (widthDots - spacew);
+                viewbox.Height = heightDots - spaceh;
+                viewbox.Child = canvas;
                 // For 90-degree turns the PrintMaxWidth floor applies to the height.
                 double vHeight = PrintMaxWidth > heightDots ? PrintMaxWidth : heightDots;
                 // Any direction other than RotateLeft90 goes to the else branch.
@@ -101,37 +101,37 @@ namespace LabelEditor.BLL
                 {
                     if (heightDots - PrintMaxWidth > 0)
                     {
-                        viewbox1.SetValue(Canvas.LeftProperty, spacew);
-                        viewbox1.SetValue(Canvas.TopProperty, 0d);
+                        viewbox.SetValue(Canvas.LeftProperty, spacew);
+                        viewbox.SetValue(Canvas.TopProperty, 0d);
                     }
                     else
                     {
-                        viewbox1.SetValue(Canvas.TopProperty, (vHeight - viewbox1.Height - spaceh / 2));
-                        viewbox1.SetValue(Canvas.LeftProperty, spacew);
+                        viewbox.SetValue(Canvas.TopProperty, (vHeight - viewbox.Height - spaceh / 2));
+                        viewbox.SetValue(Canvas.LeftProperty, spacew);
                     }
                 }
                 else
                 {
                     if (heightDots - PrintMaxWidth > 0)
                     {
-                        viewbox1.SetValue(Canvas.LeftProperty, 0d);
-                        viewbox1.SetValue(Canvas.TopProperty, spaceh);
+                        viewbox.SetValue(Canvas.LeftProperty, 0d);
+                        viewbox.SetValue(Canvas.TopProperty, spaceh);
                     }
                     else
                     {
-                        viewbox1.SetValue(Canvas.TopProperty, spaceh / 2);
-                        viewbox1.SetValue(Canvas.LeftProperty, 0d);
+                        viewbox.SetValue(Canvas.TopProperty, spaceh / 2);
+                        viewbox.SetValue(Canvas.LeftProperty, 0d);
                     }
                 }
-                canvas1.Width = widthDots;
-                canvas1.Height = vHeight;
+                pageCanvas.Width = widthDots;
+                pageCanvas.Height = vHeight;
             }
-            canvas1.Children.Add(viewbox1);
-            viewbox.Child = canvas1;
-            viewbox.Width = canvas1.Width;
-            // The outer viewbox equals canvas1 in size, so it adds no scaling.
-            viewbox.Height = canvas1.Height;
-            return DesignerCanvas.CreateBitmap(viewbox, -1, -1, false);
+            pageCanvas.Children.Add(viewbox);
+            pageViewbox.Child = pageCanvas;
+            pageViewbox.Width = pageCanvas.Width;
+            // The outer viewbox equals pageCanvas in size, so it adds no scaling.
+            pageViewbox.Height = pageCanvas.Height;
+            return DesignerCanvas.CreateBitmap(pageViewbox, -1, -1, false);
         }
     }
 }

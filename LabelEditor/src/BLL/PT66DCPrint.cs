@@ -43,80 +43,80 @@ namespace LabelEditor.BLL
         public override BitmapSource CroppedBitmap(LablePropertyCache labelProperty, Canvas canvas)
         {
             canvas.Background = new SolidColorBrush(Colors.White);
-            Viewbox viewbox1 = new Viewbox();
-            viewbox1.StretchDirection = StretchDirection.Both;
+            Viewbox viewbox = new Viewbox();
+            viewbox.StretchDirection = StretchDirection.Both;
             // The designed canvas is scaled to exactly the viewbox size, even if its aspect ratio
             // changes.
-            viewbox1.Stretch = Stretch.Fill;
+            viewbox.Stretch = Stretch.Fill;
 
 
-            Canvas canvas1 = new Canvas();
-            Viewbox viewbox = new Viewbox();
+            Canvas pageCanvas = new Canvas();
+            Viewbox pageViewbox = new Viewbox();
             // Label size is multiplied by 8: 40 x 30 gives 320 x 240.
             double heightDots = labelProperty.LabelHeight * 8;
             double widthDots = labelProperty.LabelWidth * 8;
-            canvas1.Background = new SolidColorBrush(Colors.White);
+            pageCanvas.Background = new SolidColorBrush(Colors.White);
             if (labelProperty.PrintDirection == PrintDirection.None || labelProperty.PrintDirection == PrintDirection.Rotate180)
             {
 
                 // Negative if the label is smaller than spacew or spaceh, which makes WPF throw.
-                viewbox1.Width = (widthDots - spacew);
-                viewbox1.Height = heightDots - spaceh;
-                viewbox1.Child = canvas;
+                viewbox.Width = (widthDots - spacew);
+                viewbox.Height = heightDots - spaceh;
+                viewbox.Child = canvas;
                 // Any part of a label wider than PrintMaxWidth lies outside the canvas bounds.
-                canvas1.Width = PrintMaxWidth;
-                canvas1.Height = heightDots;
+                pageCanvas.Width = PrintMaxWidth;
+                pageCanvas.Height = heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.Rotate180)
                 {
 
                     // Aligns the label to the bottom-right corner of the canvas.
-                    viewbox1.SetValue(Canvas.LeftProperty, canvas1.Width - viewbox1.Width);
-                    viewbox1.SetValue(Canvas.TopProperty, canvas1.Height - viewbox1.Height);
+                    viewbox.SetValue(Canvas.LeftProperty, pageCanvas.Width - viewbox.Width);
+                    viewbox.SetValue(Canvas.TopProperty, pageCanvas.Height - viewbox.Height);
 
                 }
                 else
                 {
 
-                    viewbox1.SetValue(Canvas.LeftProperty, 0d);
-                    viewbox1.SetValue(Canvas.TopProperty, 0d);
+                    viewbox.SetValue(Canvas.LeftProperty, 0d);
+                    viewbox.SetValue(Canvas.TopProperty, 0d);
 
 
                 }
             }
             else
             {
-                viewbox1.Width = widthDots - spacew;
-                viewbox1.Height = heightDots - spaceh;
-                viewbox1.Child = canvas;
+                viewbox.Width = widthDots - spacew;
+                viewbox.Height = heightDots - spaceh;
+                viewbox.Child = canvas;
 
                 // For 90-degree turns the PrintMaxWidth floor applies to the height instead.
                 double vHeight = PrintMaxWidth > heightDots ? PrintMaxWidth : heightDots;
                 if (labelProperty.PrintDirection == PrintDirection.RotateLeft90)
                 {
 
-                    viewbox1.SetValue(Canvas.TopProperty, 0d);
-                    viewbox1.SetValue(Canvas.LeftProperty, spaceh);
+                    viewbox.SetValue(Canvas.TopProperty, 0d);
+                    viewbox.SetValue(Canvas.LeftProperty, spaceh);
 
 
                 }
                 else
                 {
 
-                    viewbox1.SetValue(Canvas.TopProperty, (vHeight - viewbox1.Height));
-                    viewbox1.SetValue(Canvas.LeftProperty, (widthDots - viewbox1.Width - spaceh));
+                    viewbox.SetValue(Canvas.TopProperty, (vHeight - viewbox.Height));
+                    viewbox.SetValue(Canvas.LeftProperty, (widthDots - viewbox.Width - spaceh));
 
                 }
-                canvas1.Width = widthDots;
+                pageCanvas.Width = widthDots;
 
-                canvas1.Height = vHeight;
+                pageCanvas.Height = vHeight;
             }
 
-            canvas1.Children.Add(viewbox1);
-            viewbox.Child = canvas1;
-            // The outer viewbox matches canvas1, so it adds no scaling.
-            viewbox.Width = canvas1.Width;
-            viewbox.Height = canvas1.Height;
-            return DesignerCanvas.CreateBitmap(viewbox, -1, -1, false);
+            pageCanvas.Children.Add(viewbox);
+            pageViewbox.Child = pageCanvas;
+            // The outer viewbox matches pageCanvas, so it adds no scaling.
+            pageViewbox.Width = pageCanvas.Width;
+            pageViewbox.Height = pageCanvas.Height;
+            return DesignerCanvas.CreateBitmap(pageViewbox, -1, -1, false);
         }
     }
 }
